@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace IxvaLin.Core.UI
+{
+    /// <summary>
+    /// Marks a graphic with a theme tone; runs in edit mode so skins register while editing.
+    /// </summary>
+    [ExecuteInEditMode]
+    [RequireComponent(typeof(Graphic))]
+    public class UISkin : MonoBehaviour
+    {
+        protected internal static List<UISkin> skins = new List<UISkin>();
+
+        [SerializeField]
+        private ThemeTone _tone;
+
+        public ThemeTone Tone
+        {
+            get { return _tone; }
+            set { _tone = value; }
+        }
+
+        private void Start()
+        {
+            // Registered on Start and never removed, so destroyed skins stay in the static list.
+            skins.Add(this);
+            Refresh();
+        }
+
+        public void Refresh()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ixvalin.Graphical
+{
+	/// <summary>
+	/// Only one member, so any unset field is Default.
+	/// </summary>
+	public enum ElementStyle
+	{
+		Default
+	}
+}

@@ -1,0 +1,28 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Ixvalin.Networking {
+    public sealed class TextureRequest : UnityRequest {
+        /// <summary>
+        /// Instances are only made through Download.
+        /// </summary>
+        private TextureRequest(string url) : base(url) {
+        }
+
+        public Texture2D Data { get; private set; }
+
+        public bool NonReadable { get; set; }
+
+        protected override IEnumerator OnDownloadComplete(byte[] data) {
+            Data = new Texture2D(1, 1);
+            // NonReadable must be set before the download completes, because it is read at this
+            // point.
+            Data.LoadImage(data, NonReadable);
+            yield break;
+        }
+
+        public static TextureRequest Download(string url) {
+            return new TextureRequest(url);
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Ixvalin.WebApi {
+    /// <summary>
+    /// 注册邮箱地址
+    /// </summary>
+    public sealed class SignUp : WebRequest {
+        /// <param name="name">名字</param>
+        /// <param name="email">邮箱</param>
+        /// <param name="password">密码</param>
+        public SignUp(string name, string email, string password) :
+            base(UnityWebRequest.Post(
+                "https://api.ixvalin.example/artools/users",
+                new Form("name", name).Add("email", email).Add("password", password)
+                )) { }
+
+        public enum ErrorCode {
+            None = 0,
+            InvalidUserName = 120,
+            InvalidEmail = 121,
+            InvalidPassword = 122,
+            UserNameExists = 123,
+            EmailExists = 124,
+            AuthorizationFailed = 125,
+            /// <summary>
+            /// 未知错误
+            /// </summary>
+            Unknown = 126,
+        }
+
+        public ErrorCode Error { get; private set; }
+        public PrivateUserData UserData { get; private set; }
+
+        protected sealed override void OnComplete() {
+            if (string.IsNullOrEmpty(request.error)) {
+                if (request.responseCode == 200L) {
+                    try {
+                        var json = JToken.Parse(request.downloadHandler.text);
+                        UserData = new PrivateUserData();
+                        UserData.uuid = json["uuid"].ToObject<int>();
+                        UserData.name = json["name"].Value<string>();
+                        UserData.email = json["email"].Value<string>();
+                        UserData.avatar = json["avatar"].Value<string>();
+                        UserData.token = json["token"].Value<string>();
+                        UserData.expiration = DateTime.Parse(json["expiration"].Value<string>());
+                        Complete = true;
+                    } catch (JsonException e) {
+                        Debug.LogException(e);
+                        Debug.LogError(request.downloadHandler.text);
+                        ErrorString = "Invalid response";
+                    }
+                } else if (request.responseCode == 400L) {
+                    try {
+                        var json = JToken.Parse(request.downloadHandler.text);
+                        Error = json["error"].ToObject<ErrorCode>();
+                        ErrorString = json["info"].Value<string>();
+                        Complete = true;
+                    } catch (JsonException e) {
+                        Debug.LogException(e);
+                        Debug.LogError(request.downloadHandler.text);
+                        ErrorString = "Invalid response";
+                    }
+                } else
+                    throw new NotImplementedException("Invalid status code: " + request.responseCode);
+            } else
+                ErrorString = request.error;
+        }
+    }
+}
