@@ -102,6 +102,11 @@ namespace IxvaLin
             UnityEngine.Debug.LogWarning(message, context);
         }
 
+        public static void LogWarningFormat(string format, params object[] message)
+        {
+            UnityEngine.Debug.LogWarningFormat(format, message);
+        }
+
         public static void LogException(Exception exception)
         {
             UnityEngine.Debug.LogException(exception);
@@ -165,7 +170,7 @@ namespace IxvaLin
             );
         }
 
-        public static void SendCrashReport(string condition, string stacktrace, Action<bool> completeCallback)
+        public static void SendCrashReport(string condition, string stacktrace, Action<bool> completeCallback = null)
         {
             // The report holds the message, a blank line, the stack trace, a blank line, then the
             // system details.

@@ -110,6 +110,11 @@ namespace IxvaLin.App
         [SerializeField]
         internal MeshRenderer mesh;
 
+        /// <summary>
+        /// The mesh of the model this object holds (set by DatabaseLoader).
+        /// </summary>
+        internal Mesh meshFilter;
+
         [SerializeField]
         internal UnityEngine.Events.UnityEvent onError;
         [SerializeField]

@@ -224,7 +224,7 @@ namespace IxvaLin.App
             originalScale = transform.localScale;
 
             // Reports the tracking state at initialisation.
-            EventCenter.RaiseEvent(this, "TargetTracker/Asset Initialized ", IsTracked);
+            EventCenter.RaiseEvent(this, "TargetTracker/Asset Initialized", IsTracked);
         }
 
         #endregion

@@ -7,6 +7,8 @@ using IxvaLin.Core.Event;
 using IxvaLin.Core.Utilities;
 using Vuforia;
 using UnityEngine;
+using DataSet = IxvaLin.Core.Data.DataSet;
+using Image = IxvaLin.Core.Data.Image;
 
 namespace IxvaLin.App
 {

@@ -3,9 +3,8 @@ using IxvaLin.App.Event;
 using IxvaLin.Core;
 using IxvaLin.Core.Event;
 using IxvaLin.Core.Module;
-using IxvaLin.Core.UnityLog;
 using UnityEngine.SceneManagement;
-using Debug = IxvaLin.Core.UnityLog.Debug;
+using Debug = IxvaLin.Debug;
 using Object = UnityEngine.Object;
 
 namespace IxvaLin.App
@@ -78,7 +77,7 @@ namespace IxvaLin.App
             // Crash reports are sent only if the user has opted in through preferences.
             if (!Preference.EnableHelpImprove) return;
             
-            Core.UnityLog.Debug.SendCrashReport(condition, stackTrace);
+            Debug.SendCrashReport(condition, stackTrace);
         }
 
         // 监听通知

@@ -6,6 +6,7 @@ using IxvaLin.Core.UI;
 using IxvaLin.Core.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
 
 namespace IxvaLin.App
 {

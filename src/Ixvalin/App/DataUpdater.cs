@@ -31,10 +31,10 @@ namespace IxvaLin.App
                     Debug.Log("missing completed");
                 });
 
-            // The module reports Success one frame later; it does not wait on listTask.
-            yield return null;
+            // Runs the download; a failed step ends it and the module fails.
+            yield return listTask;
 
-            yield return ModuleState.Success;
+            yield return listTask.State == TaskState.Error ? ModuleState.Failure : ModuleState.Success;
         }
 
         private TaskManager DownloadMissingResources(System.Collections.Generic.IEnumerable<Resource> resources)

@@ -24,9 +24,7 @@ namespace IxvaLin.App
         protected override void OnEnter()
         {
             base.OnEnter();
-            // Uses the same event names as DataUpdater, so listeners cannot tell the two modules
-            // apart by name.
-            EventCenter.RaiseEvent(this, "DataUpdater/Started");
+            EventCenter.RaiseEvent(this, "DatabaseLoader/Started");
         }
 
         protected override IEnumerator OnExecute()
@@ -119,6 +117,9 @@ namespace IxvaLin.App
                         var handler = behaviour.gameObject.AddComponent<TargetHandler>();
 
                         ARObjectManager targetObject = behaviour.gameObject.AddComponent<ARObjectManager>();
+                        targetObject.TrackbaleID = image.id;
+                        targetObject.Dataset = dataSet;
+                        targetObject.Image = image;
 
                         // Trackable names must parse as int image ids. Otherwise this throws
                         // FormatException or KeyNotFoundException.
@@ -161,7 +162,7 @@ namespace IxvaLin.App
         protected override void OnExit()
         {
             base.OnExit();
-            EventCenter.RaiseEvent(this, "DataUpdater/Finished");
+            EventCenter.RaiseEvent(this, "DatabaseLoader/Finished");
         }
     }
 }

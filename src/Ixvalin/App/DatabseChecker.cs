@@ -20,8 +20,8 @@ namespace IxvaLin.App
     {
         protected override IEnumerator OnExecute()
         {
-            // The list is read from DownLoadDirectory, but file existence is checked under
-            // persistentDataPath.
+            // ResourceFileName is an absolute path, so the list is read where DataUpdater writes it;
+            // the files are checked in DownLoadDirectory, where they are downloaded to.
             using (WWW www = new WWW(Path.Combine(Configuration.Default.App.DownLoadDirectory, Configuration.Default.App.ResourceFileName)))
             {
                 while (!www.isDone)
@@ -53,7 +53,7 @@ namespace IxvaLin.App
                 while (enumerator.MoveNext())
                 {
                     Resource resource = enumerator.Current;
-                    if (File.Exists(Path.Combine(Application.persistentDataPath, resource.path)))
+                    if (File.Exists(Path.Combine(Configuration.Default.App.DownLoadDirectory, resource.path)))
                     {
                         Debug.LogFormat("{0} exists", resource.path);
                     }

@@ -32,6 +32,15 @@ namespace IxvaLin.App
             }
         }
 
+        /// <summary>
+        /// The cameras the projection is copied between: the scene's main camera and Vuforia's.
+        /// </summary>
+        private static class Camera
+        {
+            internal static UnityEngine.Camera main;
+            internal static UnityEngine.Camera background;
+        }
+
         private bool _isFront;
         private InvertCulling _invertCulling;
 

@@ -60,7 +60,7 @@ namespace Ixvalin.ComponentModel
                     Debug.LogError(request.ErrorString);
                     RaiseError(ApplicationError.SignInFailed, request.ErrorString);
                 }
-                else if (request.Error != WebError.Success)
+                else if (request.Error != 0)
                 {
                     Debug.LogError(request.Error);
                     Debug.LogError(request.ErrorString);
@@ -79,14 +79,13 @@ namespace Ixvalin.ComponentModel
         [EventCallback(ApplicationCommand.UserSignUp)]
         private IEnumerator OnSignUp(Dictionary<string, string> credential)
         {
-            // Empty sign-up fields are reported as SignInFailed, while request failures are
-            // reported as SignUpFailed.
+            // Empty sign-up fields and request failures are both reported as SignUpFailed.
             if (string.IsNullOrEmpty(credential["name"]))
-                RaiseError(ApplicationError.SignInFailed, "Username cannot be empty");
+                RaiseError(ApplicationError.SignUpFailed, "Username cannot be empty");
             else if (string.IsNullOrEmpty(credential["email"]))
-                RaiseError(ApplicationError.SignInFailed, "E-mail address cannot be empty");
+                RaiseError(ApplicationError.SignUpFailed, "E-mail address cannot be empty");
             else if (string.IsNullOrEmpty(credential["pwd"]))
-                RaiseError(ApplicationError.SignInFailed, "Password cannot be empty");
+                RaiseError(ApplicationError.SignUpFailed, "Password cannot be empty");
             else using (var request = new SignUp(credential["name"], credential["email"], credential["pwd"]))
             {
                 EventDispatcher.QueueEvent(this, ApplicationEvent.SignUpBegin);
@@ -96,7 +95,7 @@ namespace Ixvalin.ComponentModel
                     Debug.LogError(request.ErrorString);
                     RaiseError(ApplicationError.SignUpFailed, request.ErrorString);
                 }
-                else if (request.Error != WebError.Success)
+                else if (request.Error != 0)
                 {
                     Debug.LogError(request.Error);
                     Debug.LogError(request.ErrorString);
@@ -112,9 +111,9 @@ namespace Ixvalin.ComponentModel
         [EventCallback(ApplicationCommand.ResetPassword)]
         private IEnumerator OnResetPassword(string email)
         {
-            // An empty address is reported as SignInFailed, not ResetPasswordFailed.
+            // An empty address is reported as ResetPasswordFailed.
             if (string.IsNullOrEmpty(email))
-                RaiseError(ApplicationError.SignInFailed, "E-mail address cannot be empty");
+                RaiseError(ApplicationError.ResetPasswordFailed, "E-mail address cannot be empty");
             else using (var request = new ResetPassword(email))
             {
                 EventDispatcher.QueueEvent(this, ApplicationEvent.ResetPasswordBegin);
@@ -124,7 +123,7 @@ namespace Ixvalin.ComponentModel
                     Debug.LogError(request.ErrorString);
                     RaiseError(ApplicationError.ResetPasswordFailed, request.ErrorString);
                 }
-                else if (request.Error != WebError.Success)
+                else if (request.Error != 0)
                 {
                     Debug.LogError(request.Error);
                     Debug.LogError(request.ErrorString);

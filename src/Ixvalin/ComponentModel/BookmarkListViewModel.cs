@@ -52,7 +52,7 @@ namespace Ixvalin.ComponentModel
                     yield break;
                 }
 
-                if (request.Error != GetBookmarks.ErrorCode.Successful)
+                if (request.Error != GetBookmarks.ErrorCode.None)
                 {
                     Debug.LogError(request.Error);
                     Debug.LogError(request.ErrorString);

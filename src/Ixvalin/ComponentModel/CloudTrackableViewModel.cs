@@ -139,13 +139,13 @@ namespace Ixvalin.ComponentModel
 				yield return request;
 				if (!request.Complete) {
 					Debug.LogError (request.ErrorString);
-					RaiseError (ApplicationError.AddBookmarkFailed, request.ErrorString);
+					RaiseError (ApplicationError.RemoveBookmarkFailed, request.ErrorString);
 					yield break;
 				}
 				if (request.Error != 0) {
 					Debug.LogError (request.Error);
 					Debug.LogError (request.ErrorString);
-					RaiseError (ApplicationError.AddBookmarkFailed, request.ErrorString);
+					RaiseError (ApplicationError.RemoveBookmarkFailed, request.ErrorString);
 					yield break;
 				}
 				EventDispatcher.QueueEvent (this, ApplicationEvent.RemoveBookmarkComplete, currentBookmark.buid);

@@ -221,7 +221,7 @@ namespace Ixvalin.ComponentModel
                             var cover = Path.Combine(dat.DirectoryName, trackables[i].Name + "_scaled.jpg");
                             if (!File.Exists(cover))
                             {
-                                cover = Path.ChangeExtension(cover, "jpg");
+                                cover = Path.Combine(dat.DirectoryName, trackables[i].Name + ".jpg");
                             }
                             covermap.Add(trackables[i].ID, "file://" + cover);
                         }

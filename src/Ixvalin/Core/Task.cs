@@ -9,7 +9,7 @@ namespace IxvaLin.Core
     /// <summary>
     /// Generic task.
     /// </summary>
-	public abstract class Task : IEnumerator , IDisposable
+	public abstract partial class Task : IEnumerator , IDisposable
     {
         protected bool waiting;
         protected bool autoDispose;

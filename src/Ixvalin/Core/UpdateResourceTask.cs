@@ -63,6 +63,9 @@ namespace IxvaLin.Core
 										File.Delete (history.GetPath ());
 								}
 								File.WriteAllBytes (resource.CreatePath (), www.bytes);
+								// The local list now records the downloaded version.
+								ResourceList.Instance.Remove (history);
+								ResourceList.Instance.Add (resource);
 						} catch (Exception e) {
 								OnException (e);
 								return;

@@ -1,5 +1,3 @@
-using Ixvalin.Numerics;
-
 namespace Ixvalin.Modeling
 {
 	/// <summary>

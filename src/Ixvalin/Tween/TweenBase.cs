@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
 using System.Collections.Generic;
+using FlexiFramework.Tween;
 
 namespace Ixvalin.Tween
 {

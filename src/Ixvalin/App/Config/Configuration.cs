@@ -1,4 +1,5 @@
 using IxvaLin.Core.Config;
+using IxvaLin.Core.Data;
 using UnityEngine;
 using System.IO;
 
@@ -40,6 +41,15 @@ namespace IxvaLin.App.Config
         private string collection = ".collection.db";
         public string Collection { get { return collection; } }
 
+        private string weChatID = string.Empty;
+        public string WeChatID { get { return weChatID; } }
+
+        private string weiboID = string.Empty;
+        public string WeiboID { get { return weiboID; } }
+
+        private Language defaultLanguage = Language.English;
+        public Language DefaultLanguage { get { return defaultLanguage; } }
+
         private string dataFolder = ".data";
         public string DataFolder { get { return CheckDirector(Path.GetFullPath(Path.Combine(Application.persistentDataPath, dataFolder))); } }
 
@@ -53,6 +63,9 @@ namespace IxvaLin.App.Config
 
         private string universalUrl = "http://www.ixvalin.example/content/eyesarapp/universal/";
         public string DataUrl { get { return androidUrl; } }
+
+        private string crashReportUrl = "http://www.ixvalin.example/content/eyesarapp/crashreport";
+        public string CrashReportUrl { get { return crashReportUrl; } }
 
         public Configuration()
         {

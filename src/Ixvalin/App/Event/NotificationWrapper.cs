@@ -105,7 +105,7 @@ namespace IxvaLin.App.Event
                     {
                         queue.Enqueue(() =>
                         {
-                            Core.UnityLog.Debug.LogFormat("Received Intent: {0}", action);
+                            Debug.LogFormat("Received Intent: {0}", action);
                             EventCenter.RaiseEvent(this, action);
                         });
                     }
@@ -117,7 +117,7 @@ namespace IxvaLin.App.Event
                     {
                         queue.Enqueue(() =>
                         {
-                            Core.UnityLog.Debug.LogFormat("Received Intent: {0}, data: {1}", action, data);
+                            Debug.LogFormat("Received Intent: {0}, data: {1}", action, data);
                             EventCenter.RaiseEvent(this, action, data);
                         });
                     }
@@ -129,7 +129,7 @@ namespace IxvaLin.App.Event
                     {
                         queue.Enqueue(() =>
                         {
-                            Core.UnityLog.Debug.LogFormat("Received Intent: {0}, data: {1}", action, data);
+                            Debug.LogFormat("Received Intent: {0}, data: {1}", action, data);
                             EventCenter.RaiseEvent(this, action, data);
                         });
                     }
@@ -141,7 +141,7 @@ namespace IxvaLin.App.Event
                     {
                         queue.Enqueue(() =>
                         {
-                            Core.UnityLog.Debug.LogFormat("Received Intent: {0}, data: {1}", action, data);
+                            Debug.LogFormat("Received Intent: {0}, data: {1}", action, data);
                             EventCenter.RaiseEvent(this, action, data);
                         });
                     }
@@ -153,7 +153,7 @@ namespace IxvaLin.App.Event
                     {
                         queue.Enqueue(() =>
                         {
-                            Core.UnityLog.Debug.LogFormat("Received Intent: {0}, data: {1}", action, data);
+                            Debug.LogFormat("Received Intent: {0}, data: {1}", action, data);
                             EventCenter.RaiseEvent(this, action, data);
                         });
                     }

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Ixvalin.ComponentModel.Observable;
 
-using Ixvalin.Network.Service;
 
 using EasingCurve = FlexiFramework.Tween.EasingCurve;
 

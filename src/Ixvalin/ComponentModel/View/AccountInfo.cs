@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Ixvalin.ComponentModel.EventSystem;
 using Ixvalin.ComponentModel.Observable;
 
-using Ixvalin.Network.Service;
 
 using EasingCurve = FlexiFramework.Tween.EasingCurve;
 

@@ -8,7 +8,6 @@ using Ixvalin.ComponentModel.Configuration;
 using Ixvalin.ComponentModel.EventSystem;
 using Ixvalin.ComponentModel.Observable;
 
-using Ixvalin.Network.Service;
 
 using Ixvalin.Graphical.Effects;
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Ixvalin.ComponentModel.EventSystem;
 using Ixvalin.ComponentModel.Observable;
 
-using Ixvalin.Network.Service;
 
 namespace Ixvalin.ComponentModel.View
 {

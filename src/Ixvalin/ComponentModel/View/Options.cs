@@ -1,5 +1,5 @@
 using FlexiFramework.Tween;
-using FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.EasingCurve;
 using UnityEngine;
 
 namespace Ixvalin.ComponentModel.View

@@ -3,7 +3,7 @@ using Ixvalin.ComponentModel.Observable;
 using UnityEngine;
 using UnityEngine.UI;
 using FlexiFramework.Tween;
-using FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.EasingCurve;
 
 namespace Ixvalin.ComponentModel.View
 {

@@ -1,6 +1,6 @@
 using Ixvalin.ComponentModel.Configuration;
 using FlexiFramework.Tween;
-using FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.EasingCurve;
 using Ixvalin.ComponentModel.Observable;
 using Ixvalin.ComponentModel.View;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using Ixvalin.ComponentModel.EventSystem;
 using Ixvalin.ComponentModel.Observable;
 using FlexiFramework.Tween;
-using FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.EasingCurve;
 using Ixvalin.ComponentModel.View;
 using UnityEngine;
 using UnityEngine.UI;

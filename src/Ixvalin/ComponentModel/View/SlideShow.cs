@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using FlexiFramework.Tween.Components;
-using FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.EasingCurve;
 using FlexiFramework.Tween;
 using Ixvalin.ComponentModel;
 using Ixvalin.ComponentModel.Configuration;

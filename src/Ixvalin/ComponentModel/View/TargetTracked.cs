@@ -1,5 +1,6 @@
 using FlexiFramework.Tween;
-using FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.FlexiTween;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
@@ -298,7 +299,7 @@ namespace Ixvalin.ComponentModel.View
 				for ( int i = 0; i < eventDispatcher.GetPersistentEventCount(); i++ )
 					eventDispatcher.SetPersistentListenerState( i, UnityEngine.Events.UnityEventCallState.EditorAndRuntime );
 			}
-			this.SendCommand( add ? ApplicationCommand.AddToBookmark : ApplicationCommand.RemoveFromBookmark ); 
+			this.SendCommand( add ? ApplicationCommand.AddBookmark : ApplicationCommand.RemoveBookmark ); 
 		}
         public void OpenAlbumMenu()
         {

@@ -1,5 +1,6 @@
 using FlexiFramework.Tween;
-using FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.FlexiTween;
 using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using FlexiFramework.Tween;
-using FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.EasingCurve;
+using static FlexiFramework.Tween.FlexiTween;
 using Ixvalin.ComponentModel.Configuration;
 using Ixvalin.ComponentModel.Observable;
 
@@ -94,7 +95,8 @@ namespace Ixvalin.ComponentModel.View
         void OnContentChanging()
         {
 			_text.text = Context.Content;
-            Show();
+            // Show() alone does nothing while visible; OnShow restarts the slide-in and the hide timer.
+            if (IsVisible) OnShow(showDuration, showEase); else Show();
         }
             
         #endregion

@@ -1,0 +1,104 @@
+using FlexiFramework.Tween;
+using UnityEngine;
+
+namespace Ixvalin.ComponentModel
+{
+	/// <summary>
+	/// Content that, when its target is lost and overlay is enabled, moves in front of the camera
+	/// to the overlay pose, and goes back onto the target when it is tracked again. A target reset
+	/// brings the content back to the pose it started with.
+	/// </summary>
+	public abstract class InteractableSceneViewModel : SceneViewModel
+	{
+		protected abstract Vector3 OverlayPosition { get; }
+		protected abstract Vector3 OverlayRotation { get; }
+		protected abstract float OverlayDuration { get; }
+		protected abstract EasingCurve.EaseType OverlayEase { get; }
+		protected abstract bool EnableOverlay { get; }
+
+		public abstract bool Interactable { get; }
+		public abstract bool Translatable { get; }
+		public abstract bool Zoomable { get; }
+		public abstract bool Rotatable { get; }
+
+		private Transform _parent;
+		private Vector3 _position;
+		private Quaternion _rotation;
+		private Vector3 _scale;
+		private bool _posed;
+
+		/// <summary>
+		/// True while the content is shown in front of the camera.
+		/// </summary>
+		public bool IsOverlaid { get; private set; }
+
+		protected override void OnVuforiaStateChanged(VuforiaState state)
+		{
+			base.OnVuforiaStateChanged(state);
+			if (!IsCurrent) {
+				return;
+			}
+
+			switch (state) {
+				case VuforiaState.Lost:
+					if (EnableOverlay && Camera.main) {
+						Overlay();
+					}
+					break;
+				case VuforiaState.Tracked:
+					Restore();
+					break;
+			}
+		}
+
+		[EventSystem.EventCallback(ApplicationCommand.ResetTarget)]
+		protected void OnResetPose()
+		{
+			if (IsCurrent) {
+				Restore();
+			}
+		}
+
+		private void KeepPose()
+		{
+			if (_posed) {
+				return;
+			}
+
+			_posed = true;
+			_parent = transform.parent;
+			_position = transform.localPosition;
+			_rotation = transform.localRotation;
+			_scale = transform.localScale;
+		}
+
+		private void Overlay()
+		{
+			KeepPose();
+			StopAllCoroutines();
+			IsOverlaid = true;
+			transform.SetParent(Camera.main.transform, true);
+			var fromPosition = transform.localPosition;
+			var fromRotation = transform.localRotation;
+			var toRotation = Quaternion.Euler(OverlayRotation);
+			FlexiTween.TweenEase(t => {
+				transform.localPosition = Vector3.Lerp(fromPosition, OverlayPosition, t);
+				transform.localRotation = Quaternion.Slerp(fromRotation, toRotation, t);
+			}).SetDuration(OverlayDuration).SetEase(OverlayEase).StartWith(this);
+		}
+
+		private void Restore()
+		{
+			if (!_posed) {
+				return;
+			}
+
+			StopAllCoroutines();
+			IsOverlaid = false;
+			transform.SetParent(_parent, false);
+			transform.localPosition = _position;
+			transform.localRotation = _rotation;
+			transform.localScale = _scale;
+		}
+	}
+}
