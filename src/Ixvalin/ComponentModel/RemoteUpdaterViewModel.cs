@@ -10,8 +10,8 @@ using WWW = Ixvalin.Networking.Policy.WWW;
 namespace Ixvalin.ComponentModel
 {
 	/// <summary>
-	/// Fetches the remote catalogue when the application has loaded and on every CheckRemote,
-	/// places each collection's package under the remote root, and announces the map.
+	/// Fetches the remote catalogue on every CheckRemote, places each collection's package under
+	/// the remote root, and announces the map.
 	/// </summary>
 	public sealed class RemoteUpdaterViewModel : ApplicationViewModel
 	{
@@ -20,14 +20,6 @@ namespace Ixvalin.ComponentModel
 
 		[Configurable("vuforia.remote.map")]
 		private string _url = "http://api.ixvalin.example/cydaria/collections";
-
-		protected override void OnApplicationStateChanged(ApplicationState state)
-		{
-			base.OnApplicationStateChanged(state);
-			if (state == ApplicationState.Loaded) {
-				StartCoroutine(Check());
-			}
-		}
 
 		[EventCallback(ApplicationCommand.CheckRemote)]
 		private IEnumerator Check()

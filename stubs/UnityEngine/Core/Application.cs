@@ -28,7 +28,8 @@ namespace UnityEngine
             else MainThread.Post(() => cb(condition, stackTrace, type));
         }
 
-        internal static void ClearEvents() { logMessageReceived = null; s_Quit = false; }
+        // logMessageReceived stays: handlers added by static constructors (IxvaLin.Debug) live as long as the process.
+        internal static void ClearEvents() { s_Quit = false; }
 
         private static string Dir(string sub)
         {

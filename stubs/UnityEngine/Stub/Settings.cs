@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using UnityEngine;
 
 namespace UnityStub
@@ -20,11 +21,34 @@ namespace UnityStub
             set => s_Data = value;
         }
 
-        /// <summary>Host name → "127.0.0.1:port": HTTP to that host goes to this address over plain http.</summary>
+        /// <summary>
+        /// Host name → "127.0.0.1:port": HTTP to that host goes to this address over plain http, through the engine's
+        /// WWW/UnityWebRequest and through System.Net's WebRequest/WebClient alike.
+        /// </summary>
         public static Dictionary<string, string> Hosts
         {
-            get => s_Hosts ??= ParseHosts(Environment.GetEnvironmentVariable("STUB_HOSTS"));
-            set => s_Hosts = value ?? new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            get => s_Hosts ?? (Hosts = ParseHosts(Environment.GetEnvironmentVariable("STUB_HOSTS")));
+            set
+            {
+                s_Hosts = value ?? new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                foreach (string host in s_Hosts.Keys)
+                {
+                    WebRequest.RegisterPrefix("http://" + host + "/", Redirect.Instance);
+                    WebRequest.RegisterPrefix("https://" + host + "/", Redirect.Instance);
+                }
+            }
+        }
+
+        private sealed class Redirect : IWebRequestCreate
+        {
+            public static readonly Redirect Instance = new Redirect();
+
+            public WebRequest Create(Uri uri)
+            {
+                HttpWebRequest request = WebRequest.CreateHttp(HttpJob.Rewrite(uri, out string host));
+                if (host != null) request.Host = host;
+                return request;
+            }
         }
 
         /// <summary>Parses "host=127.0.0.1:port;host2=…".</summary>

@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IxvaLin.App;
+using IxvaLin.Core;
+using IxvaLin.Core.Config;
+using IxvaLin.Core.Data;
+using IxvaLin.Core.Event;
+using UnityEngine;
+using UnityStub;
+using Vuforia;
+using Xunit;
+
+/// <summary>The app's jobs beyond the start chain (namespace IxvaLin), through the example's scene and input lines.</summary>
+public class AppJobsTests
+{
+    private readonly List<Event> events = new List<Event>();
+
+    private void Record(Event e) => events.Add(e);
+
+    private bool Seen(string name) => events.Any(e => e.Name == name);
+
+    private void Run(System.Action test)
+    {
+        EventCenter.EventHandler += Record;
+        try
+        {
+            World.Start();
+            World.Until(() => Seen("TargetTracker/Started"), "TargetTracker started");
+            test();
+        }
+        finally
+        {
+            EventCenter.EventHandler -= Record;
+        }
+    }
+
+    /// <summary>Target 1's content is loaded: its manager is idle and holds the model (the loader's copy sits deeper).</summary>
+    private static bool ModelLoaded()
+    {
+        ARObjectManager manager = Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == 1);
+        return !manager.IsBusy && manager.transform.Find("Page1Model(Clone)") != null;
+    }
+
+    private void ShowTarget1()
+    {
+        World.Do("show 1");
+        World.Until(() => Seen("TargetTracker/Target Found") && ModelLoaded(), "model of target 1 loaded");
+    }
+
+    [Fact]
+    public void Data_check_reports_a_missing_file_in_the_log() => Run(() =>
+    {
+        List<string> log = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => log.Add(type + " " + text);
+        File.Delete(Path.Combine(Configuration.Default.App.DownLoadDirectory, "models/book1/page2.arb"));
+        World.Do("click ARCanvas/Preferences/CheckData");
+        World.Until(() => log.Any(l => l.Contains("Module DatabseChecker finished")), "the check finishes");
+        Assert.Contains("Error resource file models/book1/page2.arb not found", log);
+        Assert.Contains("Log models/book1/page1.arb exists", log);
+    });
+
+    [Fact]
+    public void Favorite_adds_the_shown_target_and_delete_clears_the_collection() => Run(() =>
+    {
+        CollectionManager collection = SingleInstance<CollectionManager>.Instance;
+        collection.Clear();
+        World.Do("click ARCanvas/Commands/Favorite");
+        Assert.Equal(0, collection.Count);
+        ShowTarget1();
+        World.Do("click ARCanvas/Commands/Favorite");
+        World.Do("click ARCanvas/Commands/Favorite");
+        Assert.Equal(new[] { "book1/1" }, collection.Select(f => f.ToString()));
+        string file = Path.Combine(Application.persistentDataPath, Configuration.Default.App.Collection);
+        Assert.Contains("<image>1</image>", File.ReadAllText(file));
+        World.Do("click ARCanvas/Preferences/DeleteCollections");
+        Assert.Equal(0, collection.Count);
+        Assert.DoesNotContain("<image>", File.ReadAllText(file));
+    });
+
+    [Fact]
+    public void Screenshot_is_taken_saved_and_shared_to_the_outbox() => Run(() =>
+    {
+        World.Do("click ARCanvas/Commands/TakeShot");
+        World.Do("click ARCanvas/Commands/SaveShot");
+        string[] saved = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Screenshots"), "*.jpg");
+        Assert.Single(saved);
+        foreach (string share in new[] { "Friend", "Timeline", "Weibo" })
+        {
+            World.Do("click ARCanvas/Commands/Share" + share);
+        }
+        string[] messages = Directory.GetFiles(Outbox.Folder, "*.txt").OrderBy(f => f).ToArray();
+        Assert.Equal(3, messages.Length);
+        string[][] lines = messages.Select(File.ReadAllLines).ToArray();
+        Assert.Equal(new[] { "scene: 0", "scene: 1" }, lines.Take(2).Select(l => l.Single(x => x.StartsWith("scene:"))));
+        foreach (string[] message in lines)
+        {
+            string joined = string.Join("\n", message);
+            Assert.Contains("Shared from IxvaLin", joined);
+            Assert.Contains("Get IxvaLin now", joined);
+            string image = message.Single(l => l.StartsWith("image: ")).Substring(7);
+            Assert.Equal(File.ReadAllBytes(saved[0]), File.ReadAllBytes(Path.Combine(Outbox.Folder, image)));
+        }
+    });
+
+    [Fact]
+    public void Camera_pauses_resumes_and_switches() => Run(() =>
+    {
+        CameraDevice camera = CameraDevice.Instance;
+        World.Do("click ARCanvas/Commands/PauseCamera");
+        Assert.False(camera.IsActive());
+        World.Do("click ARCanvas/Commands/ResumeCamera");
+        Assert.True(camera.IsActive());
+        World.Do("click ARCanvas/Commands/FrontCamera");
+        Assert.True(events.Last(e => e.Name == "ActionResponds/Camera Switched").GetData<bool>());
+        Assert.Equal(CameraDevice.CameraDirection.CAMERA_FRONT, camera.GetCameraDirection());
+        Assert.True(camera.IsActive());
+        World.Do("click ARCanvas/Commands/BackCamera");
+        Assert.False(events.Last(e => e.Name == "ActionResponds/Camera Switched").GetData<bool>());
+        Assert.Equal(CameraDevice.CameraDirection.CAMERA_BACK, camera.GetCameraDirection());
+    });
+
+    [Fact]
+    public void A_target_shown_while_tracking_is_paused_is_found_only_after_resume() => Run(() =>
+    {
+        World.Do("click ARCanvas/Commands/PauseTrack");
+        World.Do("show 1");
+        Player.Run(30);
+        Assert.False(Seen("TargetTracker/Target Found"));
+        World.Do("click ARCanvas/Commands/ResumeTrack");
+        World.Until(() => Seen("TargetTracker/Target Found"), "Target Found after resume");
+    });
+
+    [Fact]
+    public void Close_target_unloads_its_content() => Run(() =>
+    {
+        ShowTarget1();
+        World.Do("click ARCanvas/Commands/CloseTarget");
+        World.Until(() => Seen("TargetTracker/Asset Unloaded"), "Asset Unloaded");
+        Player.Step();
+        Assert.Null(Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == 1).transform.Find("Page1Model(Clone)"));
+    });
+
+    [Fact]
+    public void Preferences_persist_under_the_data_folder() => Run(() =>
+    {
+        World.Do("toggle ARCanvas/Preferences/AutoDispose on");
+        World.Do("toggle ARCanvas/Preferences/Sound off");
+        World.Find("ARCanvas/Preferences").SetActive(false);
+        Player.Reset();
+        Assert.True(File.Exists(Path.Combine(Settings.Data, "prefs.txt")));
+        Assert.True(Preference.EnableAutoDispose);
+        Assert.False(Preference.EnableSound);
+        Assert.True(Preference.EnableAutoUpdate);
+    });
+}

@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Threading;
+using StubServer;
+using UnityEngine;
+using UnityStub;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Builds the program the way the example does: a fresh data folder, the server stand-in on 127.0.0.1, the scene,
+/// then the player loop stepped by the tests.
+/// </summary>
+public static class World
+{
+    private static readonly Lazy<StubServerInstance> server = new Lazy<StubServerInstance>(() => StubServerHost.Start());
+
+    public static StubServerInstance Server => server.Value;
+
+    /// <summary>Resets the engine, points the app's hosts at the server stand-in (or at a closed port) and loads the scene.</summary>
+    public static void Start(bool online = true, Action beforeScene = null)
+    {
+        Player.Reset();
+        PluginState.Reset();
+        PluginState.Init();
+        Settings.Data = Path.Combine(Path.GetTempPath(), "ixvalin-tests", Guid.NewGuid().ToString("N"));
+        Settings.Hosts = Settings.ParseHosts(online ? Server.HostsSetting : string.Join(";", Array.ConvertAll(StubServerHost.Hosts, h => h + "=127.0.0.1:9")));
+        beforeScene?.Invoke();
+        AppScene.Build();
+    }
+
+    /// <summary>Steps frames until the condition holds; fails the test after the timeout.</summary>
+    public static void Until(Func<bool> condition, string what, float seconds = 20)
+    {
+        Assert.True(Player.RunUntil(condition, seconds), "timed out waiting for: " + what);
+    }
+
+    public static GameObject Find(string path) => GameObject.Find(path);
+
+    public static void Do(string line) => Assert.True(InputDevice.Execute(line), line);
+}
