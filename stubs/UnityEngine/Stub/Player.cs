@@ -130,8 +130,8 @@ namespace UnityStub
             MainThread.Claim();
             // Again while any is left: an OnDestroy may make a new object (the app's event runner) meanwhile.
             while (Lifecycle.Objects.Any(go => !go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)))
-            foreach (GameObject go in Lifecycle.Objects.ToArray())
-                if (!go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)) Lifecycle.DestroyNow(go);
+                foreach (GameObject go in Lifecycle.Objects.ToArray())
+                    if (!go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)) Lifecycle.DestroyNow(go);
             Lifecycle.Clear();
             Coroutines.All.Clear();
             MainThread.Clear();
