@@ -105,6 +105,18 @@ public class WebJobsTests
     });
 
     [Fact]
+    public void Recording_the_tracked_screen_leaves_a_video_in_the_cache() => Run(() =>
+    {
+        Scan("poster01");
+        World.Do("toggle Canvas/Tracked/Footer/Record on");
+        World.Until(() => Tracked.IsRecording, "recording");
+        Player.Run(30);
+        World.Do("toggle Canvas/Tracked/Footer/Record off");
+        World.Until(() => !Tracked.IsRecording, "recording stopped");
+        Assert.Single(Directory.GetFiles(Application.temporaryCachePath, "*.mp4", SearchOption.AllDirectories));
+    });
+
+    [Fact]
     public void Reset_password_mails_the_user() => Run(() =>
     {
         int mails = Server(s => s.Mails.Count);

@@ -1,6 +1,6 @@
 // Stand-in for Everyplay (screen recording SDK, static API): Initialize reports ready, StartRecording/StopRecording
 // record the session's length on the player loop's time and write the recording as an MP4 file (header only: no frames
-// are captured) under Application.persistentDataPath/everyplay/, with the started/stopped events.
+// are captured) under Application.temporaryCachePath/everyplay/, with the started/stopped events.
 using System;
 using System.IO;
 using UnityEngine;
@@ -58,7 +58,7 @@ public partial class Everyplay : MonoBehaviour
     {
         if (!IsRecording()) return;
         s_Recording = false;
-        string path = Path.Combine(Application.persistentDataPath, "everyplay",
+        string path = Path.Combine(Application.temporaryCachePath, "everyplay",
             string.Format("recording-{0:yyyyMMdd-HHmmss}-{1}.mp4", DateTime.Now, ++s_Count));
         MediaFile.WriteHeader(path, Time.time - s_Start, Screen.width, Screen.height);
         LastRecordingPath = path;
