@@ -1,6 +1,9 @@
 // The AR part of the scene (namespace IxvaLin): AppLauncher, the Vuforia camera, the command and preference
-// buttons with their persistent calls, and the prefab that Resources.Load asks for. Plain data.
+// buttons with their persistent calls, the favourites list, the in-app browser, and the prefab that Resources.Load
+// asks for. Plain data.
 using IxvaLin.App;
+using IxvaLin.App.Event;
+using IxvaLin.Core.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStub;
@@ -78,6 +81,53 @@ public static partial class AppScene
         CommandButton(preferences, "CheckData", panel, "CheckDataUpdate");
         CommandButton(preferences, "DeleteCollections", panel, "DeleteCollections");
         preferences.SetActive(true);
+
+        GameObject collection = UI("Collection", canvas.transform, 1080, 1920);
+        collection.SetActive(false);
+        CollectionPanel favourites = collection.AddComponent<CollectionPanel>();
+        ScrollRect scroll = UI("Scroll", collection.transform, 1080, 1700, typeof(ScrollRect)).GetComponent<ScrollRect>();
+        scroll.content = (RectTransform)UI("Content", scroll.transform, 1080, 1700, typeof(VerticalLayoutGroup)).transform;
+        Set(favourites, "_collection", scroll);
+        Text hint = Text<Text>("EmptyHint", collection.transform);
+        hint.text = "No favourites yet";
+        hint.gameObject.SetActive(false);
+        Set(favourites, "_emptyHint", hint.gameObject);
+        GameObject item = UI("Item", collection.transform, 1000, 200, typeof(CanvasRenderer), typeof(Button));
+        item.SetActive(false);
+        CollectionItem template = item.AddComponent<CollectionItem>();
+        Set(template, "_image", Text<Image>("Thumb", item.transform));
+        Set(template, "_name", Text<MultiLangText>("Name", item.transform));
+        Set(template, "_desc", Text<MultiLangText>("Desc", item.transform));
+        Set(template, "_date", Text<Text>("Date", item.transform));
+        item.GetComponent<Button>().onClick.AddPersistentListener(template, "OnLoad");
+        Set(favourites, "_collectionItem", template);
+        CommandButton(collection, "Close", collection, "SetActive", false);
+        CommandButton(commands, "Collection", collection, "SetActive", true);
+
+        GameObject browser = Child(canvas, "Browser");
+        GameObject page = UI("WebView", browser.transform, 1080, 1920);
+        page.SetActive(false);
+        WebView webView = page.AddComponent<WebView>();
+        GameObject top = UI("Top", page.transform, 1080, 120);
+        Set(webView, "_top", top.transform);
+        Set(webView, "_bottom", UI("Bottom", page.transform, 1080, 120).transform);
+        foreach ((string field, string name) in new[] { ("_backward", "Backward"), ("_forward", "Forward"), ("_refresh", "Refresh"), ("_stop", "Stop") })
+        {
+            Button button = ButtonUI(name, top.transform);
+            button.onClick.AddPersistentListener(webView, name);
+            Set(webView, field, button);
+        }
+        Button close = ButtonUI("Close", top.transform);
+        close.onClick.AddPersistentListener(webView, "Close");
+        close.onClick.AddPersistentListener(page, "SetActive", false);
+        AppEventListener listener = browser.AddComponent<AppEventListener>();
+        Set(listener, "event", "UserActions/Open Browser");
+        Set(listener, "type", IxvaLin.App.Event.EventType.String);
+        StringUnityEvent open = new StringUnityEvent();
+        open.AddPersistentListener(page, "SetActive", true);
+        open.AddPersistentListener(webView, "Open");
+        Set(listener, "stringEvent", open);
+        CommandButton(commands, "OpenSite", sender, "OpenUrl", "http://www.ixvalin.example/content/eyesarapp/.resources.arx");
 
         new GameObject("AppLauncher").AddComponent<AppLauncher>();
     }

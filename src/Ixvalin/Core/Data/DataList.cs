@@ -40,22 +40,9 @@ namespace IxvaLin.Core.Data
             if (!File.Exists(file))
             {
                 Debug.LogWarningFormat("{0} not found", file);
-                return new DataList();
             }
 
-            try
-            {
-                using (StreamReader reader = new StreamReader(file))
-                {
-                    return (DataList)new XmlSerializer(typeof(DataList)).Deserialize(reader);
-                }
-            }
-            catch (Exception e)
-            {
-                Debug.LogErrorFormat("{0} contains error content", file);
-                Debug.LogException(e);
-                return new DataList();
-            }
+            return ResourceList.Load<DataList>(file);
         }
     }
 

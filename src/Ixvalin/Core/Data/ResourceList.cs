@@ -24,7 +24,7 @@ namespace IxvaLin.Core.Data
                 string file = Configuration.Default.App.ResourceFileName;
                 if (_instance == null || file != _file)
                 {
-                    _instance = Load(file);
+                    _instance = Load<ResourceList>(file);
                     _file = file;
                 }
 
@@ -32,25 +32,26 @@ namespace IxvaLin.Core.Data
             }
         }
 
-        private static ResourceList Load(string file)
+        /// <summary>Reads an XML list file; a missing or broken file gives an empty list (the error is logged).</summary>
+        internal static T Load<T>(string file) where T : new()
         {
             if (!File.Exists(file))
             {
-                return new ResourceList();
+                return new T();
             }
 
             try
             {
                 using (StreamReader reader = new StreamReader(file))
                 {
-                    return (ResourceList)new XmlSerializer(typeof(ResourceList)).Deserialize(reader);
+                    return (T)new XmlSerializer(typeof(T)).Deserialize(reader);
                 }
             }
             catch (Exception e)
             {
                 Debug.LogErrorFormat("{0} contains error content", file);
                 Debug.LogException(e);
-                return new ResourceList();
+                return new T();
             }
         }
     }
