@@ -117,6 +117,19 @@ public class WebJobsTests
     });
 
     [Fact]
+    public void Analytics_events_and_the_signed_in_profile_reach_the_plugin() => Run(() =>
+    {
+        string log() => File.ReadAllText(com.ixvalin.libeyesar.UMeng.LogPath);
+        sender.SendCommand(ApplicationCommand.AddAnalyticsEvent, "poster-opened");
+        Assert.Contains("\tevent\tposter-opened", log());
+        OpenAccount();
+        Enter(A + "SignIn", "demo", "demo1234");
+        World.Until(() => log().Contains("\tsignin\t_adhoc\t1"), "the profile signed in");
+        SignOut();
+        Assert.Contains("\tsignoff", log());
+    });
+
+    [Fact]
     public void Reset_password_mails_the_user() => Run(() =>
     {
         int mails = Server(s => s.Mails.Count);
