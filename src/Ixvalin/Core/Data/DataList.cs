@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Xml.Serialization;
 using IxvaLin.Core.Config;
 
 namespace IxvaLin.Core.Data
