@@ -92,12 +92,16 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A bundle file is plain text listing its contents, one per line: "asset: Name" or "scene: Name".</summary>
+    /// <summary>
+    /// A bundle file is plain text listing its contents, one per line: "asset: Name" or "scene: Name", each with the
+    /// objects, components and field values indented under it (<see cref="BundleContent"/>).
+    /// </summary>
     public partial class AssetBundle : Object
     {
         private static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
         private readonly List<string> m_Assets = new List<string>();
         private readonly List<string> m_Scenes = new List<string>();
+        private readonly Dictionary<string, BundleContent> m_Content = new Dictionary<string, BundleContent>();
 
         public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path), Path.GetFileName(path)) : null;
         public static AssetBundle LoadFromMemory(byte[] binary) => LoadFromMemory(binary, "bundle");
@@ -105,15 +109,13 @@ namespace UnityEngine
         {
             if (binary == null) return null;
             var b = new AssetBundle { m_Name = name };
-            foreach (string raw in System.Text.Encoding.UTF8.GetString(binary).Split('\n'))
+            foreach (BundleContent entry in BundleContent.Parse(System.Text.Encoding.UTF8.GetString(binary)))
             {
-                string line = raw.Trim();
-                int colon = line.IndexOf(':');
-                if (colon < 0) continue;
-                string kind = line.Substring(0, colon).Trim().ToLowerInvariant(), value = line.Substring(colon + 1).Trim();
-                if (value.Length == 0) continue;
-                if (kind == "asset") b.m_Assets.Add(value);
-                else if (kind == "scene") b.m_Scenes.Add(value);
+                if (entry.Value.Length == 0) continue;
+                if (entry.Kind == "asset") b.m_Assets.Add(entry.Value);
+                else if (entry.Kind == "scene") b.m_Scenes.Add(entry.Value);
+                else continue;
+                b.m_Content[entry.Kind + ":" + entry.Value] = entry;
             }
             if (b.m_Assets.Count == 0 && b.m_Scenes.Count == 0)
             {
@@ -128,7 +130,10 @@ namespace UnityEngine
                 }
             s_Loaded.Add(b);
             foreach (string s in b.m_Scenes)
-                if (!Scenes.Exists(s)) Scenes.Register(s, null);
+            {
+                BundleContent scene = b.m_Content["scene:" + s];
+                if (!Scenes.Exists(s)) Scenes.Register(s, () => BuildScene(scene));
+            }
             return b;
         }
 
@@ -149,14 +154,17 @@ namespace UnityEngine
         }
         public Object[] LoadAllAssets() => m_Assets.Select(a => Make(a, typeof(GameObject))).ToArray();
         public T[] LoadAllAssets<T>() where T : Object => m_Assets.Select(a => Make(a, typeof(T))).OfType<T>().ToArray();
-        /// <summary>A GameObject asset is a new blank template of that name with a mesh (MeshFilter + MeshRenderer).</summary>
-        private static Object Make(string asset, Type type)
+        /// <summary>
+        /// A GameObject asset is a new template of that name with a blank mesh (MeshFilter + MeshRenderer) and the
+        /// children, components and field values the bundle lists for it.
+        /// </summary>
+        private Object Make(string asset, Type type)
         {
             if (type == typeof(GameObject) || type == typeof(Object))
             {
-                GameObject go = Prefabs.New(asset);
-                go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = asset };
-                go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = asset };
+                GameObject go = m_Content["asset:" + asset].Build(asset);
+                if (!go.GetComponent<MeshFilter>()) go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = asset };
+                if (!go.GetComponent<MeshRenderer>()) go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = asset };
                 return go;
             }
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(2, 2) { name = asset };
@@ -171,5 +179,12 @@ namespace UnityEngine
             m_Destroyed = true;
         }
         internal static void ResetAll() => s_Loaded.Clear();
+
+        /// <summary>Creates a bundle scene's root objects, with their components and fields, in the scene being loaded.</summary>
+        private static void BuildScene(BundleContent scene)
+        {
+            foreach (BundleContent root in scene.Lines.Where(l => l.Kind == "child"))
+                Instantiate(root.Build(root.Value)).name = root.Value;
+        }
     }
 }
