@@ -28,6 +28,18 @@ public static partial class AppScene
         progress.AddComponent<Canvas>();
         Prefabs.Register("ProgressCanvas", progress);
 
+        GameObject videoCanvas = Prefabs.New("VideoCanvas");
+        videoCanvas.AddComponent<Canvas>();
+        FullScreenVideoPlayer fullScreen = videoCanvas.AddComponent<FullScreenVideoPlayer>();
+        RawImage video = Child(videoCanvas, "Video").AddComponent<RawImage>();
+        video.gameObject.AddComponent<Button>().onClick.AddPersistentListener(fullScreen, "TogglePlay");
+        Set(fullScreen, "_image", video);
+        Set(fullScreen, "_slider", Child(videoCanvas, "Progress").AddComponent<Slider>());
+        Button closeVideo = Child(videoCanvas, "Close").AddComponent<Button>();
+        closeVideo.onClick.AddPersistentListener(fullScreen, "Close");
+        Set(fullScreen, "_button", closeVideo);
+        Prefabs.Register("VideoCanvas", videoCanvas);
+
         GameObject arCamera = new GameObject("ARCamera");
         arCamera.AddComponent<Vuforia.VuforiaBehaviour>();
         Child(arCamera, "Camera").AddComponent<Camera>();

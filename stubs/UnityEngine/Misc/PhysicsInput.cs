@@ -162,10 +162,11 @@ namespace UnityEngine
         {
             if (type == typeof(GameObject) || type == typeof(Object))
             {
-                GameObject go = m_Content["asset:" + asset].Build(asset);
-                if (!go.GetComponent<MeshFilter>()) go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = asset };
-                if (!go.GetComponent<MeshRenderer>()) go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = asset };
-                return go;
+                return m_Content["asset:" + asset].Build(asset, go =>
+                {
+                    go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = asset };
+                    go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = asset };
+                });
             }
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(2, 2) { name = asset };
             if (type == typeof(TextAsset)) return new TextAsset("") { name = asset };
