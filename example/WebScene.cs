@@ -195,8 +195,37 @@ public static partial class AppScene
         refresh.onClick.AddPersistentListener(browser, "Reload");
         ButtonUI("Close", browserHeader.transform, "Close").onClick.AddPersistentListener(browser, "CloseWebBrowser");
 
-        // Target side: the bookmark list, comments and the full-screen player.
-        new GameObject("Bookmarks", typeof(BookmarkListViewModel));
+        // The preview of a screenshot or a finished recording, over the tracked target.
+        GameObject captureObject = Screen("Preview", trackedObject.transform, 0, typeof(CaptureViewModel));
+        Set(captureObject.AddComponent<Capture>(), "_image", Text<RawImage>("Image", captureObject.transform));
+        foreach ((string name, ExternalSender.CommandType command) in new[]
+                 {
+                     ("Save", ExternalSender.CommandType.SaveScreenshotOrRecording),
+                     ("Discard", ExternalSender.CommandType.DiscardScreenshotOrRecording),
+                     ("ShareWeChatSession", ExternalSender.CommandType.ShareToWeChatSession),
+                     ("ShareWeChatTimeline", ExternalSender.CommandType.ShareToWeChatTimeline),
+                     ("ShareWeibo", ExternalSender.CommandType.ShareToWeibo)
+                 })
+        {
+            ExternalSender captureSender = ButtonUI(name, captureObject.transform, name).gameObject.AddComponent<ExternalSender>();
+            captureSender.message = command;
+            captureSender.GetComponent<Button>().onClick.AddPersistentListener(captureSender, "Send");
+        }
+
+        // The bookmark list in the content area, opened from the overlay menu (and fetched again then).
+        GameObject bookmarksObject = Screen("Bookmarks", contentObject.transform, 0, typeof(BookmarkListViewModel));
+        GameObject bookmarkItems = UI("List", bookmarksObject.transform, 1080, 1600, typeof(VerticalLayoutGroup));
+        BookmarkList bookmarks = bookmarksObject.AddComponent<BookmarkList>();
+        Set(bookmarks, "_list", bookmarkItems.GetComponent<VerticalLayoutGroup>());
+        Set(bookmarks, "_content", content);
+        ExternalSender overlayBookmarks = ButtonUI("BookmarksButton", overlay, "Bookmarks").gameObject.AddComponent<ExternalSender>();
+        overlayBookmarks.message = ExternalSender.CommandType.GetBookmarks;
+        overlayBookmarks.GetComponent<Button>().onClick.AddPersistentListener(overlay.GetComponent<OverlayMenu>(), "Hide");
+        overlayBookmarks.GetComponent<Button>().onClick.AddPersistentListener(content, "Show");
+        overlayBookmarks.GetComponent<Button>().onClick.AddPersistentListener(bookmarks, "Show");
+        overlayBookmarks.GetComponent<Button>().onClick.AddPersistentListener(overlayBookmarks, "Send");
+
+        // Target side: comments and the full-screen player.
         new GameObject("Comments", typeof(CommentsViewModel));
         new GameObject("FullScreenPlayer", typeof(FullScreenPlayerViewModel));
 
@@ -234,5 +263,17 @@ public static partial class AppScene
         Set(albumView, "_button", albumButton);
         albumButton.onClick.AddPersistentListener(albumView, "Switch");
         Prefabs.Register("Views/Album", album);
+
+        GameObject bookmark = Prefabs.New("Bookmark");
+        bookmark.AddComponent<RectTransform>();
+        bookmark.AddComponent<BookmarkViewModel>();
+        RawImage bookmarkThumb = Text<RawImage>("Thumb", bookmark.transform);
+        bookmarkThumb.gameObject.AddComponent<AspectRatioFitter>();
+        Bookmark bookmarkView = bookmark.AddComponent<Bookmark>();
+        Set(bookmarkView, "_thumbImage", bookmarkThumb);
+        Set(bookmarkView, "_title", Text<Text>("Title", bookmark.transform));
+        Set(bookmarkView, "_datetime", Text<Text>("Date", bookmark.transform));
+        ButtonUI("Preview", bookmark.transform, "Preview").onClick.AddPersistentListener(bookmarkView, "Preview");
+        Prefabs.Register("Views/Bookmark", bookmark);
     }
 }

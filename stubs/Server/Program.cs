@@ -63,12 +63,14 @@ namespace StubServer
 
         /// <summary>
         /// Builds and starts the server on <paramref name="url"/> (port 0 picks a free port) with records seeded from
-        /// <paramref name="dataDirectory"/> (default <see cref="DefaultDataDirectory"/>). Stop it with StopAsync/DisposeAsync.
+        /// <paramref name="dataDirectory"/> (default <see cref="DefaultDataDirectory"/>), kept in
+        /// <paramref name="stateDirectory"/> when one is given. Stop it with StopAsync/DisposeAsync.
         /// </summary>
-        public static StubServerInstance Start(string url = "http://127.0.0.1:0", string dataDirectory = null, bool log = false)
+        public static StubServerInstance Start(string url = "http://127.0.0.1:0", string dataDirectory = null, bool log = false,
+            string stateDirectory = null)
         {
             dataDirectory = dataDirectory ?? DefaultDataDirectory;
-            var store = Store.Load(dataDirectory);
+            var store = Store.Load(dataDirectory, stateDirectory);
             var resources = Content.LoadResources(store.DataDirectory);
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions
             {
@@ -79,6 +81,13 @@ namespace StubServer
             if (log)
                 builder.Logging.AddSimpleConsole().SetMinimumLevel(LogLevel.Information);
             var app = builder.Build();
+            // The web API's records are written back after each of its requests.
+            app.Use(async (context, next) =>
+            {
+                await next();
+                if (context.Request.Path.StartsWithSegments("/artools") || context.Request.Path.StartsWithSegments("/cydaria"))
+                    store.Save();
+            });
             Api.Map(app, store);
             Content.Map(app, store, resources);
             app.StartAsync().GetAwaiter().GetResult();
@@ -90,7 +99,10 @@ namespace StubServer
 
     public static class Program
     {
-        /// <summary>dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080 [--data folder]</summary>
+        /// <summary>
+        /// dotnet run --project stubs/Server -- --urls http://127.0.0.1:5080 [--data folder]; with STUB_DATA set, the
+        /// records are kept in $STUB_DATA/server.
+        /// </summary>
         public static void Main(string[] args)
         {
             string url = "http://127.0.0.1:5080", data = null;
@@ -101,7 +113,8 @@ namespace StubServer
                 else if (args[i] == "--data")
                     data = args[i + 1];
             }
-            var server = StubServerHost.Start(url, data, true);
+            string stubData = Environment.GetEnvironmentVariable("STUB_DATA");
+            var server = StubServerHost.Start(url, data, true, string.IsNullOrEmpty(stubData) ? null : Path.Combine(stubData, "server"));
             Console.WriteLine("Stub server on " + server.Address);
             Console.WriteLine("STUB_HOSTS=" + server.HostsSetting);
             server.App.WaitForShutdown();

@@ -49,6 +49,7 @@ namespace Vuforia
         {
             if (!_initialized || _active) return false;
             _active = true;
+            Debug.Log("Vuforia: camera started, " + _direction);
             VuforiaRenderer.Instance.CreateVideoBackground();
             return true;
         }

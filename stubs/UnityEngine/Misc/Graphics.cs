@@ -152,7 +152,11 @@ namespace UnityEngine
 
     public partial class WebCamTexture : Texture
     {
-        public static WebCamDevice[] devices => new WebCamDevice[0];
+        /// <summary>A phone's cameras: the back one and the front one.</summary>
+        public static WebCamDevice[] devices => new[]
+        {
+            new WebCamDevice { name = "Camera 0", isFrontFacing = false }, new WebCamDevice { name = "Camera 1", isFrontFacing = true }
+        };
     }
 
     public partial class Sprite : Object

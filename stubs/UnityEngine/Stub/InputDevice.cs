@@ -22,7 +22,9 @@ namespace UnityStub
             Register("type", TypeText, "type <path> <text>       enter text into an input field (then end the edit)");
             Register("print", _ => Console.Out.Write(Print()), "print                    list the active objects with visible texts and images");
             Register("wait", Wait, "wait [seconds]           let the app run (default 1 s of app time) before the next line");
-            Register("quit", _ => Application.Quit(), "quit                     quit the app");
+            Register("pause", a => Player.Pause(a == "on" ? true : a == "off" ? false : throw new InputException("pause on|off")),
+                "pause on|off             send the app to the background / bring it back (OnApplicationPause)");
+            Register("quit", _ => Application.Quit(), "quit                     quit the app (OnApplicationQuit, then the scene is destroyed)");
             Register("help", _ => Console.Out.Write(Help()), "help                     list the commands");
         }
 

@@ -51,6 +51,8 @@ namespace UnityStub
                     if (mb.m_Started || !mb.m_OnEnabled || mb.m_Destroyed) continue;
                     mb.m_Started = true;
                     again = true;
+                    // As in Unity, a behaviour gets OnApplicationPause(false) as it starts, after Awake.
+                    Lifecycle.CallByName(mb, "OnApplicationPause", false, out _);
                     if (Lifecycle.CallMessage(mb, "Start") is System.Collections.IEnumerator e && mb.m_GameObject.IsLive)
                         Coroutines.Start(mb, e);
                 }
@@ -107,11 +109,12 @@ namespace UnityStub
         /// <summary>Sends OnApplicationFocus(focus) to every active behaviour.</summary>
         public static void Focus(bool focus) => Broadcast("OnApplicationFocus", focus);
 
-        /// <summary>Sends OnApplicationQuit to every active behaviour and sets the quit flag.</summary>
+        /// <summary>Sends OnApplicationQuit to every active behaviour, sets the quit flag and destroys the scene.</summary>
         public static void Quit()
         {
             Application.s_Quit = true;
             Broadcast("OnApplicationQuit", null);
+            DestroyAll();
         }
 
         private static void Broadcast(string message, object arg)
@@ -128,10 +131,7 @@ namespace UnityStub
         public static void Reset()
         {
             MainThread.Claim();
-            // Again while any is left: an OnDestroy may make a new object (the app's event runner) meanwhile.
-            while (Lifecycle.Objects.Any(go => !go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)))
-                foreach (GameObject go in Lifecycle.Objects.ToArray())
-                    if (!go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)) Lifecycle.DestroyNow(go);
+            DestroyAll();
             Lifecycle.Clear();
             Coroutines.All.Clear();
             MainThread.Clear();
@@ -143,6 +143,15 @@ namespace UnityStub
             AssetBundle.ResetAll();
             UnityEngine.EventSystems.EventSystem.current = null;
             PlayerPrefs.Reload();
+        }
+
+        /// <summary>Destroys every object now (OnDisable/OnDestroy run).</summary>
+        private static void DestroyAll()
+        {
+            // Again while any is left: an OnDestroy may make a new object (the app's event runner) meanwhile.
+            while (Lifecycle.Objects.Any(go => !go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)))
+                foreach (GameObject go in Lifecycle.Objects.ToArray())
+                    if (!go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)) Lifecycle.DestroyNow(go);
         }
     }
 }

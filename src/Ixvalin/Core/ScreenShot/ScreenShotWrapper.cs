@@ -38,5 +38,18 @@ namespace IxvaLin.Core.ScreenShot
             Debug.LogFormat("Screenshot saved to {0}", file);
             return file;
         }
+
+        /// <summary>
+        /// Keeps a copy of a recording beside the pictures; returns its file.
+        /// </summary>
+        public string SaveVideo(string recording)
+        {
+            string folder = Path.Combine(Application.persistentDataPath, "Screenshots");
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, string.Format("IxvaLin_{0:yyyyMMdd_HHmmss}{1}", DateTime.Now, Path.GetExtension(recording)));
+            File.Copy(recording, file, true);
+            Debug.LogFormat("Recording saved to {0}", file);
+            return file;
+        }
     }
 }
