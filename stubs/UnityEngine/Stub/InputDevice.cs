@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 namespace UnityStub
 {
-    /// <summary>One user action a line: built-in verbs click, toggle, type, print, quit, help; plugins add verbs with <see cref="Register"/>.</summary>
+    /// <summary>One user action a line: built-in verbs click, toggle, type, print, wait, pause, quit, help; plugins add verbs with <see cref="Register"/>.</summary>
     public static class InputDevice
     {
         private static readonly Dictionary<string, (Action<string> Handler, string Help)> s_Verbs =
