@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 namespace UnityStub
 {
-    /// <summary>One user action a line: built-in verbs click, toggle, type, print, quit, help; plugins add verbs with <see cref="Register"/>.</summary>
+    /// <summary>One user action a line: built-in verbs click, toggle, type, print, wait, pause, quit, help; plugins add verbs with <see cref="Register"/>.</summary>
     public static class InputDevice
     {
         private static readonly Dictionary<string, (Action<string> Handler, string Help)> s_Verbs =
@@ -22,7 +22,9 @@ namespace UnityStub
             Register("type", TypeText, "type <path> <text>       enter text into an input field (then end the edit)");
             Register("print", _ => Console.Out.Write(Print()), "print                    list the active objects with visible texts and images");
             Register("wait", Wait, "wait [seconds]           let the app run (default 1 s of app time) before the next line");
-            Register("quit", _ => Application.Quit(), "quit                     quit the app");
+            Register("pause", a => Player.Pause(a == "on" ? true : a == "off" ? false : throw new InputException("pause on|off")),
+                "pause on|off             send the app to the background / bring it back (OnApplicationPause)");
+            Register("quit", _ => Application.Quit(), "quit                     quit the app (OnApplicationQuit, then the scene is destroyed)");
             Register("help", _ => Console.Out.Write(Help()), "help                     list the commands");
         }
 
