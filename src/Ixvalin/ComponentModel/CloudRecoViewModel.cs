@@ -111,6 +111,7 @@ namespace Ixvalin.ComponentModel
 			if (RecognitionViewModel.instance != this) {
 				return;
 			}
+			VuforiaMode = VuforiaMode.Cloud;
 			_cloudRecoBehaviour = GetComponent<CloudRecoBehaviour> ();
 			_cloudRecoBehaviour.RegisterEventHandler (this);
 			_cloudRecoBehaviour.AccessKey = _accesskey;

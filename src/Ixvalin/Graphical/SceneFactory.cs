@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using Ixvalin.ComponentModel;
+using Ixvalin.External;
 using Newtonsoft.Json.Linq;
+using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -14,7 +16,8 @@ namespace Ixvalin.Graphical
 	/// it with yield return; Success tells whether it loaded. Two kinds are read:
 	/// {"category": "TwoD", "elements": [{"type": "Image"|"Video"|"Audio", "src": url,
 	///   "autoplay": bool, "loop": bool} or {"type": "Text", "text": string}]}, a canvas lying on the
-	/// target with one child per element; and {"category": "Unity", "bundle": url, "asset": name},
+	/// target with one child per element (an element with "command": "OpenUrl", "url": url sends
+	/// that command to the app when tapped); and {"category": "Unity", "bundle": url, "asset": name},
 	/// the named object of an asset bundle.
 	/// </summary>
 	public sealed class Scene : CustomYieldInstruction
@@ -139,6 +142,13 @@ namespace Ixvalin.Graphical
 							audio.Load(www.audioClip, autoplay, loop);
 						}
 						break;
+				}
+				var command = Parse<CommandType>(element["command"]);
+				if (command != CommandType.None) {
+					var sender = go.AddComponent<ExternalSender>();
+					sender.message = (ExternalSender.CommandType)Enum.Parse(typeof(ExternalSender.CommandType), command.ToString());
+					sender.value.@string = (string)element["url"];
+					go.AddComponent<TapGesture>().Tapped += (o, e) => sender.Send();
 				}
 				OnProgress((i + 1f) / elements.Count);
 			}

@@ -1,9 +1,10 @@
 // Stand-in for TouchScript (8.x): the gesture components the app uses (TapGesture, PressGesture, FlickGesture on the
-// Gesture base), TouchPoint, and the stand-in's touch input (StubTouch; input verbs `tap`, `press`, `flick`). A touch on
+// Gesture base), TouchPoint, and the stand-in's touch input (StubTouch; input verbs `tap`, `press`, `flick`, whose paths may be quoted). A touch on
 // an object reaches the enabled gestures on it and on its parents, as TouchScript's hit test does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 using TouchScript.Gestures;
 
@@ -111,8 +112,9 @@ namespace TouchScript
 
         private static string[] Split(string arg, int min, string usage)
         {
-            string[] a = (arg ?? "").Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            if (a.Length < min) throw new UnityStub.InputDevice.InputException("usage: " + usage);
+            var (path, tail) = UnityStub.InputDevice.SplitPath((arg ?? "").Trim());
+            string[] a = new[] { path }.Concat(tail.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries)).ToArray();
+            if (path.Length == 0 || a.Length < min) throw new UnityStub.InputDevice.InputException("usage: " + usage);
             return a;
         }
 

@@ -1,11 +1,14 @@
 // Stand-in for UniWebView 2.x (native web view component): Load fetches the page over HTTP through the Unity
 // stand-in's WWW (STUB_HOSTS applies), raises OnLoadBegin / OnLoadComplete(success, error), keeps the page text and a
 // back/forward history; a uniwebview:// URL is a message to the app (OnReceivedMessage). The Android back key (input
-// verb `back`) goes back or asks OnWebViewShouldClose. Show/Hide keep the visibility (no rendering).
+// verb `back`) goes back or asks OnWebViewShouldClose; `link` taps a link of the page. Show/Hide keep the visibility
+// (no rendering).
 // UniWebViewOrientation and UniWebViewTransitionEdge are the package's files in src/, compiled into this project.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public struct UniWebViewEdgeInsets
@@ -190,6 +193,26 @@ public partial class UniWebView : MonoBehaviour
             foreach (UniWebView w in FindObjectsOfType<UniWebView>())
                 if (w.IsShowing) w.BackKey();
         }, "back: the Android back key on a shown web view (back in its history, or close)");
+        UnityStub.InputDevice.Register("link", text =>
+        {
+            foreach (UniWebView w in FindObjectsOfType<UniWebView>())
+                if (w.IsShowing) w.Link(text);
+        }, "link [text]: follow the link with that text on a shown web view; without text, list the page's links");
+    }
+
+    /// <summary>A tap on a link of the page (by its text) loads its target; no text prints the page's URL and links.</summary>
+    internal void Link(string text)
+    {
+        var links = Regex.Matches(Content, "<a\\s[^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>", RegexOptions.IgnoreCase | RegexOptions.Singleline)
+            .Select(m => (Text: Regex.Replace(m.Groups[2].Value, "<[^>]*>", "").Trim(), Url: new Uri(new Uri(url), m.Groups[1].Value).ToString()));
+        if (text.Length == 0)
+        {
+            Console.Out.Write(url + "\n" + string.Concat(links.Select(l => $"  link \"{l.Text}\" {l.Url}\n")));
+            return;
+        }
+        string target = links.FirstOrDefault(l => string.Equals(l.Text, text, StringComparison.OrdinalIgnoreCase)).Url;
+        if (target == null) throw new UnityStub.InputDevice.InputException($"no link '{text}' on {url}");
+        Load(target);
     }
 
     private void OnDestroy() => Stop();

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -63,16 +64,36 @@ namespace UnityStub
             Player.RunUntil(() => Time.unscaledTime >= end - 1e-4f || Application.s_Quit, Math.Max(30f, s * 4));
         }
 
-        /// <summary>The active object at the path, or an InputException.</summary>
+        /// <summary>The active object at the path, or an InputException. A name ending in "#n" is the n-th (from 1) of same-named siblings.</summary>
         public static GameObject Resolve(string path)
         {
-            GameObject go = GameObject.Find(path);
+            GameObject go = FindNth(path);
             if (go == null) throw new InputException($"no active object '{path}'");
             return go;
         }
 
+        private static GameObject FindNth(string path)
+        {
+            string[] parts = path.Trim('/').Split('/');
+            int first = Array.FindIndex(parts, p => Regex.IsMatch(p, "#[0-9]+$"));
+            if (first < 0) return GameObject.Find(path);
+            IEnumerable<Transform> level = first == 0
+                ? Lifecycle.Objects.Where(g => g.IsLive && ReferenceEquals(g.transform.m_Parent, null)).Select(g => g.transform)
+                : GameObject.Find(string.Join("/", parts, 0, first))?.transform.m_Children ?? new List<Transform>();
+            Transform t = null;
+            for (int i = first; i < parts.Length; i++)
+            {
+                Match m = Regex.Match(parts[i], "^(.*)#([0-9]+)$");
+                string name = m.Success ? m.Groups[1].Value : parts[i];
+                t = level.Where(c => c.gameObject.name == name).Skip(m.Success ? int.Parse(m.Groups[2].Value) - 1 : 0).FirstOrDefault();
+                if (t == null) return null;
+                level = t.m_Children;
+            }
+            return t.gameObject.IsLive ? t.gameObject : null;
+        }
+
         /// <summary>Splits "path rest": the path may contain spaces when quoted ("A/My Button" text).</summary>
-        private static (string Path, string Tail) SplitPath(string s)
+        public static (string Path, string Tail) SplitPath(string s)
         {
             if (s.StartsWith("\""))
             {

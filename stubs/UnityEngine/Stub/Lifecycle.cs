@@ -256,7 +256,7 @@ namespace UnityStub
                     foreach (GameObject g in tree) if (g.IsLive) Deactivate(g);
                     foreach (GameObject g in tree)
                         foreach (Component c in g.m_Components.ToArray())
-                            if (c is MonoBehaviour mb) FinishBehaviour(mb);
+                            if (c is MonoBehaviour mb) FinishBehaviour(mb, false);
                     go.transform.m_Parent?.m_Children.Remove(go.transform);
                     foreach (GameObject g in tree)
                     {
@@ -284,12 +284,13 @@ namespace UnityStub
             }
         }
 
-        private static void FinishBehaviour(MonoBehaviour mb)
+        /// <summary>OnDestroy; an object's behaviours are marked destroyed (<paramref name="mark"/> false) only after all their OnDestroy ran, as Unity does.</summary>
+        private static void FinishBehaviour(MonoBehaviour mb, bool mark = true)
         {
             Coroutines.Stop(mb, _ => true);
             Invokes.RemoveAll(i => i.Owner == (object)mb);
-            if (mb.m_Awoken && !mb.m_Destroyed) CallMessage(mb, "OnDestroy");
-            mb.m_Destroyed = true;
+            if (mb.m_Awoken && !mb.m_Destroyed && Behaviours.Contains(mb)) CallMessage(mb, "OnDestroy");
+            mb.m_Destroyed |= mark;
             Behaviours.Remove(mb);
         }
     }

@@ -43,12 +43,13 @@ namespace Ixvalin.ComponentModel.View
         }
 
         /// <summary>
-        /// Returning false keeps the web view from closing itself; hiding the panel instead runs
-        /// OnHide, which destroys the web view.
+        /// Returning false keeps the web view from closing itself; the browser closes as Close
+        /// does, through the application command, which clears Url (hiding the panel runs OnHide,
+        /// which destroys the web view) and resumes the app.
         /// </summary>
         private bool OnWebViewShouldClose(UniWebView webView)
         {
-            Hide();
+            CloseWebBrowser();
             return false;
         }
 
