@@ -48,7 +48,7 @@ public static partial class AppScene
         CommandButton(commands, "FrontCamera", sender, "ToggleCamera", true);
         CommandButton(commands, "BackCamera", sender, "ToggleCamera", false);
         CommandButton(commands, "CloseTarget", sender, "CloseTarget");
-        CommandButton(commands, "Favorite", sender, "ToggleCollection", true);
+        Child(commands, "Favorite").AddComponent<Toggle>().onValueChanged.AddPersistentListener(sender, "ToggleCollection");
         CommandButton(commands, "TakeShot", sender, "TakeScreenShot");
         CommandButton(commands, "SaveShot", sender, "SaveScreenShot");
         CommandButton(commands, "ShareFriend", sender, "ShareScreenShot", "friend");
@@ -78,6 +78,7 @@ public static partial class AppScene
             Set(panel, field, t);
         }
         CommandButton(preferences, "UpdateData", panel, "UpdateData", true);
+        CommandButton(preferences, "DeclineUpdate", panel, "UpdateData", false);
         CommandButton(preferences, "CheckData", panel, "CheckDataUpdate");
         CommandButton(preferences, "DeleteCollections", panel, "DeleteCollections");
         preferences.SetActive(true);

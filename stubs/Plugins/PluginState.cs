@@ -29,7 +29,7 @@ namespace UnityStub
 
         /// <summary>
         /// Clears the cameras' targets, Vuforia's camera/trackers/data sets, Everyplay's recording and the Java side
-        /// (activity receivers, registered SDK apps). Also done by itself when the frame count went back (Player.Reset).
+        /// (the activity's records, registered SDK apps). Also done by itself when the frame count went back (Player.Reset).
         /// </summary>
         public static void Reset()
         {

@@ -38,11 +38,11 @@ public class AppJobsTests
         }
     }
 
-    /// <summary>Target 1's content is loaded: its manager is idle and holds the model (the loader's copy sits deeper).</summary>
+    /// <summary>Target 1's content is loaded: its manager is idle and holds the model under the content object the loader named for the image.</summary>
     private static bool ModelLoaded()
     {
         ARObjectManager manager = Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == 1);
-        return !manager.IsBusy && manager.transform.Find("Page1Model(Clone)") != null;
+        return !manager.IsBusy && manager.transform.Find("1/Page1Model(Clone)") != null;
     }
 
     private void ShowTarget1()
@@ -68,11 +68,11 @@ public class AppJobsTests
     {
         CollectionManager collection = SingleInstance<CollectionManager>.Instance;
         collection.Clear();
-        World.Do("click ARCanvas/Commands/Favorite");
+        World.Do("toggle ARCanvas/Commands/Favorite on");
         Assert.Equal(0, collection.Count);
+        World.Do("toggle ARCanvas/Commands/Favorite off");
         ShowTarget1();
-        World.Do("click ARCanvas/Commands/Favorite");
-        World.Do("click ARCanvas/Commands/Favorite");
+        World.Do("toggle ARCanvas/Commands/Favorite on");
         Assert.Equal(new[] { "book1/1" }, collection.Select(f => f.ToString()));
         string file = Path.Combine(Application.persistentDataPath, Configuration.Default.App.Collection);
         Assert.Contains("<image>1</image>", File.ReadAllText(file));
@@ -141,7 +141,7 @@ public class AppJobsTests
         World.Do("click ARCanvas/Commands/CloseTarget");
         World.Until(() => Seen("TargetTracker/Asset Unloaded"), "Asset Unloaded");
         Player.Step();
-        Assert.Null(Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == 1).transform.Find("Page1Model(Clone)"));
+        Assert.Null(Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == 1).transform.Find("1/Page1Model(Clone)"));
     });
 
     [Fact]
@@ -164,7 +164,7 @@ public class AppJobsTests
         Preference.Language = Language.ChineseSimplified;
         World.Do("show 1");
         World.Until(() => Seen("TargetTracker/Target Found") && ModelLoaded(), "model of target 1 loaded");
-        World.Do("click ARCanvas/Commands/Favorite");
+        World.Do("toggle ARCanvas/Commands/Favorite on");
         World.Do("click ARCanvas/Commands/CloseTarget");
         World.Until(() => Seen("TargetTracker/Asset Unloaded"), "Asset Unloaded");
         World.Do("click ARCanvas/Commands/Collection");

@@ -9,33 +9,53 @@ namespace IxvaLin.App
     public partial class ARObjectManager
     {
         /// <summary>
-        /// Loads the target's model from its bundle (DownLoadDirectory/Image.directory/Image.path) onto the target,
-        /// showing the progress canvas meanwhile; the model follows the target's tracking state from then on.
+        /// Takes the target's content, showing the progress canvas meanwhile: first the object DatabaseLoader put
+        /// under the target (named for the image, holding the model and its ARObject); once that is unloaded, the
+        /// model is loaded again from its bundle (DownLoadDirectory/Image.directory/Image.path) the same way. The
+        /// content follows the target's tracking state from then on. A unique data set's image has no model.
         /// </summary>
         protected virtual IEnumerator LoadCoroutine()
         {
+            if (Dataset.unique)
+            {
+                coroutine = null;
+                yield break;
+            }
+
             progressCanvas.SetActive(true);
             yield return null;
 
-            string path = Path.Combine(Path.Combine(Configuration.Default.App.DownLoadDirectory, Image.directory ?? string.Empty), Image.path ?? string.Empty);
-            GameObject model = DownloadManager.Instance.LoadAssetFromFile<GameObject>(path);
-            if (model != null)
+            Transform loaded = transform.Find(Image.key);
+            GameObject content = loaded != null ? loaded.gameObject : null;
+            if (content == null)
             {
-                tmpObjects.Add(model);
-                model.transform.SetParent(transform, false);
-                model.AddComponentIfMissing<ARObject>();
-                model.GetComponent<ARObjectController>().IsTracked = IsTracked;
+                string path = Path.Combine(Path.Combine(Configuration.Default.App.DownLoadDirectory, Image.directory ?? string.Empty), Image.path ?? string.Empty);
+                GameObject model = DownloadManager.Instance.LoadAssetFromFile<GameObject>(path);
+                if (model != null)
+                {
+                    content = new GameObject(Image.key);
+                    tmpObjects.Add(content);
+                    content.transform.SetParent(transform, false);
+                    model.transform.SetParent(content.transform, false);
+                    content.AddComponent<ARObject>().meshFilter = model.GetMeshFilter().sharedMesh;
+                    content.GetComponent<ARObjectController>().IsTracked = IsTracked;
 
-                // One frame for the model's Start.
-                yield return null;
+                    // One frame for the content's Start.
+                    yield return null;
 
-                tmpObjects.Remove(model);
-                gameObjects.Add(model);
-                Debug.LogFormat("{0}: model {1} loaded", this, model.name);
+                    tmpObjects.Remove(content);
+                }
+                else
+                {
+                    Debug.LogWarningFormat("{0}: no model at {1}", this, path);
+                }
             }
-            else
+
+            if (content != null)
             {
-                Debug.LogWarningFormat("{0}: no model at {1}", this, path);
+                content.GetComponent<ARObjectController>().IsTracked = IsTracked;
+                gameObjects.Add(content);
+                Debug.LogFormat("{0}: content {1} loaded", this, content.name);
             }
 
             progressCanvas.SetActive(false);

@@ -130,8 +130,11 @@ namespace IxvaLin.App
                     break;
 
                 case "TargetTracker/Target Lost":
+                    // Only this manager's own target, as for "Target Found".
                     // With auto-dispose on and nothing running, content is destroyed after
                     // DisposeDelay rather than floated; otherwise it floats.
+                    if (@event.GetData<int>() != TrackbaleID)
+                        break;
                     if (coroutine == null && Preference.EnableAutoDispose)
                     {
                         coroutine = StartCoroutine(UnLoadCoroutine(Configuration.Default.App.DisposeDelay));

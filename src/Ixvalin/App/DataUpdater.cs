@@ -31,7 +31,8 @@ namespace IxvaLin.App
                     Debug.Log("missing completed");
                 });
 
-            // Runs the download; a failed step ends it and the module fails.
+            // Runs the download; a failed resource list ends it and the module fails (a failed resource is only
+            // logged, and fetched again next time).
             yield return listTask;
 
             yield return listTask.State == TaskState.Error ? ModuleState.Failure : ModuleState.Success;

@@ -7,8 +7,9 @@ namespace IxvaLin.Core
 
     /// <summary>
     /// Tasks run one after another. A manager is run by yielding it from a coroutine (or by stepping it as an
-    /// enumerator); a task that ends in error stops the run, and the manager's state becomes Error. Combining with
-    /// + gives a new manager: the left tasks, then the right ones.
+    /// enumerator); a task that ends in error stops the run, and the manager's state becomes Error, unless the
+    /// manager was subscribed to it (<see cref="Subscribe"/>: the subscriber takes its end, error included, and the
+    /// run goes on). Combining with + gives a new manager: the left tasks, then the right ones.
     /// </summary>
     public class TaskManager : IEnumerator
     {
@@ -26,6 +27,7 @@ namespace IxvaLin.Core
         }
 
         private readonly List<Task> _tasks = new List<Task>();
+        private readonly HashSet<Task> _subscribed = new HashSet<Task>();
         private IEnumerator _run;
 
         /// <summary>
@@ -54,6 +56,7 @@ namespace IxvaLin.Core
             foreach (Task task in _tasks)
             {
                 task.OnTaskComplete += t => action(t);
+                _subscribed.Add(task);
             }
 
             return this;
@@ -80,6 +83,7 @@ namespace IxvaLin.Core
         {
             TaskManager result = new TaskManager();
             result._tasks.AddRange(manager._tasks);
+            result._subscribed.UnionWith(manager._subscribed);
             return result.Add(task);
         }
 
@@ -88,6 +92,8 @@ namespace IxvaLin.Core
             TaskManager result = new TaskManager();
             result._tasks.AddRange(manager._tasks);
             result._tasks.AddRange(other._tasks);
+            result._subscribed.UnionWith(manager._subscribed);
+            result._subscribed.UnionWith(other._subscribed);
             return result;
         }
 
@@ -95,6 +101,7 @@ namespace IxvaLin.Core
         {
             State = TaskState.Running;
             List<Task> queue = new List<Task>(_tasks);
+            HashSet<Task> subscribed = new HashSet<Task>(_subscribed);
             object handedOn = null;
 
             for (int i = 0; i < queue.Count; i++)
@@ -103,7 +110,9 @@ namespace IxvaLin.Core
                 SelectTask select = task as SelectTask;
                 if (select != null)
                 {
-                    queue.InsertRange(i + 1, select.selector((IEnumerable<Resource>)handedOn ?? new Resource[0])._tasks);
+                    TaskManager selected = select.selector((IEnumerable<Resource>)handedOn ?? new Resource[0]);
+                    queue.InsertRange(i + 1, selected._tasks);
+                    subscribed.UnionWith(selected._subscribed);
                     continue;
                 }
 
@@ -113,7 +122,7 @@ namespace IxvaLin.Core
                     yield return null;
                 }
 
-                if (task.State == TaskState.Error)
+                if (task.State == TaskState.Error && !subscribed.Contains(task))
                 {
                     State = TaskState.Error;
                     Exception = task.Exception;

@@ -1,7 +1,7 @@
 // Stand-in for the Android Java classes the app reaches through JNI: Unity's com.unity3d.player.UnityPlayer
-// (currentActivity), the activity (context, broadcasts to registered receivers, startActivity), android.content.Intent,
-// android.graphics.Bitmap/BitmapFactory and java.util.HashMap. Namespaces and names are the Java ones, so the JNI
-// bridge finds a class by its Java name ('$' for nested classes).
+// (currentActivity), the activity (context, broadcasts to registered receivers, the input line `broadcast`,
+// startActivity), android.content.Intent, android.graphics.Bitmap/BitmapFactory and java.util.HashMap. Namespaces and
+// names are the Java ones, so the JNI bridge finds a class by its Java name ('$' for nested classes).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +22,16 @@ namespace com.unity3d.player
             }
         }
 
-        internal static void Reset() => s_Activity = null;
+        /// <summary>
+        /// The activity and its receivers live as long as the process (the app registers its receiver once a
+        /// process); a reset clears what the activity recorded.
+        /// </summary>
+        internal static void Reset()
+        {
+            if (s_Activity == null) return;
+            s_Activity.Broadcasts.Clear();
+            s_Activity.StartedActivities.Clear();
+        }
     }
 }
 
@@ -56,6 +65,29 @@ namespace android.content
             Broadcasts.Add(intent);
             foreach (BroadcastReceiver r in _receivers.ToArray())
                 if (r.Matches(intent)) r.onReceive(this, intent);
+        }
+
+        /// <summary>
+        /// The input line "broadcast &lt;action&gt; [data]" (an action with spaces in quotes): another app broadcasts an
+        /// intent without categories to the activity's receivers; its "data" extra is a bool for true/false, an int
+        /// for a whole number, a float for another number, else the text.
+        /// </summary>
+        internal static void BroadcastLine(string args)
+        {
+            bool quoted = args.StartsWith("\"");
+            int end = quoted ? args.IndexOf('"', 1) : args.IndexOf(' ');
+            string action = end < 0 ? (quoted ? "" : args) : args.Substring(quoted ? 1 : 0, end - (quoted ? 1 : 0));
+            string data = end < 0 ? "" : args.Substring(end + 1).Trim();
+            if (action.Length == 0)
+                throw new UnityStub.InputDevice.InputException("usage: broadcast <action> [data]");
+            Intent intent = new Intent(action);
+            var c = System.Globalization.CultureInfo.InvariantCulture;
+            if (data.Length > 1 && data.StartsWith("\"") && data.EndsWith("\"")) intent.putExtra("data", data.Substring(1, data.Length - 2));
+            else if (bool.TryParse(data, out bool b)) intent.putExtra("data", b);
+            else if (int.TryParse(data, System.Globalization.NumberStyles.Integer, c, out int i)) intent.putExtra("data", i);
+            else if (float.TryParse(data, System.Globalization.NumberStyles.Float, c, out float f)) intent.putExtra("data", f);
+            else if (data.Length > 0) intent.putExtra("data", data);
+            com.unity3d.player.UnityPlayer.currentActivity.sendBroadcast(intent);
         }
     }
 

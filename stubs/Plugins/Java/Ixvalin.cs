@@ -140,6 +140,8 @@ namespace UnityStub.JavaSide
                 typeof(com.sina.weibo.sdk.api.TextObject), typeof(com.sina.weibo.sdk.api.ImageObject)
             })
                 Java.RegisterStatic(t.FullName.Replace('+', '$'), t);
+            InputDevice.Register("broadcast", android.content.Context.BroadcastLine,
+                "broadcast <action> [data]: an Android broadcast to the app's receiver (\"action with spaces\"; data true/false, a number or text)");
         }
 
         internal static void Reset()
