@@ -70,6 +70,7 @@ public class ArContentTests
         World.Do("show 3");
         World.Do("wait 1");
         Assert.DoesNotContain(log, l => l.Contains("no model") || l.Contains(".data not found"));
+        Assert.False(Manager(3).IsBusy);
         World.Do("click ARCanvas/Commands/CloseTarget");
         World.Do("wait 1");
         Assert.Equal(0, Models("Page1Model"));

@@ -16,18 +16,12 @@ namespace IxvaLin.App
         /// </summary>
         protected virtual IEnumerator LoadCoroutine()
         {
-            if (Dataset.unique)
-            {
-                coroutine = null;
-                yield break;
-            }
-
-            progressCanvas.SetActive(true);
+            progressCanvas.SetActive(!Dataset.unique);
             yield return null;
 
-            Transform loaded = transform.Find(Image.key);
+            Transform loaded = Dataset.unique ? null : transform.Find(Image.key);
             GameObject content = loaded != null ? loaded.gameObject : null;
-            if (content == null)
+            if (content == null && !Dataset.unique)
             {
                 string path = Path.Combine(Path.Combine(Configuration.Default.App.DownLoadDirectory, Image.directory ?? string.Empty), Image.path ?? string.Empty);
                 GameObject model = DownloadManager.Instance.LoadAssetFromFile<GameObject>(path);
