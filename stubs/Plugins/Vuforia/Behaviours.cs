@@ -41,11 +41,26 @@ namespace Vuforia
             if (status == CurrentStatus) return;
             Status previous = CurrentStatus;
             CurrentStatus = status;
+            if (status == Status.TRACKED) HoldBeforeCamera();
             foreach (ITrackableEventHandler h in _handlers.ToArray())
             {
                 if (h is Object o && !o) continue;
                 h.OnTrackableStateChanged(previous, status);
             }
+        }
+
+        /// <summary>
+        /// The pose of a target found: held before the AR camera face on (its plane, local XZ, faces the camera), at
+        /// the distance where its width fills the width of the camera picture.
+        /// </summary>
+        private void HoldBeforeCamera()
+        {
+            Camera cam = FindObjectOfType<VuforiaAbstractBehaviour>()?.PrimaryCamera;
+            float width = Trackable is ObjectTarget t && t.GetSize().x > 0 ? t.GetSize().x : 1;
+            if (cam == null) return;
+            float d = width / 2 / ((float)System.Math.Tan(cam.fieldOfView * Mathf.Deg2Rad / 2) * cam.aspect);
+            transform.position = cam.transform.TransformPoint(new Vector3(0, 0, d));
+            transform.rotation = cam.transform.rotation * Quaternion.Euler(-90, 0, 0);
         }
     }
 

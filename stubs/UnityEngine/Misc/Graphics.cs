@@ -303,6 +303,19 @@ namespace UnityEngine
             return orthographic ? new Ray(near, transform.forward) : new Ray(transform.position, near - transform.position);
         }
         public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
+
+        /// <summary>Viewport point (0..1, z the distance along the camera's forward axis) of a world point: ViewToCamera inverted.</summary>
+        public Vector3 WorldToViewportPoint(Vector3 w)
+        {
+            Vector3 c = Quaternion.Inverse(transform.rotation) * (w - transform.position);
+            float t = orthographic ? orthographicSize : (float)Math.Tan(m_FieldOfView * Mathf.Deg2Rad / 2) * c.z;
+            return t == 0 ? new Vector3(0.5f, 0.5f, c.z) : new Vector3((c.x / (t * aspect) + 1) / 2, (c.y / t + 1) / 2, c.z);
+        }
+        public Vector3 WorldToScreenPoint(Vector3 w)
+        {
+            Vector3 v = WorldToViewportPoint(w);
+            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
+        }
     }
 
     public partial class Canvas : Behaviour

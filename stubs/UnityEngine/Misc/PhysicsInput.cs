@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: colliders, physics queries (no physics world: rays hit nothing), Input (set by the input device), AssetBundle.
+// Stand-in for the Unity engine: colliders and ray queries (a box collider's box in world space through its transform; a
+// 2D box in the XY plane at its transform's z, as Unity's 2D physics has it), Input (set by the input device), AssetBundle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,19 +30,90 @@ namespace UnityEngine
         [SerializeField] private bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get; set; }
-        /// <summary>No physics geometry in the stand-in: a ray hits nothing.</summary>
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+        /// <summary>Where the ray enters this collider within maxDistance; a disabled or inactive collider, or a ray starting inside, hits nothing.</summary>
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            if (!enabled || !gameObject.activeInHierarchy || !Enter(ray, out float t, out Vector3 normal) || t > maxDistance) return false;
+            hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, normal = normal, distance = t, collider = this };
+            return true;
+        }
+
+        /// <summary>Distance along the ray to where it enters the shape (none for a collider without one).</summary>
+        internal virtual bool Enter(Ray ray, out float distance, out Vector3 normal) { distance = 0; normal = Vector3.zero; return false; }
     }
     public partial class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        [SerializeField] private Vector3 m_Center, m_Size = Vector3.one;
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public Vector3 size { get => m_Size; set => m_Size = value; }
+
+        /// <summary>Slab test in the box's own space (the ray taken through the inverse transform keeps its distances).</summary>
+        internal override bool Enter(Ray ray, out float distance, out Vector3 normal)
+        {
+            Vector3 o = transform.InverseTransformPoint(ray.origin), d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+            o -= center;
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            int axis = 0;
+            distance = 0; normal = Vector3.zero;
+            for (int i = 0; i < 3; i++)
+            {
+                float h = Math.Abs(size[i]) / 2;
+                if (Math.Abs(d[i]) < 1e-9f) { if (Math.Abs(o[i]) > h) return false; continue; }
+                float t1 = (-h - o[i]) / d[i], t2 = (h - o[i]) / d[i];
+                if (t1 > t2) (t1, t2) = (t2, t1);
+                if (t1 > near) { near = t1; axis = i; }
+                far = Math.Min(far, t2);
+            }
+            if (near > far || near < 0) return false;
+            Vector3 n = Vector3.zero;
+            n[axis] = d[axis] > 0 ? -1 : 1;
+            distance = near;
+            normal = transform.rotation * n;
+            return true;
+        }
     }
-    public partial class Collider2D : Behaviour { }
+    public partial class Collider2D : Behaviour
+    {
+        [SerializeField] private Vector2 m_Offset;
+        public Vector2 offset { get => m_Offset; set => m_Offset = value; }
+
+        /// <summary>Where the ray meets the plane z = transform z inside the shape (turned by the z rotation, scaled by lossyScale x y).</summary>
+        internal bool Hit(Ray ray, out float distance, out Vector3 point)
+        {
+            Vector3 p = transform.position, s = transform.lossyScale;
+            distance = Math.Abs(ray.direction.z) < 1e-9f ? -1 : (p.z - ray.origin.z) / ray.direction.z;
+            point = ray.origin + ray.direction * distance;
+            if (distance < 0 || s.x == 0 || s.y == 0) return false;
+            float a = -transform.eulerAngles.z * Mathf.Deg2Rad, x = point.x - p.x, y = point.y - p.y;
+            var local = new Vector2(((float)Math.Cos(a) * x - (float)Math.Sin(a) * y) / s.x, ((float)Math.Sin(a) * x + (float)Math.Cos(a) * y) / s.y);
+            return Contains(local - offset);
+        }
+
+        internal virtual bool Contains(Vector2 local) => false;
+    }
+    public partial class BoxCollider2D : Collider2D
+    {
+        [SerializeField] private Vector2 m_Size = Vector2.one;
+        public Vector2 size { get => m_Size; set => m_Size = value; }
+        internal override bool Contains(Vector2 local) => Math.Abs(local.x) <= Math.Abs(size.x) / 2 && Math.Abs(local.y) <= Math.Abs(size.y) / 2;
+    }
 
     public sealed partial class Physics2D
     {
-        public static RaycastHit2D GetRayIntersection(Ray ray, float distance) => default;
+        /// <summary>The first enabled 2D collider along the ray within distance.</summary>
+        public static RaycastHit2D GetRayIntersection(Ray ray, float distance)
+        {
+            RaycastHit2D best = default;
+            float nearest = float.PositiveInfinity;
+            foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
+                if (c.isActiveAndEnabled && c.Hit(ray, out float t, out Vector3 point) && t <= distance && t < nearest)
+                {
+                    nearest = t;
+                    best = new RaycastHit2D { collider = c, point = point };
+                }
+            return best;
+        }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }

@@ -24,6 +24,7 @@ namespace UnityStub
             Register("wait", Wait, "wait [seconds]           let the app run (default 1 s of app time) before the next line");
             Register("quit", _ => Application.Quit(), "quit                     quit the app");
             Register("help", _ => Console.Out.Write(Help()), "help                     list the commands");
+            Fingers.RegisterVerbs();
         }
 
         /// <summary>Adds (or replaces) a verb; the handler gets the rest of the line after the verb.</summary>
@@ -148,6 +149,9 @@ namespace UnityStub
                     case Button b: sb.Append(b.IsInteractable() ? " (button)" : " (button, disabled)"); break;
                     case UnityEngine.UI.Toggle g: sb.Append(g.isOn ? " (toggle on)" : " (toggle off)"); break;
                     case InputField f: sb.Append(" (input)"); break;
+                    case MeshRenderer m when m.enabled:
+                        Vector3 e = t.localRotation.eulerAngles, z = t.localScale;
+                        sb.Append(FormattableString.Invariant($" [model turned {e.x:0} {e.y:0} {e.z:0}, scale {z.x:0.##} {z.y:0.##} {z.z:0.##}]")); break;
                 }
             }
             sb.Append('\n');
