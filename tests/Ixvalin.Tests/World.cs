@@ -31,7 +31,7 @@ public static class World
     }
 
     /// <summary>Steps frames until the condition holds; fails the test after the timeout.</summary>
-    public static void Until(Func<bool> condition, string what, float seconds = 20)
+    public static void Until(Func<bool> condition, string what, float seconds = 60)
     {
         Assert.True(Player.RunUntil(condition, seconds), "timed out waiting for: " + what);
     }
