@@ -198,7 +198,11 @@ public static partial class AppScene
         // Target side: the bookmark list, comments and the full-screen player.
         new GameObject("Bookmarks", typeof(BookmarkListViewModel));
         new GameObject("Comments", typeof(CommentsViewModel));
-        new GameObject("FullScreenPlayer", typeof(FullScreenPlayerViewModel));
+        GameObject fullScreen = UI("FullScreenPlayer", canvas, 1080, 1920, typeof(FullScreenPlayerViewModel));
+        FullScreenPlayer fullScreenView = fullScreen.AddComponent<FullScreenPlayer>();
+        RawImage fullScreenImage = Text<RawImage>("Screen", fullScreen.transform);
+        Set(fullScreenView, "_screen", fullScreenImage);
+        Set(fullScreenView, "_progress", UI("Progress", fullScreenImage.transform, 1000, 50, typeof(Slider)).GetComponent<Slider>());
 
         RegisterWebPrefabs();
     }

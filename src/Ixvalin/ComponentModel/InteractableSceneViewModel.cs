@@ -1,4 +1,7 @@
+using System;
 using FlexiFramework.Tween;
+using TouchScript.Gestures;
+using TouchScript.Gestures.TransformGestures;
 using UnityEngine;
 
 namespace Ixvalin.ComponentModel
@@ -6,7 +9,8 @@ namespace Ixvalin.ComponentModel
 	/// <summary>
 	/// Content that, when its target is lost and overlay is enabled, moves in front of the camera
 	/// to the overlay pose, and goes back onto the target when it is tracked again. A target reset
-	/// brings the content back to the pose it started with.
+	/// brings the content back to the pose it started with. While Interactable, the content is moved,
+	/// scaled and turned by a transform gesture, as Translatable, Zoomable and Rotatable allow.
 	/// </summary>
 	public abstract class InteractableSceneViewModel : SceneViewModel
 	{
@@ -26,11 +30,47 @@ namespace Ixvalin.ComponentModel
 		private Quaternion _rotation;
 		private Vector3 _scale;
 		private bool _posed;
+		private TransformGesture _gesture;
 
 		/// <summary>
 		/// True while the content is shown in front of the camera.
 		/// </summary>
 		public bool IsOverlaid { get; private set; }
+
+		protected virtual void Start()
+		{
+			_gesture = gameObject.AddComponent<TransformGesture>();
+			_gesture.TransformStarted += OnTransformStarted;
+			_gesture.Transformed += OnTransformed;
+		}
+
+		/// <summary>
+		/// The switches are read as each gesture starts, so settings given after Start still apply.
+		/// </summary>
+		private void OnTransformStarted(object sender, EventArgs e)
+		{
+			var type = (TransformGesture.TransformType)0;
+			if (Translatable) {
+				type |= TransformGesture.TransformType.Translation;
+			}
+			if (Zoomable) {
+				type |= TransformGesture.TransformType.Scaling;
+			}
+			if (Rotatable) {
+				type |= TransformGesture.TransformType.Rotation;
+			}
+			_gesture.Type = type;
+		}
+
+		private void OnTransformed(object sender, EventArgs e)
+		{
+			if (!Interactable) {
+				return;
+			}
+
+			KeepPose();
+			((ITransformGesture)_gesture).ApplyTransform(transform);
+		}
 
 		protected override void OnVuforiaStateChanged(VuforiaState state)
 		{

@@ -2,24 +2,25 @@ namespace Ixvalin.ComponentModel
 {
 	/// <summary>
 	/// 3D content: passes the application's pause and resume, and its target's reset, loss and
-	/// tracking, to the hooks subclasses override.
+	/// tracking, to the hooks subclasses override. The handlers are named apart from the messages
+	/// UnitySceneViewModel broadcasts into the content, which reach this object too.
 	/// </summary>
 	public abstract class ThreeDSceneViewModel : InteractableSceneViewModel
 	{
 		[EventSystem.EventCallback(ApplicationEvent.Paused)]
-		protected void OnPaused()
+		protected void OnApplicationPaused()
 		{
 			OnPausedInternal();
 		}
 
 		[EventSystem.EventCallback(ApplicationEvent.Resumed)]
-		protected void OnResumed()
+		protected void OnApplicationResumed()
 		{
 			OnResumedInternal();
 		}
 
 		[EventSystem.EventCallback(ApplicationCommand.ResetTarget)]
-		protected void OnReset()
+		protected void OnTargetReset()
 		{
 			if (IsCurrent) {
 				OnResetInternal();
@@ -27,7 +28,7 @@ namespace Ixvalin.ComponentModel
 		}
 
 		[EventSystem.EventCallback(ApplicationEvent.TargetLost)]
-		protected void OnLost(EventSystem.EventArgs args)
+		protected void OnTargetLost(EventSystem.EventArgs args)
 		{
 			if (ReferenceEquals(args.Sender, Owner)) {
 				OnLostInternal();
@@ -35,7 +36,7 @@ namespace Ixvalin.ComponentModel
 		}
 
 		[EventSystem.EventCallback(ApplicationEvent.TargetTracked)]
-		protected void OnTracked(EventSystem.EventArgs args)
+		protected void OnTargetTracked(EventSystem.EventArgs args)
 		{
 			if (ReferenceEquals(args.Sender, Owner)) {
 				OnTrackedInternal();

@@ -125,7 +125,10 @@ namespace Ixvalin.Graphical
 							}
 						}
 						go.AddComponent<RawImage>();
-						go.AddComponent<VideoPlayerViewModel>().Load(file, autoplay, loop);
+						var video = go.AddComponent<VideoPlayerViewModel>();
+						// The player draws its frames on the element's image.
+						video.GetComponent<MediaPlayerCtrl>().m_TargetMaterial = new[] { go };
+						video.Load(file, autoplay, loop);
 						break;
 					case ElementType.Audio:
 						using (var www = new WWW(src, true)) {

@@ -1,6 +1,7 @@
-// Stand-in for TouchScript (8.x): the gesture components the app uses (TapGesture, PressGesture, FlickGesture on the
-// Gesture base), TouchPoint, and the stand-in's touch input (StubTouch; input verbs `tap`, `press`, `flick`). A touch on
-// an object reaches the enabled gestures on it and on its parents, as TouchScript's hit test does.
+// Stand-in for TouchScript (8.x): the gesture components the app uses (TapGesture, PressGesture, FlickGesture,
+// TransformGesture on the Gesture base, which sends its messages such as OnTap when UseSendMessage is set), TouchPoint,
+// and the stand-in's touch input (StubTouch; input verbs `tap`, `press`, `flick`, and `tdrag`, `tpinch`, `twist` for
+// two fingers). A touch on an object reaches the enabled gestures on it and on its parents, as TouchScript's hit test does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -52,6 +53,44 @@ namespace TouchScript
                 string[] a = Split(arg, 2, "flick <object path> <left|right|up|down> [x y]");
                 Flick(a[0], a[1], Point(a, 2));
             }, "flick <object path> <left|right|up|down> [x y]: swipe quickly over the object, starting at x y");
+            UnityStub.InputDevice.Register("tdrag", arg =>
+            {
+                string[] a = Split(arg, 3, "tdrag <object path> <dx> <dy>");
+                Vector2 d = ToScreen(Point(a, 1));
+                TwoFingers(a[0], 1, 0, d);
+            }, "tdrag <object path> <dx> <dy>: move the object with two fingers by dx dy (screen fractions)");
+            UnityStub.InputDevice.Register("tpinch", arg =>
+            {
+                string[] a = Split(arg, 2, "tpinch <object path> <factor>");
+                TwoFingers(a[0], float.Parse(a[1], CultureInfo.InvariantCulture), 0, Vector2.zero);
+            }, "tpinch <object path> <factor>: spread (factor > 1) or pinch (factor < 1) two fingers on the object");
+            UnityStub.InputDevice.Register("twist", arg =>
+            {
+                string[] a = Split(arg, 2, "twist <object path> <degrees>");
+                TwoFingers(a[0], 1, float.Parse(a[1], CultureInfo.InvariantCulture), Vector2.zero);
+            }, "twist <object path> <degrees>: turn two fingers on the object (counterclockwise for degrees > 0)");
+        }
+
+        /// <summary>
+        /// Two fingers a tenth of the screen either side of its centre move apart by the factor, turn by the degrees
+        /// and shift by the screen vector: the transform gestures on the object and its parents follow them.
+        /// </summary>
+        public static void TwoFingers(string path, float factor, float degrees, Vector2 shift)
+        {
+            GameObject go = Find(path);
+            Vector2 c = ToScreen(new Vector2(0.5f, 0.5f)), r = new Vector2(Screen.width / 10f, 0);
+            double rad = degrees * Mathf.Deg2Rad;
+            Vector2 turned = new Vector2((float)Math.Cos(rad), (float)Math.Sin(rad)) * (r.x * factor);
+            var first = new TouchPoint(++s_NextId, c - r);
+            var second = new TouchPoint(++s_NextId, c + r);
+            foreach (Gesture g in Gestures(go)) g.Touch(first);
+            foreach (Gesture g in Gestures(go))
+                if (g is TouchScript.Gestures.TransformGestures.TransformGesture t)
+                {
+                    t.Move(first.Position, second.Position, c + shift - turned, c + shift + turned);
+                    Transform m = t.transform;
+                    Console.Out.WriteLine($"{m.name}: position {V(m.localPosition)}, rotation {V(m.localRotation.eulerAngles)}, scale {V(m.localScale)}");
+                }
         }
 
         /// <summary>Taps the object: press, then TapGesture.Tapped on each tap gesture whose tap count is reached.</summary>
@@ -107,6 +146,8 @@ namespace TouchScript
             return list;
         }
 
+        private static string V(Vector3 v) => FormattableString.Invariant($"({v.x:0.###} {v.y:0.###} {v.z:0.###})");
+
         private static Vector2 ToScreen(Vector2 n) => new Vector2(n.x * Screen.width, n.y * Screen.height);
 
         private static string[] Split(string arg, int min, string usage)
@@ -133,9 +174,21 @@ namespace TouchScript.Gestures
         public Vector2 NormalizedScreenPosition =>
             new Vector2(ScreenPosition.x / Math.Max(1, Screen.width), ScreenPosition.y / Math.Max(1, Screen.height));
 
+        [SerializeField] private bool useSendMessage;
+        [SerializeField] private GameObject sendMessageTarget;
+
+        /// <summary>Whether the gesture also sends its messages (OnTap, OnTransform…) to SendMessageTarget (default: its object).</summary>
+        public bool UseSendMessage { get => useSendMessage; set => useSendMessage = value; }
+        public GameObject SendMessageTarget { get => sendMessageTarget; set => sendMessageTarget = value; }
+
         internal virtual void Touch(TouchPoint touch)
         {
             ScreenPosition = touch.Position;
+        }
+
+        internal void Message(string name)
+        {
+            if (useSendMessage) (sendMessageTarget ? sendMessageTarget : gameObject).SendMessage(name, this, SendMessageOptions.DontRequireReceiver);
         }
     }
 
@@ -148,6 +201,7 @@ namespace TouchScript.Gestures
         internal void RaiseTapped(TouchPoint touch)
         {
             Tapped?.Invoke(this, EventArgs.Empty);
+            Message("OnTap");
         }
     }
 
@@ -159,6 +213,7 @@ namespace TouchScript.Gestures
         {
             base.Touch(touch);
             Pressed?.Invoke(this, EventArgs.Empty);
+            Message("OnPress");
         }
     }
 
@@ -186,12 +241,67 @@ namespace TouchScript.Gestures
             if (vector.magnitude / dpi * 2.54f < MinDistance) return;
             ScreenFlickVector = vector;
             Flicked?.Invoke(this, EventArgs.Empty);
+            Message("OnFlick");
         }
     }
 }
 
 namespace TouchScript.Gestures.TransformGestures
 {
-    /// <summary>Moves/rotates/scales its object with two-finger touches; the app names only its namespace.</summary>
-    public partial class TransformGesture : Gesture { }
+    /// <summary>
+    /// Moves, turns and scales with two fingers: each move gives the deltas its Type allows (position projected on the
+    /// plane through the object, or the near plane, facing the main camera, rotation about the camera's forward axis, scale as the ratio
+    /// of the fingers' distances) between TransformStarted and TransformCompleted; ApplyTransform puts them on a transform.
+    /// </summary>
+    public partial class TransformGesture : Gesture, ITransformGesture
+    {
+        [Flags]
+        public enum TransformType { Translation = 0x1, Rotation = 0x2, Scaling = 0x4 }
+
+        public TransformType Type { get; set; } = TransformType.Translation | TransformType.Rotation | TransformType.Scaling;
+        public Vector3 DeltaPosition { get; private set; }
+        public float DeltaRotation { get; private set; }
+        public float DeltaScale { get; private set; } = 1f;
+        public Vector3 RotationAxis { get; private set; } = Vector3.forward;
+
+        public event EventHandler<EventArgs> TransformStarted;
+        public event EventHandler<EventArgs> Transformed;
+        public event EventHandler<EventArgs> TransformCompleted;
+
+        /// <summary>Two fingers move from (a0, b0) to (a1, b1), screen pixels.</summary>
+        internal void Move(Vector2 a0, Vector2 b0, Vector2 a1, Vector2 b1)
+        {
+            TransformStarted?.Invoke(this, EventArgs.Empty);
+            Message("OnTransformStart");
+            Camera cam = Camera.main;
+            Vector2 from = b0 - a0, to = b1 - a1;
+            DeltaScale = (Type & TransformType.Scaling) != 0 && from.magnitude > 0 ? to.magnitude / from.magnitude : 1f;
+            DeltaRotation = (Type & TransformType.Rotation) != 0
+                ? (float)Math.Atan2(from.x * to.y - from.y * to.x, from.x * to.x + from.y * to.y) * Mathf.Rad2Deg : 0f;
+            RotationAxis = cam ? cam.transform.forward : Vector3.forward;
+            DeltaPosition = (Type & TransformType.Translation) != 0 ? World(cam, (a1 + b1) / 2) - World(cam, (a0 + b0) / 2) : Vector3.zero;
+            Transformed?.Invoke(this, EventArgs.Empty);
+            Message("OnTransform");
+            DeltaPosition = Vector3.zero;
+            DeltaRotation = 0f;
+            DeltaScale = 1f;
+            TransformCompleted?.Invoke(this, EventArgs.Empty);
+            Message("OnTransformComplete");
+        }
+
+        private Vector3 World(Camera cam, Vector2 screen)
+        {
+            if (!cam) return new Vector3(screen.x, screen.y, 0);
+            // Seen things lie beyond the near plane (the stand-in's targets sit at the camera).
+            float depth = Mathf.Max(Vector3.Dot(transform.position - cam.transform.position, cam.transform.forward), cam.nearClipPlane);
+            return cam.ScreenToWorldPoint(new Vector3(screen.x, screen.y, depth));
+        }
+
+        public void ApplyTransform(Transform target)
+        {
+            if (!Mathf.Approximately(DeltaScale, 1f)) target.localScale *= DeltaScale;
+            if (!Mathf.Approximately(DeltaRotation, 0f)) target.rotation = Quaternion.AngleAxis(DeltaRotation, RotationAxis) * target.rotation;
+            if (DeltaPosition != Vector3.zero) target.position += DeltaPosition;
+        }
+    }
 }
