@@ -146,6 +146,7 @@ namespace UnityStub
                     case Image i when i.IsVisible(): sb.Append(" [image ").Append(i.sprite != null ? i.sprite.name : "-").Append(']'); break;
                     case RawImage r when r.IsVisible(): sb.Append(" [raw image ").Append(r.texture != null ? r.texture.name : "-").Append(']'); break;
                     case Renderer m when m.enabled && m.sharedMaterial != null && m.sharedMaterial.mainTexture != null: sb.Append(" [texture ").Append(m.sharedMaterial.mainTexture.name).Append(']'); break;
+                    case AudioSource a when a.isPlaying: sb.Append(" (playing ").Append(a.clip != null ? a.clip.name : "-").Append(')'); break;
                     case Button b: sb.Append(b.IsInteractable() ? " (button)" : " (button, disabled)"); break;
                     case UnityEngine.UI.Toggle g: sb.Append(g.isOn ? " (toggle on)" : " (toggle off)"); break;
                     case InputField f: sb.Append(" (input)"); break;
