@@ -83,8 +83,11 @@ namespace TouchScript
             Vector2 turned = new Vector2((float)Math.Cos(rad), (float)Math.Sin(rad)) * (r.x * factor);
             var first = new TouchPoint(++s_NextId, c - r);
             var second = new TouchPoint(++s_NextId, c + r);
-            foreach (Gesture g in Gestures(go)) g.Touch(first);
-            foreach (Gesture g in Gestures(go))
+            List<Gesture> gestures = Gestures(go);
+            if (!gestures.Exists(g => g is TouchScript.Gestures.TransformGestures.TransformGesture))
+                throw new UnityStub.InputDevice.InputException($"nothing to move on '{path}'");
+            foreach (Gesture g in gestures) g.Touch(first);
+            foreach (Gesture g in gestures)
                 if (g is TouchScript.Gestures.TransformGestures.TransformGesture t)
                 {
                     t.Move(first.Position, second.Position, c + shift - turned, c + shift + turned);
