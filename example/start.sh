@@ -11,4 +11,4 @@ trap 'kill $SERVER 2>/dev/null' EXIT
 until (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null; do sleep 0.2; done
 export STUB_DATA="${STUB_DATA:-${TMPDIR:-/tmp}/ixvalin-data}"
 export STUB_HOSTS="${STUB_HOSTS:-api.ixvalin.example=127.0.0.1:$PORT;api.arplatform.example=127.0.0.1:$PORT;www.ixvalin.example=127.0.0.1:$PORT}"
-dotnet example/bin/Debug/net10.0/Example.dll
+dotnet example/bin/Debug/net10.0/Example.dll "$@"

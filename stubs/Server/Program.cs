@@ -80,6 +80,7 @@ namespace StubServer
                 builder.Logging.AddSimpleConsole().SetMinimumLevel(LogLevel.Information);
             var app = builder.Build();
             Api.Map(app, store);
+            Collections.Map(app, store);
             Content.Map(app, store, resources);
             app.StartAsync().GetAwaiter().GetResult();
             return new StubServerInstance(app, store, resources);

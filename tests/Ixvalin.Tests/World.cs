@@ -18,8 +18,8 @@ public static class World
 
     public static StubServerInstance Server => server.Value;
 
-    /// <summary>Resets the engine, points the app's hosts at the server stand-in (or at a closed port) and loads the scene.</summary>
-    public static void Start(bool online = true, Action beforeScene = null)
+    /// <summary>Resets the engine, points the app's hosts at the server stand-in (or at a closed port) and loads the scene (default the example's).</summary>
+    public static void Start(bool online = true, Action beforeScene = null, Action scene = null)
     {
         Player.Reset();
         PluginState.Reset();
@@ -27,7 +27,7 @@ public static class World
         Settings.Data = Path.Combine(Path.GetTempPath(), "ixvalin-tests", Guid.NewGuid().ToString("N"));
         Settings.Hosts = Settings.ParseHosts(online ? Server.HostsSetting : string.Join(";", Array.ConvertAll(StubServerHost.Hosts, h => h + "=127.0.0.1:9")));
         beforeScene?.Invoke();
-        AppScene.Build();
+        (scene ?? AppScene.Build)();
     }
 
     /// <summary>Steps frames until the condition holds; fails the test after the timeout.</summary>

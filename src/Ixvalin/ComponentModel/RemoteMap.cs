@@ -47,7 +47,7 @@ namespace Ixvalin.ComponentModel
 			}).ToArray();
 			map.Albums = (json["albums"] ?? new JArray()).Select(a => new Album {
 				Title = (string)a["title"],
-				Cover = (string)a["cover"],
+				Cover = map.Host + (string)a["cover"],
 				File = (string)a["file"],
 				Version = (string)a["version"] ?? string.Empty,
 				Collection = a["collection"] == null ? new Dictionary<string, string>()

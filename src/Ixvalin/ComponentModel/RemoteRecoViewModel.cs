@@ -31,6 +31,12 @@ namespace Ixvalin.ComponentModel
 
         private RemoteMap _map;
 
+        protected override void Awake()
+        {
+            base.Awake();
+            this.VuforiaMode = VuforiaMode.Remote;
+        }
+
         protected override IEnumerator OnSwitchCamera()
         {
             if (!this.Initialized)
