@@ -52,9 +52,10 @@ public static partial class AppScene
         Set(item, "_list", UI("Images", itemObject.transform, 1080, 1600, typeof(VerticalLayoutGroup)).GetComponent<VerticalLayoutGroup>());
         ButtonUI("Close", itemObject.transform, "Close").onClick.AddPersistentListener(item, "Hide");
 
-        // Comments of the recognised target, under the tracked screen.
-        GameObject commentsObject = UI("Comments", GameObject.Find("Canvas/Tracked").transform, 1080, 800, typeof(CommentsViewModel), typeof(Comments));
-        Comments comments = commentsObject.GetComponent<Comments>();
+        // Comments of the recognised target: the shell's comments view model, under the tracked screen, with its view.
+        GameObject commentsObject = GameObject.Find("Comments");
+        commentsObject.transform.SetParent(GameObject.Find("Canvas/Tracked").transform, false);
+        Comments comments = commentsObject.AddComponent<Comments>();
         Set(comments, "_list", UI("List", commentsObject.transform, 1080, 600, typeof(VerticalLayoutGroup)).GetComponent<VerticalLayoutGroup>());
         Text row = Text<Text>("Item", commentsObject.transform);
         row.gameObject.SetActive(false);

@@ -195,8 +195,9 @@ public static partial class AppScene
         refresh.onClick.AddPersistentListener(browser, "Reload");
         ButtonUI("Close", browserHeader.transform, "Close").onClick.AddPersistentListener(browser, "CloseWebBrowser");
 
-        // Target side: the bookmark list and the full-screen player.
+        // Target side: the bookmark list, comments and the full-screen player.
         new GameObject("Bookmarks", typeof(BookmarkListViewModel));
+        new GameObject("Comments", typeof(CommentsViewModel));
         new GameObject("FullScreenPlayer", typeof(FullScreenPlayerViewModel));
 
         RegisterWebPrefabs();
@@ -206,7 +207,6 @@ public static partial class AppScene
     private static void BuildCloudReco()
     {
         GameObject.Find("ARCamera").AddComponent<CloudRecoViewModel>();
-        new GameObject("Comments", typeof(CommentsViewModel));
     }
 
     /// <summary>The prefabs the views load from Resources/Views.</summary>

@@ -46,6 +46,7 @@ public class CollectionsTests
         World.Until(() => Albums.Length == 2, "the catalogue");
         Assert.Equal(new[] { "Animals", "Plants" }, Albums.Select(a => a.Item.Title));
         Assert.All(Albums, a => Assert.Equal(AlbumState.Downloadable, a.State));
+        World.Until(() => World.Find(Animals).GetComponent<RawImage>().texture != null, "the cover");
         World.Do("click " + Animals);
         World.Until(() => Albums[0].State == AlbumState.UpToDate, "the download");
         Assert.True(File.Exists(Path.Combine(Remote, "animals", "animals.xml")));
