@@ -33,7 +33,6 @@ public class CollectionsTests
 
     private static void Scan(string target)
     {
-        World.Do("click Canvas/Tracked/Header/Close");
         World.Do("click Canvas/Root/Dock/Scan");
         World.Until(() => GameObject.Find("ARCamera").GetComponent<RemoteRecoViewModel>().Initialized, "the data sets");
         World.Do("show " + target);
