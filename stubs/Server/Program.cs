@@ -89,6 +89,7 @@ namespace StubServer
                     store.Save();
             });
             Api.Map(app, store);
+            Collections.Map(app, store);
             Content.Map(app, store, resources);
             app.StartAsync().GetAwaiter().GetResult();
             return new StubServerInstance(app, store, resources);
