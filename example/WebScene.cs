@@ -279,5 +279,18 @@ public static partial class AppScene
         Set(bookmarkView, "_datetime", Text<Text>("Date", bookmark.transform));
         ButtonUI("Preview", bookmark.transform, "Preview").onClick.AddPersistentListener(bookmarkView, "Preview");
         Prefabs.Register("Views/Bookmark", bookmark);
+
+        GameObject videoPlayer = Prefabs.New("VideoPlayer");
+        videoPlayer.AddComponent<RectTransform>();
+        videoPlayer.AddComponent<RawImage>();
+        Set(videoPlayer.AddComponent<VideoPlayer>(), "_toggle", Text<Image>("Play", videoPlayer.transform));
+        Prefabs.Register("Views/VideoPlayer", videoPlayer);
+
+        GameObject audioPlayer = Prefabs.New("AudioPlayer");
+        audioPlayer.AddComponent<RectTransform>();
+        AudioPlayer audioView = audioPlayer.AddComponent<AudioPlayer>();
+        Set(audioView, "_toggle", Text<Image>("Play", audioPlayer.transform));
+        Set(audioView, "_foreground", Text<Text>("Text", audioPlayer.transform));
+        Prefabs.Register("Views/AudioPlayer", audioPlayer);
     }
 }

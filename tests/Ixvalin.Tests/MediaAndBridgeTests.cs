@@ -57,6 +57,8 @@ public class MediaAndBridgeTests
         Assert.True(audio.isPlaying);
         World.Do("tap " + Media + "Audio");
         Assert.False(audio.isPlaying);
+        Assert.True(World.Find(Media + "Audio/Play").GetComponent<Image>().enabled);
+        Assert.Equal("A tune", World.Find(Media + "Audio/Text").GetComponent<Text>().text);
     }
 
     [Fact]

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Ixvalin.ComponentModel;
 using System.Threading;
 using StubServer;
 using UnityEngine;
@@ -22,6 +24,10 @@ public static class World
     public static void Start(bool online = true, Action beforeScene = null, Action scene = null)
     {
         Player.Reset();
+        // Each test is a new run of the app: the view models' shared (static) state starts anew, as in a new process.
+        foreach (Type t in new[] { typeof(ApplicationViewModel), typeof(VuforiaViewModel), typeof(TargetViewModel) })
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (!f.IsInitOnly && !f.IsLiteral) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
         PluginState.Reset();
         PluginState.Init();
         Settings.Data = Path.Combine(Path.GetTempPath(), "ixvalin-tests", Guid.NewGuid().ToString("N"));

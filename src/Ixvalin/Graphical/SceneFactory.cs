@@ -127,8 +127,8 @@ namespace Ixvalin.Graphical
 								yield break;
 							}
 						}
-						go.AddComponent<RawImage>();
-						var video = go.AddComponent<VideoPlayerViewModel>();
+						go = Player(go, type);
+						var video = go.GetComponent<VideoPlayerViewModel>();
 						// The player draws its frames on the element's image.
 						video.GetComponent<MediaPlayerCtrl>().m_TargetMaterial = new[] { go };
 						video.Load(file, autoplay, loop);
@@ -140,7 +140,8 @@ namespace Ixvalin.Graphical
 								Debug.LogError(www.error);
 								yield break;
 							}
-							var audio = go.AddComponent<AudioPlayerViewModel>();
+							go = Player(go, type);
+							var audio = go.GetComponent<AudioPlayerViewModel>();
 							audio.Foreground = (string)element["text"];
 							audio.Load(www.audioClip, autoplay, loop);
 						}
@@ -187,6 +188,18 @@ namespace Ixvalin.Graphical
 			if (ProgressChanged != null) {
 				ProgressChanged(progress);
 			}
+		}
+
+		/// <summary>
+		/// A player element is made from its view's prefab (Views/VideoPlayer, Views/AudioPlayer), in the
+		/// place of the plain element object.
+		/// </summary>
+		private static GameObject Player(GameObject element, ElementType type)
+		{
+			var go = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Views/" + type + "Player"), element.transform.parent, false);
+			go.name = element.name;
+			Object.Destroy(element);
+			return go;
 		}
 
 		private static T Parse<T>(JToken token) where T : struct
