@@ -21,9 +21,7 @@ public class MediaAndBridgeTests
         World.Start();
         Player.Step();
         World.Until(() => Tracked.ApplicationState == ApplicationState.Loaded, "Loaded");
-        World.Do("click Canvas/Root/Dock/Scan");
-        World.Do("show " + target);
-        World.Until(() => Tracked.TargetState == TargetState.Loaded, target + " loaded");
+        World.Scan(target);
     }
 
     private static string Status => World.Find(Stream + "/Status").GetComponent<Text>().text;

@@ -14,13 +14,12 @@ public class RecognisedContentTests
 
     private static Transform Scene => Tracked.CurrentTrackable ? Tracked.CurrentTrackable.transform.Find("TwoDScene") : null;
 
-    private static void Scan(string target)
+    private static void Scan(string target, Action before = null)
     {
         World.Start();
         World.Until(() => Tracked.ApplicationState == ApplicationState.Loaded, "Loaded");
-        World.Do("click Canvas/Root/Dock/Scan");
-        World.Do("show " + target);
-        World.Until(() => Tracked.TargetState == TargetState.Loaded, target + " loaded");
+        before?.Invoke();
+        World.Scan(target);
     }
 
     [Fact]
@@ -35,10 +34,12 @@ public class RecognisedContentTests
             // The album list is reached through the thumb menu, which shows in Cloud mode only.
             Assert.Equal(VuforiaMode.Cloud, Tracked.VuforiaMode);
             World.Do("click Canvas/Tracked/SubHeader/ThumbMenu/Albums");
+            World.Until(() => World.Find("Canvas/Tracked/List/Group").transform.childCount == 2, "the albums");
             World.Do("click Canvas/Tracked/List/Group/Album(Clone)#2/Button");
             World.Until(() => Scene && Scene.Find("Video") && Scene.Find("Video").GetComponent<VideoPlayerViewModel>()
                 && Tracked.TargetState == TargetState.Loaded, "the second album's video");
             World.Do("click Canvas/Tracked/SubHeader/ThumbMenu/Albums");
+            World.Until(() => World.Find("Canvas/Tracked/List/Group").transform.childCount == 2, "the albums");
             World.Do("click Canvas/Tracked/List/Group/Album(Clone)#1/Button");
             World.Until(() => Scene && Scene.Find("Image"), "the first album's image");
         }
@@ -52,7 +53,8 @@ public class RecognisedContentTests
     [Fact]
     public void A_tapped_OpenUrl_element_opens_the_browser_and_the_back_key_on_its_first_page_closes_it()
     {
-        Scan("poster01");
+        // The launcher's chain starts the camera too: the browser pauses it once the chain has.
+        Scan("poster01", () => World.Until(() => UnityEngine.Object.FindObjectsOfType<IxvaLin.App.TargetHandler>().Length > 0, "the launcher's chain"));
         WebBrowserViewModel browser = World.Find("Canvas/WebBrowser").GetComponent<WebBrowserViewModel>();
         Func<string, bool> shown = page => World.Find("Canvas/WebBrowser").GetComponent<UniWebView>() is UniWebView view
             && view.IsShowing && !view.IsLoading && view.url == Pages + page;

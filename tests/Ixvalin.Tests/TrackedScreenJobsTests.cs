@@ -60,17 +60,10 @@ public class TrackedScreenJobsTests
         World.Do("click Canvas/OverlayMenu/" + button);
     }
 
-    private static void Scan(string target)
-    {
-        World.Do("click Canvas/Root/Dock/Scan");
-        World.Do("show " + target);
-        World.Until(() => Tracked.TargetState == TargetState.Loaded, target + " loaded");
-    }
-
     [Fact]
     public void A_capture_is_saved_with_the_toast_shared_to_the_outbox_and_discarded() => Run(() =>
     {
-        Scan("poster01");
+        World.Scan("poster01");
         World.Do("click Canvas/Tracked/Footer/Capture");
         World.Until(() => Alpha("Canvas/Tracked/Preview") == 1, "the preview");
         Assert.Same(Capture.Screenshot, World.Find(P + "Image").GetComponent<RawImage>().texture);
@@ -92,7 +85,7 @@ public class TrackedScreenJobsTests
     public void A_recording_is_saved_and_shared_as_the_link_of_its_upload() => Run(() =>
     {
         int videos = Server(s => s.Videos.Count);
-        Scan("poster01");
+        World.Scan("poster01");
         World.Do("toggle Canvas/Tracked/Footer/Record on");
         World.Until(() => Tracked.IsRecording, "recording");
         Player.Run(30);

@@ -64,13 +64,6 @@ public class WebJobsTests
         World.Do($"click {screen}/Send");
     }
 
-    private static void Scan(string target)
-    {
-        World.Do("click Canvas/Root/Dock/Scan");
-        World.Do("show " + target);
-        World.Until(() => Tracked.TargetState == TargetState.Loaded, target + " loaded");
-    }
-
     [Fact]
     public void Sign_up_registers_the_user_and_shows_SignUpComplete() => Run(() =>
     {
@@ -107,7 +100,7 @@ public class WebJobsTests
     [Fact]
     public void Recording_the_tracked_screen_leaves_a_video_in_the_cache() => Run(() =>
     {
-        Scan("poster01");
+        World.Scan("poster01");
         World.Do("toggle Canvas/Tracked/Footer/Record on");
         World.Until(() => Tracked.IsRecording, "recording");
         Player.Run(30);
@@ -147,7 +140,7 @@ public class WebJobsTests
     [Fact]
     public void A_cloud_target_is_searched_and_its_scene_built_under_it() => Run(() =>
     {
-        Scan("poster01");
+        World.Scan("poster01");
         Transform scene = Tracked.CurrentTrackable.transform.Find("TwoDScene");
         Assert.NotNull(scene.Find("Image").GetComponent<RawImage>().texture);
         Assert.Equal("Orange poster", scene.Find("Text").GetComponent<Text>().text);
@@ -160,7 +153,7 @@ public class WebJobsTests
     public void Bookmark_asks_to_sign_in_then_adds_and_removes_the_target() => Run(() =>
     {
         Func<int> marks = () => Server(s => s.Bookmarks.Count(b => b.uuid == 2 && b.iuid == 101));
-        Scan("poster01");
+        World.Scan("poster01");
         World.Do("toggle Canvas/Tracked/Header/Bookmark on");
         World.Until(() => Alpha("Canvas/SignInPopup") == 1, "the sign-in popup");
         Assert.False(Bookmark.isOn);
@@ -182,7 +175,7 @@ public class WebJobsTests
         Enter(A + "SignIn", "demo", "demo1234");
         World.Until(() => list.Bookmarks != null, "demo's bookmarks");
         Assert.Equal("1 101 Orange poster", string.Join(";", list.Bookmarks.Select(b => $"{b.buid} {b.iuid} {b.name}")));
-        Scan("poster01");
+        World.Scan("poster01");
         Assert.True(Bookmark.isOn);
         var added = new StubServer.Bookmark { buid = 900, uuid = 1, iuid = 103, meta = "{}", date = DateTime.Now };
         Server(s => { s.Bookmarks.Add(added); return 0; });
@@ -291,7 +284,7 @@ public class WebJobsTests
     [Fact]
     public void SceneFactory_builds_Unity_bundles_and_refuses_ThreeJs() => Run(() =>
     {
-        Scan("poster02");
+        World.Scan("poster02");
         Transform model = Tracked.CurrentTrackable.transform.Find("Page1Model(Clone)");
         Assert.NotNull(model.GetComponent<UnitySceneViewModel>());
         ImageSearchData threeJs = new ImageSearchData

@@ -42,6 +42,14 @@ public static class World
         Assert.True(Player.RunUntil(condition, seconds), "timed out waiting for: " + what);
     }
 
+    /// <summary>Scan (the dock's button) and hold a cloud target to the camera until its content is loaded.</summary>
+    public static void Scan(string target)
+    {
+        Do("click Canvas/Root/Dock/Scan");
+        Do("show " + target);
+        Until(() => Find("Canvas/Tracked").GetComponent<TrackedViewModel>().TargetState == TargetState.Loaded, target + " loaded");
+    }
+
     public static GameObject Find(string path) => GameObject.Find(path);
 
     public static void Do(string line) => Assert.True(InputDevice.Execute(line), line);
