@@ -19,24 +19,13 @@ public class AppJobsTests
 {
     private readonly List<Event> events = new List<Event>();
 
-    private void Record(Event e) => events.Add(e);
-
     private bool Seen(string name) => events.Any(e => e.Name == name);
 
-    private void Run(System.Action test)
+    private void Run(System.Action test) => World.Recording(events, () =>
     {
-        EventCenter.EventHandler += Record;
-        try
-        {
-            World.Start();
-            World.Until(() => Seen("TargetTracker/Started"), "TargetTracker started");
-            test();
-        }
-        finally
-        {
-            EventCenter.EventHandler -= Record;
-        }
-    }
+        World.UntilTracking(events);
+        test();
+    });
 
     /// <summary>Target 1's content is loaded: its manager is idle and holds the model under the content object the loader named for the image.</summary>
     private static bool ModelLoaded()

@@ -17,24 +17,13 @@ public class ArContentTests
 {
     private readonly List<Event> events = new List<Event>();
 
-    private void Record(Event e) => events.Add(e);
-
     private int Count(string name) => events.Count(e => e.Name == name);
 
-    private void Run(System.Action test, System.Action beforeScene = null)
+    private void Run(System.Action test, System.Action beforeScene = null) => World.Recording(events, () =>
     {
-        EventCenter.EventHandler += Record;
-        try
-        {
-            World.Start(beforeScene: beforeScene);
-            World.Until(() => Count("TargetTracker/Started") > 0, "TargetTracker started");
-            test();
-        }
-        finally
-        {
-            EventCenter.EventHandler -= Record;
-        }
-    }
+        World.UntilTracking(events);
+        test();
+    }, beforeScene: beforeScene);
 
     private static ARObjectManager Manager(int id) => Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == id);
 

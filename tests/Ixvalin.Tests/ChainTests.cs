@@ -13,25 +13,11 @@ public class ChainTests
 {
     private readonly List<Event> events = new List<Event>();
 
-    private void Record(Event e) => events.Add(e);
-
     private List<string> Names => events.Select(e => e.Name).ToList();
 
-    private void Run(System.Action test, bool online = true, System.Action beforeScene = null)
-    {
-        EventCenter.EventHandler += Record;
-        try
-        {
-            World.Start(online, beforeScene);
-            test();
-        }
-        finally
-        {
-            EventCenter.EventHandler -= Record;
-        }
-    }
+    private void Run(System.Action test, bool online = true, System.Action beforeScene = null) => World.Recording(events, test, online, beforeScene);
 
-    private void UntilTracking() => World.Until(() => Names.Contains("TargetTracker/Started"), "TargetTracker started");
+    private void UntilTracking() => World.UntilTracking(events);
 
     [Fact]
     public void Chain_runs_in_order_and_downloads_the_data() => Run(() =>

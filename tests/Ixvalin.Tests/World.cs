@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Ixvalin.ComponentModel;
 using System.Threading;
@@ -35,6 +37,26 @@ public static class World
         beforeScene?.Invoke();
         (scene ?? AppScene.Build)();
     }
+
+    /// <summary>Starts the app (as <see cref="Start"/>) with the events of the IxvaLin family recorded into <paramref name="events"/>, runs the test, then stops recording.</summary>
+    public static void Recording(List<IxvaLin.Core.Event.Event> events, Action test, bool online = true, Action beforeScene = null)
+    {
+        Action<IxvaLin.Core.Event.Event> record = events.Add;
+        IxvaLin.Core.Event.EventCenter.EventHandler += record;
+        try
+        {
+            Start(online, beforeScene);
+            test();
+        }
+        finally
+        {
+            IxvaLin.Core.Event.EventCenter.EventHandler -= record;
+        }
+    }
+
+    /// <summary>Steps frames until the recorded events show the launcher's chain has started TargetTracker.</summary>
+    public static void UntilTracking(List<IxvaLin.Core.Event.Event> events) =>
+        Until(() => events.Any(e => e.Name == "TargetTracker/Started"), "TargetTracker started");
 
     /// <summary>Steps frames until the condition holds; fails the test after the timeout.</summary>
     public static void Until(Func<bool> condition, string what, float seconds = 60)
