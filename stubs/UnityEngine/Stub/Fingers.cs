@@ -73,13 +73,8 @@ namespace UnityStub
             if (w.Length >= 2 + more && float.TryParse(w[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
                 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
                 return (new Vector2(x * Screen.width, y * Screen.height), w.Skip(2).ToArray());
-            string path = w.Length > 0 ? w[0] : "";
-            if (args.StartsWith("\"") && args.IndexOf('"', 1) > 0)
-            {
-                path = args.Substring(1, args.IndexOf('"', 1) - 1);
-                w = args.Substring(path.Length + 2).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            }
-            else w = w.Skip(1).ToArray();
+            var (path, tail) = InputDevice.SplitPath(args.Trim());
+            w = tail.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (path.Length == 0 || w.Length < more) throw new InputDevice.InputException("usage: " + usage);
             Transform t = InputDevice.Resolve(path).transform;
             Camera cam = Camera.main;
