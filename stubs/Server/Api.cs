@@ -39,10 +39,9 @@ namespace StubServer
             app.MapGet("/cydaria/comments", (HttpRequest req) => GetComments(store, req.Query["target"]));
             app.MapPost("/cydaria/comments", async (HttpRequest req) =>
                 PostComment(store, req.Query["target"], req.Headers["X-Device"].ToString(), await Fields(req)));
-            // videos: with a token (artools) or anonymous (cydaria); the stored bytes are served under /videos/
+            // videos: with a token (artools) or anonymous (cydaria)
             app.MapPost("/artools/videos", async (HttpRequest req) => await UploadVideo(store, req, req.Query["token"].ToString()));
             app.MapPost("/cydaria/videos", async (HttpRequest req) => await UploadVideo(store, req, null));
-            app.MapGet("/videos/{name}", (string name) => GetVideo(store, name));
         }
 
         private static readonly JsonSerializerOptions JsonOptions =
@@ -431,21 +430,6 @@ namespace StubServer
             // Embedded: a page that plays the video; otherwise the file itself.
             string href = req.Scheme + "://" + req.Host + "/videos/" + video.id + (embeded ? string.Empty : ".mp4");
             return Json(new JsonObject { ["embeded"] = embeded, ["href"] = href });
-        }
-
-        private static IResult GetVideo(Store store, string name)
-        {
-            int id;
-            bool file = name.EndsWith(".mp4", StringComparison.OrdinalIgnoreCase);
-            Video video;
-            lock (store.Sync)
-                video = int.TryParse(file ? name.Substring(0, name.Length - 4) : name, out id) ? store.Videos.FirstOrDefault(v => v.id == id) : null;
-            if (video == null)
-                return Results.NotFound();
-            if (file)
-                return Results.Bytes(video.data, video.contentType);
-            return Results.Content("<!DOCTYPE html><html><body><video controls src=\"/videos/" + video.id
-                                   + ".mp4\"></video></body></html>", "text/html");
         }
     }
 }

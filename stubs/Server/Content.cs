@@ -1,5 +1,5 @@
 // Stand-in for the app's content server (www.ixvalin.example): the resource list (.resources.arx XML), the data files
-// under android/ and universal/, and the crash-report endpoint; plus the licence/registration server, which always refuses.
+// under android/ and universal/, and the crash-report endpoint.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,21 +37,6 @@ namespace StubServer
             app.MapGet("/content/{app}/android/{**path}", (string path) => File(Path.Combine(root, "android"), path));
             app.MapGet("/content/{app}/universal/{**path}", (string path) => File(Path.Combine(root, "universal"), path));
             app.MapPost("/content/{app}/crashreport", async (HttpRequest req) => await Crash(store, req));
-            // Licence/registration server: no device is ever validated or registered.
-            app.MapPost("/content/app/php/app.php", async (HttpRequest req) =>
-            {
-                var body = await Api.Body(req);
-                lock (store.Sync)
-                    store.RegistrationAttempts.Add(body);
-                return Results.Text("refused", "text/plain", Encoding.UTF8, 403);
-            });
-            // Crash reports posted to another path are known by their headers (id, bundleIdentifier).
-            app.MapFallback(async (HttpContext ctx) =>
-            {
-                if (HttpMethods.IsPost(ctx.Request.Method) && ctx.Request.Headers.ContainsKey("bundleIdentifier"))
-                    return await Crash(store, ctx.Request);
-                return Results.NotFound();
-            });
         }
 
         /// <summary>Reads data/content/resources.json and fills in each file's MD5 hash; entries without a file are dropped.</summary>

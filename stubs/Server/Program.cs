@@ -1,5 +1,5 @@
 // Stand-in for the app's web servers: one ASP.NET Core program on 127.0.0.1 answering every host the app names
-// (api.ixvalin.example, api.arplatform.example, www.ixvalin.example, www.registration.example), routed by path.
+// (api.ixvalin.example, api.arplatform.example and www.ixvalin.example), routed by path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,7 +52,7 @@ namespace StubServer
         /// <summary>The hosts the app's code names.</summary>
         public static readonly string[] Hosts =
         {
-            "api.ixvalin.example", "api.arplatform.example", "www.ixvalin.example", "www.registration.example"
+            "api.ixvalin.example", "api.arplatform.example", "www.ixvalin.example"
         };
 
         /// <summary>Folder with seed/ and content/: the data/ copied beside the server assembly.</summary>

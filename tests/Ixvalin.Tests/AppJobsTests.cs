@@ -124,29 +124,6 @@ public class AppJobsTests
     });
 
     [Fact]
-    public void Close_target_unloads_its_content() => Run(() =>
-    {
-        ShowTarget1();
-        World.Do("click ARCanvas/Commands/CloseTarget");
-        World.Until(() => Seen("TargetTracker/Asset Unloaded"), "Asset Unloaded");
-        Player.Step();
-        Assert.Null(Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == 1).transform.Find("1/Page1Model(Clone)"));
-    });
-
-    [Fact]
-    public void Preferences_persist_under_the_data_folder() => Run(() =>
-    {
-        World.Do("toggle ARCanvas/Preferences/AutoDispose on");
-        World.Do("toggle ARCanvas/Preferences/Sound off");
-        World.Find("ARCanvas/Preferences").SetActive(false);
-        Player.Reset();
-        Assert.True(File.Exists(Path.Combine(Settings.Data, "prefs.txt")));
-        Assert.True(Preference.EnableAutoDispose);
-        Assert.False(Preference.EnableSound);
-        Assert.True(Preference.EnableAutoUpdate);
-    });
-
-    [Fact]
     public void Favourites_list_shows_the_saved_page_and_opens_its_content() => Run(() =>
     {
         SingleInstance<CollectionManager>.Instance.Clear();

@@ -49,7 +49,7 @@ public class ChainTests
     {
         UntilTracking();
         events.Clear();
-        EventCenter.RaiseEvent(this, "UserActions/Start DataUpdater");
+        World.Do("click ARCanvas/Preferences/UpdateData");
         World.Until(() => Player.QuitRequested, "the app quits");
         Assert.Contains("DataUpdater/Started", Names);
         Assert.DoesNotContain("VuforiaLauncher/Started", Names);
@@ -87,15 +87,22 @@ public class ChainTests
     });
 
     [Fact]
-    public void With_auto_update_off_the_update_waits_for_the_user() => Run(() =>
+    public void Auto_update_turned_off_on_one_start_makes_the_next_wait_for_the_user()
     {
-        World.Until(() => Names.Contains("VersionChecker/Started"), "VersionChecker");
-        Player.Run(60);
-        Assert.DoesNotContain("DataUpdater/Started", Names);
-        World.Do("click ARCanvas/Commands/AllowUpdate");
-        UntilTracking();
-        Assert.Contains("DataUpdater/Finished", Names);
-    }, beforeScene: () => IxvaLin.App.Preference.EnableAutoUpdate = false);
+        World.Start(online: false);
+        string data = Settings.Data;
+        World.Do("toggle ARCanvas/Preferences/AutoUpdate off");
+        World.Do("quit");
+        Run(() =>
+        {
+            World.Until(() => Names.Contains("VersionChecker/Started"), "VersionChecker");
+            Player.Run(60);
+            Assert.DoesNotContain("DataUpdater/Started", Names);
+            World.Do("click ARCanvas/Commands/AllowUpdate");
+            UntilTracking();
+            Assert.Contains("DataUpdater/Finished", Names);
+        }, beforeScene: () => Settings.Data = data);
+    }
 
     private static bool Reported(string text)
     {
@@ -106,12 +113,16 @@ public class ChainTests
     public void An_exception_is_reported_to_the_server_only_when_the_user_helps_improve() => Run(() =>
     {
         UntilTracking();
+        int frames = 0;
         Debug.LogException(new System.InvalidOperationException("reported crash"));
-        World.Until(() => Reported("InvalidOperationException: reported crash"), "crash report on the server");
+        World.Until(() => { frames++; return Reported("InvalidOperationException: reported crash"); }, "crash report on the server");
         World.Do("toggle ARCanvas/Preferences/HelpImprove off");
         Debug.LogException(new System.InvalidOperationException("private crash"));
-        Player.Run(30);
-        System.Threading.Thread.Sleep(500);
+        // The frames a report's send takes, then a later report's send: a report of the private crash would be in by then.
+        Player.Run(frames);
+        World.Do("toggle ARCanvas/Preferences/HelpImprove on");
+        Debug.LogException(new System.InvalidOperationException("later crash"));
+        World.Until(() => Reported("InvalidOperationException: later crash"), "the later report");
         Assert.False(Reported("InvalidOperationException: private crash"));
     });
 }

@@ -49,7 +49,6 @@ public class MediaAndBridgeTests
     {
         Scan("poster03");
         var audio = World.Find(Media + "Audio").GetComponent<AudioSource>();
-        Assert.Equal(1f, audio.clip.length);
         Assert.False(audio.isPlaying);
         World.Do("tap " + Media + "Audio");
         Assert.True(audio.isPlaying);

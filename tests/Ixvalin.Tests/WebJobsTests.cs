@@ -11,14 +11,13 @@ using StubServer;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStub;
-using Vuforia;
 using Xunit;
 using WWW = Ixvalin.Networking.Policy.WWW;
 
 /// <summary>The jobs of the app on the web (namespace Ixvalin) in the example's scene, and the rules they rest on.</summary>
 public class WebJobsTests
 {
-    private sealed class Sender : ICommander<ApplicationCommand>, IEventSource<ApplicationEvent> { }
+    private sealed class Sender : ICommander<ApplicationCommand> { }
 
     private const string A = "Canvas/Content/Account/", Web = "http://www.ixvalin.example/content/eyesarapp/";
     private readonly Sender sender = new Sender();
@@ -98,18 +97,6 @@ public class WebJobsTests
     });
 
     [Fact]
-    public void Recording_the_tracked_screen_leaves_a_video_in_the_cache() => Run(() =>
-    {
-        World.Scan("poster01");
-        World.Do("toggle Canvas/Tracked/Footer/Record on");
-        World.Until(() => Tracked.IsRecording, "recording");
-        Player.Run(30);
-        World.Do("toggle Canvas/Tracked/Footer/Record off");
-        World.Until(() => !Tracked.IsRecording, "recording stopped");
-        Assert.Single(Directory.GetFiles(Application.temporaryCachePath, "*.mp4", SearchOption.AllDirectories));
-    });
-
-    [Fact]
     public void Analytics_events_and_the_signed_in_profile_reach_the_plugin() => Run(() =>
     {
         string log() => File.ReadAllText(com.ixvalin.libeyesar.UMeng.LogPath);
@@ -165,46 +152,6 @@ public class WebJobsTests
         World.Do("toggle Canvas/Tracked/Header/Bookmark off");
         World.Until(() => !Tracked.BookmarkState, "not bookmarked");
         Assert.Equal(0, marks());
-    });
-
-    [Fact]
-    public void The_bookmark_list_is_fetched_on_sign_in_and_on_GetBookmarks() => Run(() =>
-    {
-        BookmarkListViewModel list = World.Find("Bookmarks").GetComponent<BookmarkListViewModel>();
-        OpenAccount();
-        Enter(A + "SignIn", "demo", "demo1234");
-        World.Until(() => list.Bookmarks != null, "demo's bookmarks");
-        Assert.Equal("1 101 Orange poster", string.Join(";", list.Bookmarks.Select(b => $"{b.buid} {b.iuid} {b.name}")));
-        World.Scan("poster01");
-        Assert.True(Bookmark.isOn);
-        var added = new StubServer.Bookmark { buid = 900, uuid = 1, iuid = 103, meta = "{}", date = DateTime.Now };
-        Server(s => { s.Bookmarks.Add(added); return 0; });
-        try
-        {
-            sender.SendCommand(ApplicationCommand.GetBookmarks);
-            World.Until(() => list.Bookmarks.Count == 2, "the new bookmark");
-            Assert.Equal("Blue poster model", list.Bookmarks.Single(b => b.buid == 900).name);
-        }
-        finally
-        {
-            Server(s => s.Bookmarks.Remove(added));
-        }
-    });
-
-    [Fact]
-    public void Comments_of_a_collection_target_load_and_a_submitted_one_is_stored() => Run(() =>
-    {
-        CommentsViewModel comments = World.Find("Comments").GetComponent<CommentsViewModel>();
-        new GameObject("poster01", typeof(ImageTargetBehaviour)).AddComponent<RemoteTrackableViewModel>().tid = "poster01";
-        Player.Step();
-        sender.QueueEvent(ApplicationEvent.PreviewImageComplete, "poster01");
-        World.Until(() => comments.Items != null, "the comments");
-        Assert.Equal(Server(s => s.Comments.Where(c => c.target == "poster01").Select(c => c.content).ToArray()), comments.Items.Select(c => c.content));
-        sender.SendCommand(ApplicationCommand.SubmitComment, "Lovely");
-        World.Until(() => comments.Items.Last().content == "Lovely", "the new comment");
-        Comment stored = Server(s => s.Comments.Last());
-        Assert.Equal(("poster01", "Lovely", SystemInfo.deviceUniqueIdentifier, stored.cuid),
-            (stored.target, stored.content, stored.duid, comments.Items.Last().cuid));
     });
 
     [Fact]

@@ -315,11 +315,6 @@ namespace UnityEngine
             float t = orthographic ? orthographicSize : (float)Math.Tan(m_FieldOfView * Mathf.Deg2Rad / 2) * c.z;
             return t == 0 ? new Vector3(0.5f, 0.5f, c.z) : new Vector3((c.x / (t * aspect) + 1) / 2, (c.y / t + 1) / 2, c.z);
         }
-        public Vector3 WorldToScreenPoint(Vector3 w)
-        {
-            Vector3 v = WorldToViewportPoint(w);
-            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-        }
     }
 
     public partial class Canvas : Behaviour

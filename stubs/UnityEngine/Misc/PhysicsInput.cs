@@ -209,22 +209,18 @@ namespace UnityEngine
             return b;
         }
 
-        public string[] GetAllAssetNames() => m_Assets.Select(a => ("assets/" + a + ".prefab").ToLowerInvariant()).ToArray();
         public string[] GetAllScenePaths() => m_Scenes.Select(s => "Assets/" + s + ".unity").ToArray();
-        public bool Contains(string name) => Find(name) != null;
         private string Find(string name) =>
             m_Assets.FirstOrDefault(a => string.Equals(a, name, StringComparison.OrdinalIgnoreCase)
                 || string.Equals(("assets/" + a + ".prefab"), name, StringComparison.OrdinalIgnoreCase)
                 || string.Equals(Path.GetFileNameWithoutExtension(name), a, StringComparison.OrdinalIgnoreCase));
 
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(GameObject));
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
         public Object LoadAsset(string name, Type type)
         {
             string asset = Find(name);
             return asset == null ? null : Make(asset, type);
         }
-        public Object[] LoadAllAssets() => m_Assets.Select(a => Make(a, typeof(GameObject))).ToArray();
         public T[] LoadAllAssets<T>() where T : Object => m_Assets.Select(a => Make(a, typeof(T))).OfType<T>().ToArray();
         /// <summary>
         /// A GameObject asset is a new template of that name with a blank mesh (MeshFilter + MeshRenderer) and the
@@ -240,9 +236,6 @@ namespace UnityEngine
                     go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = asset };
                 });
             }
-            if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(2, 2) { name = asset };
-            if (type == typeof(TextAsset)) return new TextAsset("") { name = asset };
-            if (type == typeof(AudioClip)) return AudioClip.Create(asset, 0, 1, 44100, false);
             return null;
         }
 
