@@ -32,7 +32,6 @@ public static partial class AppScene
         GameObject arCamera = GameObject.Find("ARCamera");
         arCamera.AddComponent<RemoteRecoViewModel>();
         arCamera.AddComponent<RemoteReco>();
-        new GameObject("RemoteUpdater", typeof(RemoteUpdaterViewModel));
 
         // The catalogue's collections; the dock's Collections button fetches the catalogue and shows them.
         GameObject listObject = Screen("Collections", canvas, 0, typeof(RemoteAlbumListViewModel), typeof(RemoteAlbumList));
@@ -44,6 +43,15 @@ public static partial class AppScene
         check.message = ExternalSender.CommandType.CheckRemote;
         collections.onClick.AddPersistentListener(check, "Send");
         collections.onClick.AddPersistentListener(list, "Show");
+        // The catalogue is fetched when the scene starts too, so a first Scan recognises downloaded collections.
+        GameObject updater = new GameObject("RemoteUpdater", typeof(RemoteUpdaterViewModel));
+        updater.SetActive(false);
+        ExternalReceiver onStart = updater.AddComponent<ExternalReceiver>();
+        onStart.message = ExternalReceiver.MessageType.Start;
+        Set(onStart.method, "_component", check);
+        Set(onStart.method, "_member", "Send");
+        Set(onStart.method, "_signature", "Send");
+        updater.SetActive(true);
 
         // An opened collection's targets; tapping one previews its content.
         GameObject itemObject = Screen("Collection", canvas, 0, typeof(RemoteAlbumItemViewModel), typeof(RemoteAlbumItem));

@@ -20,7 +20,8 @@ public static partial class AppScene
         Transform canvas = GameObject.Find("Canvas").transform;
         Transform overlay = GameObject.Find("Canvas/OverlayMenu").transform;
 
-        // Side screens: Content holds Account and Settings and hides when they are swiped away at the edge.
+        // Side screens: Content holds Account and Settings and hides when they are swiped away at the edge; a menu
+        // button hides it (with the screen shown in it) before showing it with its own screen.
         GameObject contentObject = Screen("Content", canvas, 0, typeof(Content));
         Content content = contentObject.GetComponent<Content>();
 
@@ -114,10 +115,12 @@ public static partial class AppScene
 
         Button overlayAccount = ButtonUI("AccountButton", overlay, "Account");
         overlayAccount.onClick.AddPersistentListener(overlay.GetComponent<OverlayMenu>(), "Hide");
+        overlayAccount.onClick.AddPersistentListener(content, "Hide");
         overlayAccount.onClick.AddPersistentListener(content, "Show");
         overlayAccount.onClick.AddPersistentListener(account, "Show");
         Button overlaySettings = ButtonUI("SettingsButton", overlay, "Settings");
         overlaySettings.onClick.AddPersistentListener(overlay.GetComponent<OverlayMenu>(), "Hide");
+        overlaySettings.onClick.AddPersistentListener(content, "Hide");
         overlaySettings.onClick.AddPersistentListener(content, "Show");
         overlaySettings.onClick.AddPersistentListener(settings, "Show");
 
@@ -221,6 +224,7 @@ public static partial class AppScene
         ExternalSender overlayBookmarks = ButtonUI("BookmarksButton", overlay, "Bookmarks").gameObject.AddComponent<ExternalSender>();
         overlayBookmarks.message = ExternalSender.CommandType.GetBookmarks;
         overlayBookmarks.GetComponent<Button>().onClick.AddPersistentListener(overlay.GetComponent<OverlayMenu>(), "Hide");
+        overlayBookmarks.GetComponent<Button>().onClick.AddPersistentListener(content, "Hide");
         overlayBookmarks.GetComponent<Button>().onClick.AddPersistentListener(content, "Show");
         overlayBookmarks.GetComponent<Button>().onClick.AddPersistentListener(bookmarks, "Show");
         overlayBookmarks.GetComponent<Button>().onClick.AddPersistentListener(overlayBookmarks, "Send");

@@ -3,6 +3,8 @@ using System.Linq;
 using Ixvalin.ComponentModel;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityStub;
+using Vuforia;
 using Xunit;
 
 /// <summary>Downloaded collections in the example's collections scene: catalogue, download, recognition, preview, comments.</summary>
@@ -13,13 +15,18 @@ public class CollectionsTests
     private static string Text(string path) => World.Find(path).GetComponent<Text>().text;
     private static string Toast => Text("Canvas/Toast/Header/Text");
     private static RemoteAlbumViewModel[] Albums => World.Find(List).GetComponentsInChildren<RemoteAlbumViewModel>();
+    private static bool Loaded => World.Find("Canvas/Tracked").GetComponent<TrackedViewModel>().ApplicationState == ApplicationState.Loaded;
+    private static RemoteAlbumListViewModel Catalogue => World.Find("Canvas/Collections").GetComponent<RemoteAlbumListViewModel>();
     private static string Remote => Path.Combine(Application.persistentDataPath, "remote");
 
     private static void Start(bool online = true)
     {
         World.Start(online, scene: AppScene.BuildCollections);
-        World.Until(() => World.Find("Canvas/Tracked").GetComponent<TrackedViewModel>().ApplicationState == ApplicationState.Loaded, "Loaded");
+        // The scene fetches the catalogue as it starts, the dock's Collections button once more.
+        World.Until(() => Loaded && (!online || Catalogue.Items != null), "Loaded and the catalogue");
+        RemoteMap.Album[] first = Catalogue.Items;
         World.Do("click Canvas/Root/Dock/Collections");
+        if (online) World.Until(() => Catalogue.Items != first, "the catalogue again");
     }
 
     /// <summary>Fetches the catalogue and downloads the first collection (Animals: targets cat and dog).</summary>
@@ -78,6 +85,48 @@ public class CollectionsTests
         World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the preview");
         World.Do("click Canvas/Tracked/Header/Close");
         World.Until(() => GameObject.Find("cat/Cat") == null, "the preview closed");
+    }
+
+    [Fact]
+    public void Scan_after_a_closed_preview_recognises_a_target()
+    {
+        Download();
+        World.Do("click " + Animals);
+        World.Until(() => World.Find("Canvas/Collection/Images").transform.childCount == 2, "the collection's targets");
+        World.Do("click Canvas/Collection/Images/RemoteImage(Clone)/Image");
+        World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the preview");
+        World.Do("click Canvas/Tracked/Header/Close");
+        World.Until(() => !CameraDevice.Instance.IsActive(), "the camera paused");
+        Scan("cat");
+        World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the cat's scene");
+    }
+
+    [Fact]
+    public void Content_lost_and_then_closed_goes_from_the_camera_and_comes_back_once()
+    {
+        Download();
+        Scan("cat");
+        World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the cat's scene");
+        World.Do("hide cat");
+        Transform camera = GameObject.Find("Main Camera").transform;
+        World.Until(() => camera.childCount == 1, "the content in front of the camera");
+        World.Do("click Canvas/Tracked/Header/Close");
+        World.Until(() => camera.childCount == 0, "the content gone");
+        World.Do("show cat");
+        World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the cat's scene again");
+        Player.Run(1);
+        Assert.Single(GameObject.Find("cat").GetComponentsInChildren<UnitySceneViewModel>());
+    }
+
+    [Fact]
+    public void After_a_restart_a_first_Scan_recognises_a_downloaded_collection()
+    {
+        Download();
+        string data = Settings.Data;
+        World.Start(beforeScene: () => Settings.Data = data, scene: AppScene.BuildCollections);
+        World.Until(() => Loaded && Catalogue.Items != null, "Loaded and the catalogue");
+        Scan("cat");
+        World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the cat's scene");
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Ixvalin.ComponentModel;
 using Ixvalin.ComponentModel.Configuration;
 using Ixvalin.ComponentModel.EventSystem;
@@ -9,6 +10,7 @@ using UnityStub;
 using Vuforia;
 using Xunit;
 using Object = UnityEngine.Object;
+using WWW = Ixvalin.Networking.Policy.WWW;
 
 /// <summary>The app shell (namespace Ixvalin.ComponentModel) in the example's scene, beside AppLauncher's chain.</summary>
 public class ShellTests
@@ -65,6 +67,28 @@ public class ShellTests
         World.Until(() => Alpha("About") == 0 && Alpha("Options") == 1, "back to Options");
         World.Do("click Canvas/Options/Back");
         World.Until(() => Alpha("Options") == 0, "back home");
+    }
+
+    [Fact]
+    public void Side_screens_from_the_menu_show_alone_and_Settings_shows_the_cache_again_after_a_swipe()
+    {
+        void open(string button, string screen)
+        {
+            World.Do("click Canvas/Root/Dock/Menu");
+            World.Until(() => Alpha("OverlayMenu") == 1, "the menu");
+            World.Do("click Canvas/OverlayMenu/" + button);
+            World.Until(() => Alpha("Content/" + screen) == 1, screen);
+        }
+        Home();
+        open("SettingsButton", "Settings");
+        World.Do("flick Canvas/Content/Settings/GestureArea right 0.05 0.5");
+        World.Until(() => Alpha("Content") == 0, "swiped away");
+        Directory.CreateDirectory(WWW.CachePath);
+        File.WriteAllBytes(Path.Combine(WWW.CachePath, "a.png"), new byte[4000]);
+        open("SettingsButton", "Settings");
+        Assert.Equal("3.00 KB", Text("Content/Settings/Cache"));
+        open("AccountButton", "Account");
+        World.Until(() => Alpha("Content/Settings") == 0, "Settings hidden");
     }
 
     [Fact]

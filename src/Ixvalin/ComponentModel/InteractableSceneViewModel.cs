@@ -91,6 +91,18 @@ namespace Ixvalin.ComponentModel
 			}
 		}
 
+		/// <summary>
+		/// Content in front of the camera is no longer under its target, so it goes itself once its
+		/// target is no longer the current one (the target was closed).
+		/// </summary>
+		protected override void OnCurrentTrackableChanged(TrackableViewModel trackable)
+		{
+			base.OnCurrentTrackableChanged(trackable);
+			if (IsOverlaid && !IsCurrent) {
+				Destroy(gameObject);
+			}
+		}
+
 		[EventSystem.EventCallback(ApplicationCommand.ResetTarget)]
 		protected void OnResetPose()
 		{
