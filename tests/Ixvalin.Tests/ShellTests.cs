@@ -148,6 +148,16 @@ public class ShellTests
     }
 
     [Fact]
+    public void A_button_of_a_hidden_screen_cannot_be_clicked()
+    {
+        Home();
+        var direction = CameraDevice.Instance.GetCameraDirection();
+        Assert.False(InputDevice.Execute("click Canvas/Tracking/Header/SwitchCamera"));
+        World.Do("wait 1");
+        Assert.Equal(direction, CameraDevice.Instance.GetCameraDirection());
+    }
+
+    [Fact]
     public void Pause_and_resume_commands_stop_and_restart_the_camera()
     {
         Home();

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using IxvaLin.App;
 using IxvaLin.Core.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static MediaPlayerCtrl.MEDIAPLAYER_STATE;
 
 /// <summary>Video on an AR object (ARObject.enableVideo → ARMovieController → the VideoCanvas prefab), as the scene joins them.</summary>
 public class VideoTests
@@ -12,25 +12,40 @@ public class VideoTests
     private readonly List<Event> events = new List<Event>();
 
     [Fact]
-    public void A_shown_video_target_plays_goes_full_screen_and_back_and_pauses_when_hidden() => World.Recording(events, () =>
+    public void Page_4s_video_plays_while_its_target_is_shown_and_goes_full_screen_after_each_close() => World.Recording(events, () =>
     {
         World.UntilTracking(events);
-        World.Do("show 4");
-        World.Until(() => events.Any(e => e.Name == "TargetTracker/Target Found"), "Target Found");
+        World.Do("click Canvas/Root/Dock/Scan");
         MediaPlayerCtrl player = null;
-        World.Until(() => (player = Object.FindObjectsOfType<MediaPlayerCtrl>().FirstOrDefault(p => p.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PLAYING)) != null,
-            "the video plays");
+        World.Until(() => (player = World.Find("4/Page4Model(Clone)")?.GetComponent<MediaPlayerCtrl>()) != null, "page 4's player");
+        World.Do("wait 3");
+        Assert.NotEqual(PLAYING, player.GetCurrentState());
+        World.Do("show 4");
+        World.Until(() => player.GetCurrentState() == PLAYING, "the video plays");
+        Assert.InRange(player.GetSeekPosition(), 0, 500);
         Texture texture = player.GetVideoTexture();
         Assert.Same(texture, player.GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
 
-        player.GetComponent<ARObject>().ToggleFullScreen();
-        GameObject canvas = GameObject.Find("VideoCanvas(Clone)");
-        Assert.NotNull(canvas);
-        Assert.Same(texture, canvas.transform.Find("Video").GetComponent<RawImage>().texture);
-        World.Do("click VideoCanvas(Clone)/Close");
-        Assert.False(canvas.activeSelf);
+        for (int closes = 0; closes < 2; closes++)
+        {
+            World.Do("wait 1");
+            World.Do("touch 4/Page4Model(Clone)/FullScreen");
+            GameObject canvas = World.Find("VideoCanvas(Clone)");
+            Assert.True(canvas != null, $"full screen after {closes} closes");
+            Assert.Same(texture, canvas.transform.Find("Video").GetComponent<RawImage>().texture);
+            World.Do("click VideoCanvas(Clone)/Close");
+            Assert.False(canvas.activeSelf);
+        }
 
         World.Do("hide 4");
-        World.Until(() => player.GetCurrentState() == MediaPlayerCtrl.MEDIAPLAYER_STATE.PAUSED, "the video pauses");
+        World.Until(() => player.GetCurrentState() == PAUSED, "the video pauses");
+        int paused = player.GetSeekPosition();
+        World.Do("show 5");
+        World.Until(() => events.Any(e => e.Name == "TargetTracker/Target Found" && e.GetData<int>() == 5), "target 5 found");
+        World.Do("wait 1");
+        Assert.Equal(PAUSED, player.GetCurrentState());
+        World.Do("show 4");
+        World.Until(() => player.GetCurrentState() == PLAYING, "the video plays on");
+        Assert.True(player.GetSeekPosition() >= paused);
     });
 }

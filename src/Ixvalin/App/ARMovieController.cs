@@ -227,7 +227,7 @@ namespace IxvaLin.App
 				(fullscreenPlayer as FullScreenVideoPlayer).OnPauseHandler += OnPause;
 				(fullscreenPlayer as FullScreenVideoPlayer).OnPlayHandler += OnPlay;
 				(fullscreenPlayer as FullScreenVideoPlayer).OnTogglePlayHandler += OnTogglePlay;
-	 			(fullscreenPlayer as FullScreenVideoPlayer).OnCloseHandler += () => canvas.SetActive (false);
+	 			(fullscreenPlayer as FullScreenVideoPlayer).OnCloseHandler += () => OnSetFullScreen (false);
 				// The progress value is a fraction, e.g. seek 3000 of duration 12000 gives 0.25.
 				onProgressChanged = (seek) => fullscreenPlayer.Progress = (float)seek / player.GetDuration ();
 

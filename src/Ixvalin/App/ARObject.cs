@@ -170,6 +170,7 @@ namespace IxvaLin.App
         {
             foreach (AREventListener eventListener in arEventListeners)
             {
+                eventListener.owner = this;
                 eventListener.OnEnable();
             }
         }

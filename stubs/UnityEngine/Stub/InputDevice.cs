@@ -75,6 +75,19 @@ namespace UnityStub
             return go;
         }
 
+        /// <summary>
+        /// The active object at the path if a user can reach it, as the event system does: no parent CanvasGroup
+        /// (its own included) stops raycasts or interaction; else an InputException saying why.
+        /// </summary>
+        public static GameObject Reach(string path)
+        {
+            GameObject go = Resolve(path);
+            foreach (CanvasGroup g in go.GetComponentsInParent<CanvasGroup>())
+                if (!g.blocksRaycasts || !g.interactable)
+                    throw new InputException($"'{path}' can't be reached: {g.name} {(g.blocksRaycasts ? "is not interactable" : "doesn't block raycasts (hidden)")}");
+            return go;
+        }
+
         private static GameObject FindNth(string path)
         {
             string[] parts = path.Trim('/').Split('/');
@@ -115,7 +128,7 @@ namespace UnityStub
 
         private static void Click(string args)
         {
-            GameObject go = Resolve(SplitPath(args).Path);
+            GameObject go = Reach(SplitPath(args).Path);
             if (go.GetComponent<Selectable>() is Selectable s && !s.IsInteractable())
                 throw new InputException($"'{args}' is not interactable");
             bool any = false;
@@ -131,7 +144,7 @@ namespace UnityStub
         private static void Toggle(string args)
         {
             var (path, rest) = SplitPath(args);
-            UnityEngine.UI.Toggle t = Resolve(path).GetComponent<UnityEngine.UI.Toggle>();
+            UnityEngine.UI.Toggle t = Reach(path).GetComponent<UnityEngine.UI.Toggle>();
             if (t == null || !t.isActiveAndEnabled) throw new InputException($"no toggle on '{path}'");
             if (!t.IsInteractable()) throw new InputException($"'{path}' is not interactable");
             t.isOn = rest == "on" ? true : rest == "off" ? false : !t.isOn;
@@ -140,7 +153,7 @@ namespace UnityStub
         private static void TypeText(string args)
         {
             var (path, text) = SplitPath(args);
-            InputField f = Resolve(path).GetComponent<InputField>();
+            InputField f = Reach(path).GetComponent<InputField>();
             if (f == null || !f.isActiveAndEnabled) throw new InputException($"no input field on '{path}'");
             if (!f.IsInteractable()) throw new InputException($"'{path}' is not interactable");
             if (text.Length > 1 && text.StartsWith("\"") && text.EndsWith("\"")) text = text.Substring(1, text.Length - 2);

@@ -28,12 +28,25 @@ namespace IxvaLin.App.Event
         protected IntUnityEvent intEvent;
         [SerializeField]
         protected FloatUnityEvent floatEvent;
+
+        /// <summary>
+        /// The component whose listener this is (set by it, e.g. ARObject).
+        /// </summary>
+        internal Component owner;
         
         public void Invoke(Event<string> @event)
         {
             // Only events whose name exactly matches the configured name are handled. Others are
             // ignored silently.
             if (@event.Name != this.@event)
+            {
+                return;
+            }
+
+            // A target's found or lost (raised by its TargetHandler) reaches only the content
+            // under that target; an owner under no target hears every target.
+            TargetHandler target = @event.Sender as TargetHandler, own = owner ? owner.GetComponentInParent<TargetHandler>() : null;
+            if (target && own && own != target)
             {
                 return;
             }
