@@ -20,8 +20,7 @@ public static partial class AppScene
         Transform canvas = GameObject.Find("Canvas").transform;
         Transform overlay = GameObject.Find("Canvas/OverlayMenu").transform;
 
-        // Side screens: Content holds Account and Settings and hides when they are swiped away at the edge; a menu
-        // button hides it (with the screen shown in it) before showing it with its own screen.
+        // Side screens: Content holds Account and Settings and hides when they are swiped away at the edge.
         GameObject contentObject = Screen("Content", canvas, 0, typeof(Content));
         Content content = contentObject.GetComponent<Content>();
 

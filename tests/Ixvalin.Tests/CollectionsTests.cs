@@ -74,7 +74,7 @@ public class CollectionsTests
     }
 
     [Fact]
-    public void An_up_to_date_collection_opens_and_a_tapped_target_is_previewed_until_closed()
+    public void An_up_to_date_collection_opens_a_tapped_target_is_previewed_until_closed_and_Scan_then_recognises_it()
     {
         Download();
         World.Do("click " + Animals);
@@ -85,17 +85,7 @@ public class CollectionsTests
         World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the preview");
         World.Do("click Canvas/Tracked/Header/Close");
         World.Until(() => GameObject.Find("cat/Cat") == null, "the preview closed");
-    }
-
-    [Fact]
-    public void Scan_after_a_closed_preview_recognises_a_target()
-    {
-        Download();
-        World.Do("click " + Animals);
-        World.Until(() => World.Find("Canvas/Collection/Images").transform.childCount == 2, "the collection's targets");
-        World.Do("click Canvas/Collection/Images/RemoteImage(Clone)/Image");
-        World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the preview");
-        World.Do("click Canvas/Tracked/Header/Close");
+        // Closing the preview pauses the camera; Scan resumes it.
         World.Until(() => !CameraDevice.Instance.IsActive(), "the camera paused");
         Scan("cat");
         World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the cat's scene");

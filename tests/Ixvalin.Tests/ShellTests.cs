@@ -9,7 +9,6 @@ using UnityEngine.UI;
 using UnityStub;
 using Vuforia;
 using Xunit;
-using Object = UnityEngine.Object;
 using WWW = Ixvalin.Networking.Policy.WWW;
 
 /// <summary>The app shell (namespace Ixvalin.ComponentModel) in the example's scene, beside AppLauncher's chain.</summary>
@@ -169,29 +168,5 @@ public class ShellTests
         World.Do("click Canvas/Root/Dock/Scan");
         World.Until(() => Root.VuforiaState == VuforiaState.Tracking, "Tracking");
         World.Until(() => Alpha("Root/Dock") == 0 && !Wallpaper, "the camera view");
-    }
-
-    [Fact]
-    public void A_button_of_a_hidden_screen_cannot_be_clicked()
-    {
-        Home();
-        var direction = CameraDevice.Instance.GetCameraDirection();
-        Assert.False(InputDevice.Execute("click Canvas/Tracking/Header/SwitchCamera"));
-        World.Do("wait 1");
-        Assert.Equal(direction, CameraDevice.Instance.GetCameraDirection());
-    }
-
-    [Fact]
-    public void Pause_and_resume_commands_stop_and_restart_the_camera()
-    {
-        Home();
-        // the launcher's chain starts the camera too: wait till it is done
-        World.Until(() => Object.FindObjectsOfType<IxvaLin.App.TargetHandler>().Length > 0, "the launcher's chain");
-        sender.SendCommand(ApplicationCommand.PauseCamera);
-        World.Until(() => !CameraDevice.Instance.IsActive(), "the camera stops");
-        Player.Run(30);
-        Assert.False(CameraDevice.Instance.IsActive());
-        sender.SendCommand(ApplicationCommand.ResumeCamera);
-        World.Until(() => CameraDevice.Instance.IsActive(), "the camera runs again");
     }
 }

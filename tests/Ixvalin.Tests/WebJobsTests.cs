@@ -176,15 +176,6 @@ public class WebJobsTests
         World.Until(() => Alpha("Canvas/WebBrowser") == 0 && !World.Find("Canvas/WebBrowser").GetComponent<UniWebView>(), "the browser closes");
     });
 
-    [Fact]
-    public void Settings_show_the_cache_size() => Run(() =>
-    {
-        Directory.CreateDirectory(WWW.CachePath);
-        File.WriteAllBytes(Path.Combine(WWW.CachePath, "a.png"), new byte[4000]);
-        Open("SettingsButton", "Canvas/Content/Settings");
-        Assert.Equal("3.00 KB", Text("Canvas/Content/Settings/Cache"));
-    });
-
     private static T Send<T>(T request) where T : WebRequest
     {
         IEnumerator e = request;

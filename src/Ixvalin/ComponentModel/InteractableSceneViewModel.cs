@@ -92,8 +92,7 @@ namespace Ixvalin.ComponentModel
 		}
 
 		/// <summary>
-		/// Content in front of the camera is no longer under its target, so it goes itself once its
-		/// target is no longer the current one (the target was closed).
+		/// Content in front of the camera is no longer under its target: it goes when the target closes.
 		/// </summary>
 		protected override void OnCurrentTrackableChanged(TrackableViewModel trackable)
 		{

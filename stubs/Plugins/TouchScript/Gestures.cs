@@ -1,8 +1,8 @@
 // Stand-in for TouchScript (8.x): the gesture components the app uses (TapGesture, PressGesture, FlickGesture,
 // TransformGesture on the Gesture base, which sends its messages such as OnTap when UseSendMessage is set), TouchPoint,
 // and the stand-in's touch input (StubTouch; input verbs `tap`, `press`, `flick` (paths may be quoted), and `tdrag`, `tpinch`, `twist` for
-// two fingers). A touch on an object a user can reach (InputDevice.Reach) reaches the enabled gestures on it and on its
-// parents, as TouchScript's hit test does.
+// two fingers). A touch on a reachable object reaches the enabled gestures on it and on its parents, as TouchScript's
+// hit test does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

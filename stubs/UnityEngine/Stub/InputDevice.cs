@@ -75,10 +75,7 @@ namespace UnityStub
             return go;
         }
 
-        /// <summary>
-        /// The active object at the path if a user can reach it, as the event system does: no parent CanvasGroup
-        /// (its own included) stops raycasts or interaction; else an InputException saying why.
-        /// </summary>
+        /// <summary>The active object at the path, unless a CanvasGroup over it stops raycasts or interaction.</summary>
         public static GameObject Reach(string path)
         {
             GameObject go = Resolve(path);

@@ -29,9 +29,7 @@ namespace IxvaLin.App.Event
         [SerializeField]
         protected FloatUnityEvent floatEvent;
 
-        /// <summary>
-        /// The component whose listener this is (set by it, e.g. ARObject).
-        /// </summary>
+        /// <summary>The component whose listener this is (set by it, e.g. ARObject).</summary>
         internal Component owner;
         
         public void Invoke(Event<string> @event)
@@ -43,8 +41,7 @@ namespace IxvaLin.App.Event
                 return;
             }
 
-            // A target's found or lost (raised by its TargetHandler) reaches only the content
-            // under that target; an owner under no target hears every target.
+            // A target's found or lost reaches only the content under it, if any.
             TargetHandler target = @event.Sender as TargetHandler, own = owner ? owner.GetComponentInParent<TargetHandler>() : null;
             if (target && own && own != target)
             {

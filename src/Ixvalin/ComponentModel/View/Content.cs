@@ -5,7 +5,7 @@ namespace Ixvalin.ComponentModel.View
 {
     /// <summary>
     /// The panel holding the side screens (account, settings, sign-in); they hide it when swiped
-    /// away at the edge, and hiding it hides the screen shown in it, so the next one shows anew.
+    /// away at the edge; hiding it hides them.
     /// </summary>
     public sealed class Content : UIView
     {
