@@ -47,5 +47,17 @@ public class VideoTests
         World.Do("show 4");
         World.Until(() => player.GetCurrentState() == PLAYING, "the video plays on");
         Assert.True(player.GetSeekPosition() >= paused);
+
+        // Content closed while its target is shown is loaded again at the next find and plays from the start.
+        World.Do("click ARCanvas/Commands/CloseTarget");
+        World.Until(() => player == null, "page 4's content goes");
+        World.Do("hide 4");
+        World.Do("wait 1");
+        World.Do("show 4");
+        World.Until(() => (player = World.Find("4/Page4Model(Clone)")?.GetComponent<MediaPlayerCtrl>()) != null, "page 4's player again");
+        World.Until(() => player.GetCurrentState() == PLAYING, "the video plays again");
+        Assert.InRange(player.GetSeekPosition(), 0, 500);
+        World.Do("hide 4");
+        World.Until(() => player.GetCurrentState() == PAUSED, "the video pauses again");
     });
 }

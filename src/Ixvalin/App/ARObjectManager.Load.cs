@@ -1,6 +1,8 @@
 using System.Collections;
 using System.IO;
+using IxvaLin.App.Event;
 using IxvaLin.Core;
+using IxvaLin.Core.Event;
 using IxvaLin.Core.Config;
 using UnityEngine;
 
@@ -38,6 +40,12 @@ namespace IxvaLin.App
                     yield return null;
 
                     tmpObjects.Remove(content);
+
+                    // Content made after its target was found hears that Found now, as content built earlier did.
+                    if (IsTracked)
+                        foreach (ARObject arObject in content.GetComponentsInChildren<ARObject>())
+                            foreach (AREventListener listener in arObject.arEventListeners)
+                                listener.Invoke(new Event<string>(this, "TargetTracker/Target Found", TrackbaleID));
                 }
                 else
                 {
