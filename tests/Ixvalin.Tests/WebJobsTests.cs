@@ -3,10 +3,12 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Ixvalin.ComponentModel;
 using Ixvalin.ComponentModel.EventSystem;
 using Ixvalin.Localization;
 using Ixvalin.WebApi;
+using Microsoft.AspNetCore.Builder;
 using StubServer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -184,7 +186,7 @@ public class WebJobsTests
     }
 
     [Fact]
-    public void WebRequest_maps_400_and_403_errors_to_codes_and_a_dead_server_to_an_error_string()
+    public void WebRequest_maps_400_and_403_errors_to_codes_and_a_dead_server_or_another_status_to_an_error_string()
     {
         World.Start();
         SignIn banned = Send(new SignIn("mallory", "mallory1234"));
@@ -198,6 +200,29 @@ public class WebJobsTests
         Assert.False(offline.Complete);
         Assert.False(string.IsNullOrEmpty(offline.ErrorString));
         Assert.Null(offline.UserData);
+        using (WebApplication failing = WebApplication.Create())
+        {
+            failing.Urls.Add("http://127.0.0.1:0");
+            failing.Run(context => { context.Response.StatusCode = 500; return Task.CompletedTask; });
+            failing.StartAsync().GetAwaiter().GetResult();
+            Settings.Hosts = Settings.ParseHosts("api.ixvalin.example=" + new Uri(failing.Urls.First()).Authority);
+            foreach (WebRequest request in new WebRequest[] { Send(new SignIn("demo", "demo1234")), Send(new SignUp("u500", "u500@x.example", "secret1")),
+                Send(new SyncBookmarks("t", new BookmarkData[0])), Send(new UploadVideo("v.mp4", new byte[1], true, "t")) })
+                Assert.Equal((false, "Invalid status code: 500"), (request.Complete, request.ErrorString));
+        }
+    }
+
+    [Fact]
+    public void Networking_WebClient_keeps_a_download_s_result_and_a_failed_one_s_error()
+    {
+        World.Start();
+        foreach ((string url, bool found) in new[] { (Web + ".resources.arx", true), (Web + "universal/missing.html", false) })
+        {
+            var client = new Ixvalin.Networking.WebClient();
+            client.DownloadStringAsync(new Uri(url));
+            World.Until(() => !((IEnumerator)client).MoveNext(), url);
+            Assert.Equal((found, !found), (client.GetString()?.Contains("<key>") == true, client.Exception is System.Net.WebException));
+        }
     }
 
     [Fact]

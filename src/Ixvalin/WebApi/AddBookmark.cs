@@ -59,7 +59,7 @@ namespace Ixvalin.WebApi {
                         ErrorString = "Invalid response";
                     }
                 } else
-                    throw new NotImplementedException("Invalid status code: " + request.responseCode);
+                    ErrorString = "Invalid status code: " + request.responseCode;
             } else
                 ErrorString = request.error;
         }

@@ -18,7 +18,7 @@ namespace Ixvalin.WebApi
 
 		public string Info { get; private set; }
 
-		public DeleteBookmark(string token, int buid) : base(UnityWebRequest.Delete("http://api.ixvalin.example/artools/bookmarks/" + buid), "token=" + token) { request.downloadHandler = new DownloadHandlerBuffer(); }
+		public DeleteBookmark(string token, int buid) : base(UnityWebRequest.Delete("https://api.ixvalin.example/artools/bookmarks/" + buid), "token=" + token) { request.downloadHandler = new DownloadHandlerBuffer(); }
 
 		protected override void OnComplete()
 		{
@@ -61,7 +61,7 @@ namespace Ixvalin.WebApi
 				}
 				else
 				{
-					throw new System.NotImplementedException("Invalid status code: " + request.responseCode);
+					ErrorString = "Invalid status code: " + request.responseCode;
 				}
 			}
 			else

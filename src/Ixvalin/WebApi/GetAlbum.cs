@@ -36,7 +36,7 @@ namespace Ixvalin.WebApi
                     {
                         var json = JToken.Parse(request.downloadHandler.text);
 
-                        if (json["usage"] == null)
+                        if (json["draft"] == null)
                         {
                             var albumData = new PublicAlbumData();
 
@@ -99,7 +99,7 @@ namespace Ixvalin.WebApi
                 }
                 else
                 {
-                    throw new NotImplementedException("Invalid status code: " + request.responseCode);
+                    ErrorString = "Invalid status code: " + request.responseCode;
                 }
             }
             else

@@ -62,7 +62,7 @@ namespace Ixvalin.WebApi {
                     Error = ErrorCode.BadRequest;
                     Complete = true;
                 } else
-                    throw new NotImplementedException("Invalid status code: " + request.responseCode);
+                    ErrorString = "Invalid status code: " + request.responseCode;
             } else
                 ErrorString = request.error;
         }

@@ -73,7 +73,7 @@ namespace Ixvalin.WebApi
 				}
 				else
 				{
-					throw new System.NotImplementedException("Invalid status code: " + request.responseCode);
+					ErrorString = "Invalid status code: " + request.responseCode;
 				}
 			}
 			else

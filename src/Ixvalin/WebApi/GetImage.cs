@@ -97,7 +97,7 @@ namespace Ixvalin.WebApi
                 }
                 else
                 {
-                    throw new NotImplementedException("Invalid status code: " + request.responseCode);
+                    ErrorString = "Invalid status code: " + request.responseCode;
                 }
             }
             else

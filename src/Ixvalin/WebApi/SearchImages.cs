@@ -60,7 +60,7 @@ namespace Ixvalin.WebApi
 		public ImageSearchData[] SearchDatas { get; private set; }
 
 		public SearchImages(string vuid, bool expand) : base(UnityWebRequest.Get("http://api.ixvalin.example/artools/search/images"), "vuid=" + vuid + "&expand=" + expand.ToString().ToLower()) { }
-		public SearchImages(string vuid, bool expand, string token) : base(UnityWebRequest.Get("http://api.ixvalin.example/artools/search/images"), "vuid=" + vuid + "&expand=" + expand.ToString().ToLower() + "&token=" + token) { }
+		public SearchImages(string vuid, bool expand, string token) : base(UnityWebRequest.Get("https://api.ixvalin.example/artools/search/images"), "vuid=" + vuid + "&expand=" + expand.ToString().ToLower() + "&token=" + token) { }
 
 		protected override void OnComplete()
 		{
@@ -110,7 +110,7 @@ namespace Ixvalin.WebApi
 							{
 								var data__ = data_["album"];
 
-								if (data__["usage"] == null)
+								if (data__["draft"] == null)
 								{
 									var album = new PublicAlbumData();
 									album.auid = data__["auid"].Value<int>();
@@ -189,7 +189,7 @@ namespace Ixvalin.WebApi
 				}
 				else
 				{
-					throw new System.NotImplementedException("Invalid status code: " + request.responseCode);
+					ErrorString = "Invalid status code: " + request.responseCode;
 				}
 			}
 			else

@@ -20,7 +20,7 @@ namespace Ixvalin.WebApi
 
 		public BookmarkData[] Datas { get; private set; }
 
-		public SyncBookmarks(string token, BookmarkData[] bookmarks) : base(UnityWebRequest.Put("http://api.ixvalin.example/artools/bookmarks", JsonConvert.SerializeObject(bookmarks.Select(b => new Pair<int, string>(b.iuid, b.meta)).ToArray())), "token=" + token) { }
+		public SyncBookmarks(string token, BookmarkData[] bookmarks) : base(UnityWebRequest.Put("https://api.ixvalin.example/artools/bookmarks", JsonConvert.SerializeObject(bookmarks.Select(b => new Pair<int, string>(b.iuid, b.meta)).ToArray())), "token=" + token) { }
 
 		protected override void OnComplete()
 		{
@@ -68,7 +68,7 @@ namespace Ixvalin.WebApi
 				}
 				else
 				{
-					throw new System.NotImplementedException("Invalid status code: " + request.responseCode);
+					ErrorString = "Invalid status code: " + request.responseCode;
 				}
 			}
 			else

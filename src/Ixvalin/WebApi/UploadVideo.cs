@@ -19,8 +19,8 @@ namespace Ixvalin.WebApi
 		public bool Embeded { get; private set; }
 		public string Url { get; private set; }
 
-		public UploadVideo(string path, bool embeded, string token) : base(UnityWebRequest.Post("http://api.ixvalin.example/artools/videos", new Form("file", File.ReadAllBytes(path), Path.GetFileName(path), "video/mp4").Add("embeded", embeded.ToString().ToLower())), "token=" + token) { }
-		public UploadVideo(string name, byte[] video, bool embeded, string token) : base(UnityWebRequest.Post("http://api.ixvalin.example/artools/videos", new Form("file", video, Path.GetFileName(name), "video/mp4").Add("embeded", embeded.ToString().ToLower())), "token=" + token) { }
+		public UploadVideo(string path, bool embeded, string token) : base(UnityWebRequest.Post("https://api.ixvalin.example/artools/videos", new Form("file", File.ReadAllBytes(path), Path.GetFileName(path), "video/mp4").Add("embeded", embeded.ToString().ToLower())), "token=" + token) { }
+		public UploadVideo(string name, byte[] video, bool embeded, string token) : base(UnityWebRequest.Post("https://api.ixvalin.example/artools/videos", new Form("file", video, Path.GetFileName(name), "video/mp4").Add("embeded", embeded.ToString().ToLower())), "token=" + token) { }
 
 		public UploadVideo(string path, bool embeded) : base(UnityWebRequest.Post("http://api.ixvalin.example/cydaria/videos", new Form("file", File.ReadAllBytes(path), Path.GetFileName(path), "video/mp4").Add("embeded", embeded.ToString().ToLower()))) { }
 		public UploadVideo(string name, byte[] video, bool embeded) : base(UnityWebRequest.Post("http://api.ixvalin.example/cydaria/videos", new Form("file", video, Path.GetFileName(name), "video/mp4").Add("embeded", embeded.ToString().ToLower()))) { }
@@ -64,7 +64,7 @@ namespace Ixvalin.WebApi
 				}
 				else
 				{
-					throw new System.NotImplementedException("Invalid status code: " + request.responseCode);
+					ErrorString = "Invalid status code: " + request.responseCode;
 				}
 			}
 			else
