@@ -71,8 +71,8 @@ namespace Ixvalin.Networking {
         private void OnSegmentCompleted(object sender, DownloadDataCompletedEventArgs args) {
             var index = (int)args.UserState;
             // Only a WebException is retried; cancellation and any other error end the download.
-            if (args.Error is WebException && BinarySegments[index].RetryTimes > 0) {
-                RetryTimes--;
+            if (args.Error is WebException && !args.Cancelled && BinarySegments[index].RetryTimes > 0) {
+                BinarySegments[index].RetryTimes--;
                 Start(index);
                 return;
             }
@@ -93,8 +93,8 @@ namespace Ixvalin.Networking {
 
         private void OnSegmentProgressChanged(object sender, DownloadProgressChangedEventArgs args) {
             var index = (int)args.UserState;
-            // BytesReceived is added to the running total, not assigned to it.
-            BinarySegments[index].AvailableSize += args.BytesReceived;
+            // BytesReceived is assigned, not added, because it is cumulative for this segment's request.
+            BinarySegments[index].AvailableSize = args.BytesReceived;
 
             State = DownloadState.Running;
         }

@@ -86,8 +86,8 @@ namespace Ixvalin.Networking {
         private void OnSegmentCompleted(object sender, AsyncCompletedEventArgs args) {
             var index = (int)args.UserState;
             // A WebException is retried on the same part file while that segment has retries left.
-            if (args.Error is WebException && FileSegments[index].RetryTimes > 0) {
-                RetryTimes -= 1;
+            if (args.Error is WebException && !args.Cancelled && FileSegments[index].RetryTimes > 0) {
+                FileSegments[index].RetryTimes -= 1;
                 Start(index);
                 return;
             }

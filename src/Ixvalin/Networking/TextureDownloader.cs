@@ -14,7 +14,7 @@ namespace Ixvalin.Networking {
 
         /// <summary>
         /// The base call runs before the texture is built. The decoded image replaces the 1x1
-        /// placeholder, and the texture is destroyed if decoding throws.
+        /// placeholder, and the texture is destroyed if decoding fails.
         /// </summary>
         protected override void OnSynchronize() {
             base.OnSynchronize();
@@ -22,7 +22,7 @@ namespace Ixvalin.Networking {
                 Data = new Texture2D(1, 1);
                 // The true argument frees the CPU-side copy after upload, so the texture cannot be
                 // read back.
-                Data.LoadImage(base.Data, true);
+                if (!Data.LoadImage(base.Data, true)) throw new FormatException("Invalid image data");
             } catch (Exception e) {
                 OnException(e);
                 UnityEngine.Object.DestroyImmediate(Data);

@@ -17,7 +17,11 @@ namespace Ixvalin.Networking {
             Data = new Texture2D(1, 1);
             // NonReadable must be set before the download completes, because it is read at this
             // point.
-            Data.LoadImage(data, NonReadable);
+            if (!Data.LoadImage(data, NonReadable)) {
+                Object.DestroyImmediate(Data);
+                Data = null;
+                Error = new System.Net.WebException("Invalid image data");
+            }
             yield break;
         }
 

@@ -120,6 +120,7 @@ namespace Ixvalin.Networking {
                         if(trys[i] > 0) {
                             trys[i]--;
                             ((IEnumerator)request).Reset();
+                            busy = true;
                         }
                         else {
                             Error = request.Error;

@@ -56,32 +56,32 @@ namespace Ixvalin.Networking {
 
         protected override void OnUploadStringCompleted(UploadStringCompletedEventArgs args) {
             base.OnUploadStringCompleted(args);
+            Result = args.Error == null && !args.Cancelled ? args.Result : null;
             OnAsyncComplete(args);
-            Result = args.Result;
         }
 
         protected override void OnUploadValuesCompleted(UploadValuesCompletedEventArgs args) {
             base.OnUploadValuesCompleted(args);
+            Result = args.Error == null && !args.Cancelled ? args.Result : null;
             OnAsyncComplete(args);
-            Result = args.Result;
         }
 
         protected override void OnDownloadDataCompleted(DownloadDataCompletedEventArgs args) {
             base.OnDownloadDataCompleted(args);
+            Result = args.Error == null && !args.Cancelled ? args.Result : null;
             OnAsyncComplete(args);
-            Result = args.Result;
         }
 
         protected override void OnDownloadStringCompleted(DownloadStringCompletedEventArgs args) {
             base.OnDownloadStringCompleted(args);
+            Result = args.Error == null && !args.Cancelled ? args.Result : null;
             OnAsyncComplete(args);
-            Result = args.Result;
         }
 
         protected override void OnUploadDataCompleted(UploadDataCompletedEventArgs args) {
             base.OnUploadDataCompleted(args);
+            Result = args.Error == null && !args.Cancelled ? args.Result : null;
             OnAsyncComplete(args);
-            Result = args.Result;
         }
 
         /// <summary>
@@ -94,20 +94,20 @@ namespace Ixvalin.Networking {
 
         protected override void OnOpenWriteCompleted(OpenWriteCompletedEventArgs args) {
             base.OnOpenWriteCompleted(args);
+            Result = args.Error == null && !args.Cancelled ? args.Result : null;
             OnAsyncComplete(args);
-            Result = args.Result;
         }
 
         protected override void OnOpenReadCompleted(OpenReadCompletedEventArgs args) {
             base.OnOpenReadCompleted(args);
+            Result = args.Error == null && !args.Cancelled ? args.Result : null;
             OnAsyncComplete(args);
-            Result = args.Result;
         }
 
         protected override void OnUploadFileCompleted(UploadFileCompletedEventArgs args) {
             base.OnUploadFileCompleted(args);
+            Result = args.Error == null && !args.Cancelled ? args.Result : null;
             OnAsyncComplete(args);
-            Result = args.Result;
         }
 
         private void OnRequestCreated(WebRequest request) {
@@ -119,8 +119,8 @@ namespace Ixvalin.Networking {
         }
 
         /// <summary>
-        /// Completed is set last, after the error and cancel flags, so a poller that sees it also
-        /// sees those flags.
+        /// Completed is set last, after the result and the error and cancel flags, so a poller that
+        /// sees it also sees those.
         /// </summary>
         private void OnAsyncComplete(AsyncCompletedEventArgs args) {
             Exception = args.Error;

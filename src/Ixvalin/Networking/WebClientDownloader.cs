@@ -25,7 +25,7 @@ namespace Ixvalin.Networking {
         /// Chooses whether BytesReceived is taken as a per-event increment (true) or as a
         /// cumulative total (false).
         /// </summary>
-        protected virtual bool AdditiveProgress { get { return true; } }
+        protected virtual bool AdditiveProgress { get { return false; } }
 
         private void ClientOnRequestCreated(WebRequest request) {
             foreach (var key in RequestHeaders.AllKeys) {
@@ -66,7 +66,7 @@ namespace Ixvalin.Networking {
         /// same client.
         /// </summary>
         protected bool OnDownloadCompleted(object sender, AsyncCompletedEventArgs args) {
-            if (args.Error is WebException && RetryTimes > 0) {
+            if (args.Error is WebException && !args.Cancelled && RetryTimes > 0) {
                 RetryTimes -= 1;
                 Start();
                 return false;
