@@ -41,10 +41,11 @@ namespace Vuforia
                                         TrackableBehaviour.Status previousStatus,
                                         TrackableBehaviour.Status newStatus)
         {
-            // Only DETECTED and TRACKED count as found. Every other status falls through and hides
-            // the content.
+            // Only DETECTED, TRACKED and EXTENDED_TRACKED count as found. Every other status falls
+            // through and hides the content.
             if (newStatus == TrackableBehaviour.Status.DETECTED ||
-                newStatus == TrackableBehaviour.Status.TRACKED)
+                newStatus == TrackableBehaviour.Status.TRACKED ||
+                newStatus == TrackableBehaviour.Status.EXTENDED_TRACKED)
             {
                 OnTrackingFound();
             }

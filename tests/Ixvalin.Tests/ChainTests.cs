@@ -28,6 +28,7 @@ public class ChainTests
         List<int> at = order.Select(n => Names.IndexOf(n)).ToList();
         Assert.DoesNotContain(-1, at);
         Assert.Equal(at.OrderBy(i => i), at);
+        Assert.True(World.Find("Cube") == null, "a cube left in the scene");
         string data = Configuration.Default.App.DownLoadDirectory;
         Assert.True(File.Exists(Path.Combine(data, "database.xml")));
         Assert.True(File.Exists(Path.Combine(data, "datasets/book1.xml")));

@@ -40,6 +40,9 @@ public class TouchTests
         World.Do("wait 1");
         World.Do("pinch 5/Page5Model(Clone) 1.5");
         Assert.Equal(1.5f, model.localScale.x, 3);
+        World.Do("wait 1");
+        World.Do("pinch 5/Page5Model(Clone) 0.99");
+        Assert.Equal(1.356f, model.localScale.x, 3);
 
         World.Do("wait 1");
         World.Do("touch 5/Page5Model(Clone)/Site");

@@ -189,7 +189,6 @@ namespace IxvaLin.App
 			if (Error)
 				return;
 			Loading = true;
-			arObject.onLoad.Invoke ();
 		}
 
 		private System.Collections.IEnumerator LoadAndPlay (string key)
@@ -208,6 +207,7 @@ namespace IxvaLin.App
 				if (task.State == TaskState.Error) {
 					Debug.LogException (task.Exception);
 					Error = true;
+					yield break;
 				}
 			}
 

@@ -154,7 +154,7 @@ namespace IxvaLin.App
             
             // Autoplay is passed to Load only for on-texture playback. Fullscreen playback is
             // started explicitly below.
-            if (!_helper.Load(path, VideoPlayerHelper.MediaType.ON_TEXTURE, autoPlay && !fullscreen, 0))
+            if (!_helper.Load(path, VideoPlayerHelper.MediaType.ON_TEXTURE_FULLSCREEN, autoPlay && !fullscreen, 0))
             {
                 Debug.Log("Could not load video '" + path + "' for media type ON_TEXTURE_FULLSCREEN");
                 OnStateChangedHandler(VideoPlayerHelper.MediaState.ERROR);
@@ -396,8 +396,8 @@ namespace IxvaLin.App
         protected virtual void OnDestroy()
         {
             // The registry entry is removed only when Dispose succeeds, and Dispose is never
-            // called twice.
-            if (_helper != null && !_helper.Disposed && _helper.Dispose())
+            // called twice. A helper another controller still holds is left to that one.
+            if (_helper != null && !_helper.Disposed && !Array.Exists(FindObjectsOfType<ARVideoController>(), c => c != this && c._helper == _helper) && _helper.Dispose())
             {
                 Debug.Log("Closing video player...");
                 _helper.Initialized = false;
@@ -482,6 +482,7 @@ namespace IxvaLin.App
             // NOT_READY, ERROR and PLAYING_FULLSCREEN are ignored, so toggling does nothing during
             // fullscreen playback.
             fullScreen = fullscreen;
+            if (_helper == null) return;
             if (_helper.State == VideoPlayerHelper.MediaState.PLAYING)
             {
                 OnPause();

@@ -21,6 +21,12 @@ namespace IxvaLin.App
         private UnityEvent _onComplete;
         private Coroutine _coroutine;
 
+        private void OnDisable()
+        {
+            // Disabling the object stops its coroutines, so the next play call starts anew.
+            _coroutine = null;
+        }
+
         /// <summary>
         /// A non-interruptable chain ignores calls while it is running. An interruptable one
         /// restarts from the beginning.

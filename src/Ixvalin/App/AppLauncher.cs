@@ -109,5 +109,13 @@ namespace IxvaLin.App
             // 注销监听
             EventCenter.UnRegisterListener(this);
         }
+
+        private void OnDestroy()
+        {
+            // The global handlers added in Start go with this component, so a later Start adds
+            // them once.
+            Debug.UnhandledExceptionhandler -= DebugOnUnhandledExceptionhandler;
+            EventCenter.EventHandler -= MonoMessenger<NotificationWrapper>.Instance.Notify;
+        }
     }
 }

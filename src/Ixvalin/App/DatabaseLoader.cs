@@ -146,9 +146,12 @@ namespace IxvaLin.App
                         mr.enabled = false;
 
                         MeshFilter mfs = behaviour.gameObject.AddComponentIfMissing<MeshFilter>();
-                        // CreatePrimitive adds a cube GameObject to the scene on every call.
-                        // Reading .mesh gives this filter its own copy of the mesh.
-                        mfs.mesh = GameObject.CreatePrimitive(PrimitiveType.Cube).GetComponent<MeshFilter>().mesh; ;
+                        // CreatePrimitive adds a cube GameObject to the scene on every call, so it
+                        // is destroyed once its mesh is taken. Reading .mesh gives this filter its
+                        // own copy of the mesh.
+                        GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
+                        mfs.mesh = cube.GetComponent<MeshFilter>().mesh; ;
+                        Destroy(cube);
 
                         // Waits one frame per wired behaviour, which spreads the setup over
                         // several frames.

@@ -82,7 +82,7 @@ namespace IxvaLin.App
                 // from the second.
                 lastClick = Time.realtimeSinceStartup; // 重设时间差
             }
-            else if (Input.GetMouseButton(0) && OnTouchMove != null && Input.touchCount == 1) // 鼠标输入保持/触摸输入变化
+            else if (Input.GetMouseButton(0) && OnTouchMove != null && Input.touchCount < 2) // 鼠标输入保持/触摸输入变化
             {
                 OnTouchMove(Input.mousePosition);
             }
@@ -119,14 +119,14 @@ namespace IxvaLin.App
 
         public Vector3 ToWorld(Vector3 position)
         {
-            // Unity objects override ==, but ?? does not use it. A destroyed cam is therefore
-            // still used instead of Camera.main.
-            return (cam ?? Camera.main).ScreenToWorldPoint(position);
+            // Unity objects override ==, but ?? does not use it, so the bool test is taken: a
+            // destroyed cam gives way to Camera.main.
+            return (cam ? cam : Camera.main).ScreenToWorldPoint(position);
         }
 
         public Ray ToRay(Vector3 position)
         {
-            return (cam ?? Camera.main).ScreenPointToRay(position);
+            return (cam ? cam : Camera.main).ScreenPointToRay(position);
         }
     }
 }

@@ -40,6 +40,7 @@ namespace IxvaLin.App
             switch (@event.Name)
             {
                 case "UserActions/Take Screenshot":
+                    Destroy (_image.texture);
                     _image.texture = SingleInstance<ScreenShotWrapper>.Instance.CaptureScreen();
                     break;
                 case "UserActions/Save Screenshot":

@@ -63,9 +63,10 @@ namespace IxvaLin.App
             if (_lastDist != null)
             {
                 var dis = Vector3.Distance(touchA, touchB);
-                // _lastDist is not updated here, so the delta is measured from the pinch start:
-                // 200 to 210 gives +10, which stays positive while spreading.
+                // _lastDist advances after each move, so the delta covers only the last step:
+                // 200 to 210 gives +10, then 210 to 215 gives +5.
                 OnDuoTouchChanged(dis - _lastDist.Value);
+                _lastDist = dis;
             }
         }
 
