@@ -182,7 +182,6 @@ namespace IxvaLin
                     // These headers tell the server which device and app sent the report.
                     client.Headers.Add("id", SystemInfo.deviceUniqueIdentifier);
                     client.Headers.Add("bundleIdentifier", Application.bundleIdentifier);
-                    client.UploadStringAsync(new Uri(IxvaLin.Core.Config.Configuration.Default.Server.CrashReportUrl), "POST", report);
                     client.UploadStringCompleted += delegate(object sender, UploadStringCompletedEventArgs args)
                     {
                         bool hasResult = args.Error == null && !args.Cancelled;
@@ -200,6 +199,7 @@ namespace IxvaLin
                         }
                         UnityEngine.Debug.Log("CrashReport send result: " + result);
                     };
+                    client.UploadStringAsync(new Uri(IxvaLin.Core.Config.Configuration.Default.Server.CrashReportUrl), "POST", report);
                 }
             }
             catch (WebException e)

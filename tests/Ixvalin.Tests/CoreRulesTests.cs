@@ -4,17 +4,20 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using IxvaLin.Core;
 using IxvaLin.Core.Data;
 using IxvaLin.Core.Event;
 using IxvaLin.Core.Module;
+using IxvaLin.Core.UI;
 using IxvaLin.Core.Utilities;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityStub;
 using Xunit;
 using Event = IxvaLin.Core.Event.Event;
 
-/// <summary>The rules the app's jobs rest on: events, the module runner, the resource update rule, tasks.</summary>
+/// <summary>The rules the app's jobs rest on: events, the module runner, the resource update rule, tasks, the core UI parts.</summary>
 public class CoreRulesTests
 {
     private static readonly List<string> log = new List<string>();
@@ -177,9 +180,66 @@ public class CoreRulesTests
         Assert.Equal(new[] { "retry: 1", "retry: 0" }, retries);
         Assert.Equal(TaskState.Error, missing.State);
         WebException error = Assert.IsType<WebException>(missing.Exception);
-        Assert.Equal(404, (int)error.Status);
+        Assert.Equal(WebExceptionStatus.ProtocolError, error.Status);
+        Assert.Equal("404 Not Found", error.Message);
         Assert.Equal(TaskState.Error, manager.State);
         Assert.Same(missing.Exception, manager.Exception);
         Assert.Equal(new[] { "before" }, ran);
+    }
+
+    public sealed class Waiter : MonoBehaviour
+    {
+        public bool Done;
+        public IEnumerator Wait(Coroutine popup) { yield return popup; Done = true; }
+    }
+
+    private static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+
+    [Fact]
+    public void Core_UI_parts_let_go_of_destroyed_objects_and_the_popup_can_be_awaited_again()
+    {
+        Player.Reset();
+        // A destroyed console writes no more messages; a destroyed skin leaves the list of skins.
+        GameObject consoleObject = new GameObject("Console", typeof(Text));
+        Component console = consoleObject.AddComponent(typeof(Popup).Assembly.GetType("IxvaLin.Core.UI.Console"));
+        Text text = consoleObject.GetComponent<Text>();
+        Set(console, "_text", text);
+        GameObject skinObject = new GameObject("Skin", typeof(UnityEngine.UI.Image), typeof(UISkin));
+        UISkin skin = skinObject.GetComponent<UISkin>();
+        Player.Step();
+        List<UISkin> skins = (List<UISkin>)typeof(UISkin).GetField("skins", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        Assert.Contains(skins, s => ReferenceEquals(s, skin));
+        Debug.Log("while shown");
+        UnityEngine.Object.Destroy(consoleObject);
+        UnityEngine.Object.Destroy(skinObject);
+        Player.Step();
+        Debug.Log("after destroy");
+        Assert.Contains("while shown", text.text);
+        Assert.DoesNotContain("after destroy", text.text);
+        Assert.DoesNotContain(skins, s => ReferenceEquals(s, skin));
+
+        // The popup is awaited until an option is pressed, and again after that press has hidden it.
+        Popup popup = new GameObject("CorePopup").AddComponent<Popup>();
+        GameObject option = new GameObject("Option", typeof(Button));
+        new GameObject("Label", typeof(MultiLangText)).transform.SetParent(option.transform, false);
+        Set(popup, "_popup", new GameObject("Dialog"));
+        Set(popup, "_mask", new GameObject("Mask"));
+        Set(popup, "_content", new GameObject("Content").AddComponent<MultiLangText>());
+        Transform group = new GameObject("Group").transform;
+        Set(popup, "_group", group);
+        Set(popup, "_button", option);
+        Waiter waiter = new GameObject("Waiter").AddComponent<Waiter>();
+        for (int round = 0; round < 2; round++)
+        {
+            waiter.Done = false;
+            waiter.StartCoroutine(waiter.Wait(popup.ShowAwait("Question " + round, new Popup.Option("OK"))));
+            Player.Run(3);
+            Assert.False(waiter.Done, "round " + round);
+            group.GetComponentsInChildren<Button>().Last().onClick.Invoke();
+            Player.Run(3);
+            Assert.True(waiter.Done, "round " + round);
+            Assert.False(popup.gameObject.activeSelf);
+        }
     }
 }

@@ -20,8 +20,11 @@ namespace IxvaLin.Core
             {
                 lock (_lock)
                 {
-                    Events();
+                    // Taken and cleared before running, so an action dispatched by one of them
+                    // waits for the next Update instead of being cleared.
+                    Action events = Events;
                     Events = null;
+                    events();
                 }
             }
         }

@@ -218,11 +218,12 @@ namespace IxvaLin.Core
             if (www.responseHeaders.TryGetValue("STATUS", out status))
             {
                 // Pulls the three-digit code from a status line, e.g. "HTTP/1.1 404 Not Found"
-                // gives "404". A whitespace must follow the code.
-                var match = Regex.Match(status, @"(?<=^HTTP/\d+\.\d+\s+)\d{3}(?=\s+)");
+                // gives "404". A whitespace or the end of the line must follow the code. A status
+                // line with a code is a protocol error; the code itself is in www.error.
+                var match = Regex.Match(status, @"(?<=^HTTP/\d+\.\d+\s+)\d{3}(?=\s|$)");
                 if (match.Success)
                 {
-                    Exception = new WebException(www.error, (WebExceptionStatus)int.Parse(match.Value));
+                    Exception = new WebException(www.error, WebExceptionStatus.ProtocolError);
                 }
             }
             else

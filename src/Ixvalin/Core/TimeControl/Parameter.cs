@@ -126,12 +126,15 @@ namespace IxvaLin.Core.TimeControl
             }
             set {
                 // The tag follows the runtime value, not the declared parameter type, so assigning
-                // an int to a float parameter switches it to Int.
-                switch (Convert.GetTypeCode(value))
+                // an int to a float parameter switches it to Int. An enum reports the type code of its
+                // underlying integer, so it is sent to the Object branch, which stores it as Enum.
+                switch (value is System.Enum ? TypeCode.Object : Convert.GetTypeCode(value))
                 {
-                    // Null yields TypeCode.Empty and clears every slot; the tag is left as it was.
+                    // Null yields TypeCode.Empty, clears every slot and tags the parameter Default,
+                    // so it reads back as null.
                     case TypeCode.Empty:
                         ResetValues();
+                        _type = ParameterType.Default;
                         break;
                     case TypeCode.Object:
                         // Each branch resets first so a stale value in another slot never survives

@@ -13,8 +13,13 @@ namespace IxvaLin.Core.UI
 
         private void Awake()
         {
-            // The handler is never removed, so it keeps firing after this object is destroyed.
+            // Removed again in OnDestroy, so a destroyed console no longer receives messages.
             Application.logMessageReceived += ApplicationOnLogMessageReceived;
+        }
+
+        private void OnDestroy()
+        {
+            Application.logMessageReceived -= ApplicationOnLogMessageReceived;
         }
 
         private void ApplicationOnLogMessageReceived(string condition, string stackTrace, LogType type)

@@ -83,6 +83,8 @@ namespace IxvaLin.Core.UI
         public Coroutine ShowAwait(string content, params Option[] options)
         {
             if (_waitCoroutine != null)     StopCoroutine(_waitCoroutine);
+            // An option press deactivates this object, and a coroutine starts only on an active one.
+            gameObject.SetActive(true);
             _waitCoroutine = StartCoroutine(WaitForInput());
 
             Show(content, options);

@@ -24,9 +24,14 @@ namespace IxvaLin.Core.UI
 
         private void Start()
         {
-            // Registered on Start and never removed, so destroyed skins stay in the static list.
+            // Registered on Start and removed in OnDestroy, so destroyed skins leave the static list.
             skins.Add(this);
             Refresh();
+        }
+
+        private void OnDestroy()
+        {
+            skins.Remove(this);
         }
 
         public void Refresh()
