@@ -17,6 +17,7 @@ namespace IxvaLin.App
     {
         // ReSharper disable once NotAccessedField.Local
         private static Dictionary<string, int> ci;
+        private System.Action<IxvaLin.Core.Event.Event> _notify;
         
         /// <summary>
         /// Registered in OnEnable and removed in OnDisable, so the launcher only reacts to events
@@ -51,7 +52,7 @@ namespace IxvaLin.App
             // 初始化广播监听器
             MonoMessenger<NotificationWrapper>.Instance.Register();
             // Every event raised on the EventCenter is also forwarded as an Android broadcast.
-            EventCenter.EventHandler += MonoMessenger<NotificationWrapper>.Instance.Notify;
+            EventCenter.EventHandler += _notify = MonoMessenger<NotificationWrapper>.Instance.Notify;
 
             // 串联模块
             Chain<AppEntry, VersionChecker, AppExit>();
@@ -115,7 +116,7 @@ namespace IxvaLin.App
             // The global handlers added in Start go with this component, so a later Start adds
             // them once.
             Debug.UnhandledExceptionhandler -= DebugOnUnhandledExceptionhandler;
-            EventCenter.EventHandler -= MonoMessenger<NotificationWrapper>.Instance.Notify;
+            EventCenter.EventHandler -= _notify;
         }
     }
 }
