@@ -109,6 +109,45 @@ public class CollectionsTests
     }
 
     [Fact]
+    public void Closing_a_target_while_its_bundle_loads_stops_the_load_and_leaves_the_bundle_loadable_again()
+    {
+        Download();
+        World.Do("click " + Animals);
+        World.Until(() => World.Find("Canvas/Collection/Images").transform.childCount == 2, "the collection's targets");
+        World.Do("click Canvas/Collection/Images/RemoteImage(Clone)/Image");
+        World.Until(() => GameObject.Find("cat")?.GetComponent<RemoteTrackableViewModel>().sceneNames?.Length > 0, "the bundle");
+        World.Do("click Canvas/Tracked/Header/Close");
+        World.Until(() => !CameraDevice.Instance.IsActive(), "the camera paused");
+        Scan("cat");
+        World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the cat's scene after the closed preview");
+        World.Do("hide cat");
+        World.Do("click Canvas/Tracked/Header/Close");
+        World.Until(() => GameObject.Find("cat/Cat") == null, "the content gone");
+        World.Do("show cat");
+        World.Until(() => World.Find("Canvas/Tracked").GetComponent<TrackedViewModel>().TargetState == TargetState.Loading, "the download");
+        World.Do("hide cat");
+        World.Do("click Canvas/Tracked/Header/Close");
+        Assert.False(Player.RunUntil(() => GameObject.Find("cat/Cat") != null, 3), "the closed target's content");
+        Assert.Equal(TargetState.Destroyed, World.Find("Canvas/Tracked").GetComponent<TrackedViewModel>().TargetState);
+    }
+
+    [Fact]
+    public void A_broken_data_set_and_one_without_its_config_leave_the_other_collections_recognised()
+    {
+        Download();
+        World.Do("click " + List + "/RemoteAlbum(Clone)#2/Cover");
+        World.Until(() => Albums[1].State == AlbumState.UpToDate, "the second download");
+        File.Delete(Path.Combine(Remote, "plants", "config.info"));
+        Directory.CreateDirectory(Path.Combine(Remote, "broken"));
+        File.WriteAllText(Path.Combine(Remote, "broken", "broken.xml"), "<QCARConfig>");
+        var log = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (text, stack, type) => log.Add(text);
+        Scan("cat");
+        World.Until(() => GameObject.Find("cat/Cat/Label") != null, "the cat's scene");
+        Assert.DoesNotContain(log, l => l.StartsWith("Failed to active"));
+    }
+
+    [Fact]
     public void After_a_restart_a_first_Scan_recognises_a_downloaded_collection()
     {
         Download();

@@ -52,6 +52,28 @@ public class ComponentModelRulesTests
     {
     }
 
+    private sealed class StaticListener : MonoBehaviour
+    {
+        [EventCallback(Pong.A)]
+        private static void OnPong(int data) => Listener.Log.Add("static pong " + data);
+    }
+
+    /// <summary>A property source and a bound target that counts its notifications.</summary>
+    private sealed class Model : INotifyPropertyChanged
+    {
+        public event PropertyEventHandler PropertyChanged;
+
+        public void Change() => PropertyChanged?.Invoke(this, new PropertyEventArgs("Value"));
+    }
+
+    private sealed class Bound : INotifyProperty
+    {
+        public int Calls;
+
+        [PropertyChangedCallback("Value")]
+        private void OnValue() => Calls++;
+    }
+
     /// <summary>Makes listeners on a fresh engine, subscribes the first, runs the test, unsubscribes them all.</summary>
     private static void With(Action<Listener[]> test)
     {
@@ -105,6 +127,24 @@ public class ComponentModelRulesTests
         Player.Step();
         Assert.Contains("a B later", Listener.Log);
         Assert.Contains("b B later", Listener.Log);
+    });
+
+    [Fact]
+    public void A_static_callback_with_a_typed_argument_is_called_and_an_unbound_target_hears_its_source_no_more() => With(ls =>
+    {
+        var s = new GameObject("s", typeof(StaticListener)).GetComponent<StaticListener>();
+        EventDispatcher.SubscribeListener(s, BindingLevel.DynamicInvoke);
+        ls[0].SendCommand(Pong.A, 6);
+        EventDispatcher.UnsubscribeListener(s);
+        Assert.Equal(new[] { "a pong 6", "static pong 6" }, Listener.Log.OrderBy(l => l));
+
+        var model = new Model();
+        var bound = new Bound();
+        PropertyDispatcher.BindProperties(bound, model, BindingLevel.DynamicInvoke);
+        model.Change();
+        bound.UnbindProperties();
+        model.Change();
+        Assert.Equal(1, bound.Calls);
     });
 
     private sealed class Source : IConfigurationSourceProvider

@@ -69,8 +69,12 @@ namespace Ixvalin.ComponentModel
 				}
 				EventDispatcher.QueueEvent (this, ApplicationEvent.RequestMatchesComplete, request.SearchDatas);
 				// The result with the current image uid is chosen first; otherwise the first
-				// result is used, and an empty list throws here.
-				ImageSearchData search = request.SearchDatas.FirstOrDefault (d => d.image.iuid == uid) ?? request.SearchDatas.First ();
+				// result is used, and an empty list fails the request.
+				ImageSearchData search = request.SearchDatas.FirstOrDefault (d => d.image.iuid == uid) ?? request.SearchDatas.FirstOrDefault ();
+				if (search == null) {
+					RaiseError (ApplicationError.RequestMatchesFailed);
+					yield break;
+				}
 				EventDispatcher.QueueEvent (this, ApplicationEvent.SearchResultSelected, search);
 			}
 		}

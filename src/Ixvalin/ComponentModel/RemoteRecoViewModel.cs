@@ -192,12 +192,14 @@ namespace Ixvalin.ComponentModel
                     {
                         Debug.LogError("Failed to load dataset: " + dat.FullName);
                         tracker.DestroyDataSet(dataset, true);
+                        continue;
                     }
 
                     if (!tracker.ActivateDataSet(dataset))
                     {
                         Debug.LogError("Failed to active dataset: " + dat.FullName);
                         tracker.DestroyDataSet(dataset, true);
+                        continue;
                     }
 
                     var config = new FileInfo(Path.Combine(dat.DirectoryName, "config.info"));
@@ -248,9 +250,10 @@ namespace Ixvalin.ComponentModel
                     behaviour.name = behaviour.Trackable.Name;
                     var trackable = behaviour.gameObject.AddComponent<RemoteTrackableViewModel>();
                     trackable.uid = behaviour.Trackable.ID;
-                    // Throws if a dataset had no config.info, since its ids were never mapped.
-                    trackable.tid = idmap[behaviour.Trackable.ID];
-                    trackable.cover = covermap[behaviour.Trackable.ID];
+                    // A dataset without config.info has no ids mapped: its targets get no tid,
+                    // cover or asset.
+                    idmap.TryGetValue(behaviour.Trackable.ID, out trackable.tid);
+                    covermap.TryGetValue(behaviour.Trackable.ID, out trackable.cover);
 
                     var asset = this._map.Assets.FirstOrDefault(a => a.Targets.Contains(trackable.tid));
                     if (asset != null)

@@ -27,6 +27,8 @@ namespace Ixvalin.ComponentModel
 
         public string[] sceneNames;
 
+        private AssetBundle _bundle;
+
         protected override void OnVuforiaStateChanged(VuforiaState state)
         {
             base.OnVuforiaStateChanged(state);
@@ -50,6 +52,11 @@ namespace Ixvalin.ComponentModel
                                 SceneManager.UnloadScene(sceneName);
                             }
                         }
+                        // A Load stopped before its end leaves its bundle loaded.
+                        if (this._bundle)
+                        {
+                            this._bundle.Unload(false);
+                        }
                         this.CurrentTrackable = null;
                         this.TargetState = TargetState.Destroyed;
                     }
@@ -64,10 +71,11 @@ namespace Ixvalin.ComponentModel
                     }
                     break;
                 case VuforiaState.Tracking:
-                    // Returning to Tracking clears the current target's content and re-enables
-                    // every other target for recognition.
+                    // Returning to Tracking stops the current target's Load, clears its content
+                    // and re-enables every other target for recognition.
                     if (ReferenceEquals(this.CurrentTrackable, this))
                     {
+                        this.StopAllCoroutines();
                         foreach (Transform du in this.transform)
                         {
                             Destroy(du.gameObject);
@@ -78,6 +86,10 @@ namespace Ixvalin.ComponentModel
                             {
                                 SceneManager.UnloadScene(sceneName);
                             }
+                        }
+                        if (this._bundle)
+                        {
+                            this._bundle.Unload(false);
                         }
                         this.CurrentTrackable = null;
                         this.TargetState = TargetState.Destroyed;
@@ -146,7 +158,7 @@ namespace Ixvalin.ComponentModel
                     yield break;
                 }
 
-                var assetbundle = www.assetBundle;
+                var assetbundle = this._bundle = www.assetBundle;
                 if (!assetbundle)
                 {
                     this.RaiseError(ApplicationError.DownloadScenesFailed);

@@ -80,7 +80,7 @@ namespace Ixvalin.ComponentModel.EventSystem
         {
             var x = Expression.Parameter(typeof (object), "target");
             var y = Expression.Parameter(typeof (object), "value");
-            var methodExpression = Expression.Call(Expression.Convert(x, method.DeclaringType), method, new Expression[] { Expression.Convert(y, parameterType) });
+            var methodExpression = Expression.Call(method.IsStatic ? null : Expression.Convert(x, method.DeclaringType), method, new Expression[] { Expression.Convert(y, parameterType) });
             var action = Expression.Lambda<Action<object, object>>(methodExpression, x, y).Compile();
             return arg => action(target, arg);
         }
@@ -89,7 +89,7 @@ namespace Ixvalin.ComponentModel.EventSystem
         {
             var x = Expression.Parameter(typeof (object), "target");
             var y = Expression.Parameter(typeof (object), "value");
-            var methodExpression = Expression.Call(Expression.Convert(x, method.DeclaringType), method, new Expression[] { Expression.Convert(y, parameterType) });
+            var methodExpression = Expression.Call(method.IsStatic ? null : Expression.Convert(x, method.DeclaringType), method, new Expression[] { Expression.Convert(y, parameterType) });
             var action = Expression.Lambda<Func<object, object, IEnumerator>>(methodExpression, x, y).Compile();
             return arg => action(target, arg);
         }

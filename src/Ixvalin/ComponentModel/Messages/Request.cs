@@ -118,7 +118,7 @@ namespace Ixvalin.ComponentModel.Messages
 
             public AddBookmark(int userID, int imgID, float size)
             {
-                _posData = string.Format("{0}|{1}|{2}", userID, imgID, size);
+                _posData = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}|{1}|{2}", userID, imgID, size);
             }
 
             #endregion

@@ -26,7 +26,12 @@ namespace Ixvalin.ComponentModel.Observable
 
         public static void UnbindProperties<T>(this T target)
             where T : INotifyProperty
-             => Bindings.RemoveAll(binding => Object.ReferenceEquals(binding.Target, target));
+             => Bindings.RemoveAll(binding =>
+             {
+                 if (!Object.ReferenceEquals(binding.Target, target)) return false;
+                 binding.Detach();
+                 return true;
+             });
     }
 
     internal sealed class PropertyBindingGroup
@@ -69,13 +74,21 @@ namespace Ixvalin.ComponentModel.Observable
         }
 
         /// <summary>
+        /// Detaches the handlers from the source, so the source no longer calls or keeps the group.
+        /// </summary>
+        internal void Detach()
+        {
+            if (_source is INotifyPropertyChanging) (_source as INotifyPropertyChanging).PropertyChanging -= OnChanging;
+            if (_source is INotifyPropertyChanged) (_source as INotifyPropertyChanged).PropertyChanged -= OnChanged;
+        }
+
+        /// <summary>
         /// Runs only once the group is collectable, which needs it removed from the dispatcher list
         /// first.
         /// </summary>
         ~PropertyBindingGroup()
         {
-            if (_source is INotifyPropertyChanging) (_source as INotifyPropertyChanging).PropertyChanging -= OnChanging;
-            if (_source is INotifyPropertyChanged) (_source as INotifyPropertyChanged).PropertyChanged -= OnChanged;
+            Detach();
         }
     }
 }
