@@ -26,6 +26,12 @@ namespace Ixvalin.ComponentModel
                 OnPropertyChanged("Search");
                 if (!string.IsNullOrEmpty(value.album.thumb))
                     UpdateTexture();
+                else
+                {
+                    // An album without a thumbnail shows none, and no earlier download may set one.
+                    StopAllCoroutines();
+                    ThumbTexture = null;
+                }
             }
         }
 

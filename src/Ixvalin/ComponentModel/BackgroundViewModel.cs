@@ -54,7 +54,11 @@ namespace Ixvalin.ComponentModel
                 case ApplicationState.Loaded:
                     // Resolution scales with the screen. For example, a quality of 0.5 on a
                     // 1920x1080 screen gives 960x540, with a 24-bit depth buffer. A quality of 0
-                    // gives a zero-size texture.
+                    // gives a zero-size texture. A texture from an earlier Loaded is released first.
+                    if (VideoTexture)
+                    {
+                        VideoTexture.Release();
+                    }
                     VideoTexture = new RenderTexture(
                         Mathf.FloorToInt(_quality * Screen.width),
                         Mathf.FloorToInt(_quality * Screen.height),
@@ -63,7 +67,10 @@ namespace Ixvalin.ComponentModel
                     // The texture must exist before entering Idle, because the Idle handler
                     // assigns it to the camera.
                     VuforiaState = VuforiaState.Idle;
-                    new AndroidJavaClass("com.ixvalin.libeyesar.StatusBar").CallStatic("hide");
+                    using (var statusBar = new AndroidJavaClass("com.ixvalin.libeyesar.StatusBar"))
+                    {
+                        statusBar.CallStatic("hide");
+                    }
 
                     break;
             }

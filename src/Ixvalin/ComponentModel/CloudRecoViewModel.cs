@@ -227,6 +227,9 @@ namespace Ixvalin.ComponentModel
 				}
 			} catch (JsonException e) {
 				Debug.LogException (e);
+			} catch (System.ArgumentException e) {
+				// A null meta or a scale without an axis value.
+				Debug.LogException (e);
 			}
 			CloudTrackableViewModel target = trackableBehaviour.gameObject.AddComponent<CloudTrackableViewModel> ();
 			target.uid = bookmark.iuid;

@@ -161,7 +161,13 @@ namespace Ixvalin.ComponentModel
                     RaiseError(ApplicationError.AddBookmarkFailed, request.ErrorString);
                     yield break;
                 }
-                // Items is replaced wholesale by the server list.
+                // A reply for a trackable that is no longer current is dropped; otherwise Items is
+                // replaced wholesale by the server list.
+                var current = CurrentTrackable as RemoteTrackableViewModel;
+                if (current == null || current.tid != vuid)
+                {
+                    yield break;
+                }
                 Items = request.Comments;
             }
             EventDispatcher.QueueEvent(this, ApplicationEvent.GetCommentsComplete);

@@ -257,6 +257,10 @@ namespace Ixvalin.ComponentModel
 			using (var www = new WWW(search.album.thumb, false)) {
 				yield return www;
 				if (string.IsNullOrEmpty(www.error)) {
+					// The previous selection's downloaded texture is destroyed before it is replaced.
+					if (ThumbTexture) {
+						Destroy(ThumbTexture);
+					}
 					ThumbTexture = www.texture;
 				}
 				else {

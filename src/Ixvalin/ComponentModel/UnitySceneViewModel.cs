@@ -65,9 +65,12 @@ namespace Ixvalin.ComponentModel
 		{
 			base.OnPausedInternal();
 
-			// Child AudioSources are muted, not paused, so playback keeps running silently.
-			foreach (var source in GetComponentsInChildren<AudioSource>()) {
-				source.mute = true;
+			// With autoMute, child AudioSources are muted, not paused, so playback keeps running
+			// silently.
+			if (autoMute) {
+				foreach (var source in GetComponentsInChildren<AudioSource>()) {
+					source.mute = true;
+				}
 			}
 
 			if (broadcast) {
@@ -79,9 +82,11 @@ namespace Ixvalin.ComponentModel
 		{
 			base.OnResumedInternal();
 
-			// Resume unmutes every child source, whatever its state before the pause.
-			foreach (var source in GetComponentsInChildren<AudioSource>()) {
-				source.mute = false;
+			// With autoMute, resume unmutes every child source, whatever its state before the pause.
+			if (autoMute) {
+				foreach (var source in GetComponentsInChildren<AudioSource>()) {
+					source.mute = false;
+				}
 			}
 
 			if (broadcast) {

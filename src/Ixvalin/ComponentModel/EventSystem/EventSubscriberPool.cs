@@ -12,7 +12,7 @@ namespace Ixvalin.ComponentModel.EventSystem
     {
         #region Readonly & Static Fields
 
-        private static readonly Dictionary<int, EventSubscriberCollection> Dictionary = new Dictionary<int, EventSubscriberCollection>();
+        private static readonly Dictionary<object, EventSubscriberCollection> Dictionary = new Dictionary<object, EventSubscriberCollection>(ReferenceEqualityComparer.Instance);
 
         #endregion
 
@@ -61,30 +61,30 @@ namespace Ixvalin.ComponentModel.EventSystem
             if (IsIterating)
                 throw new InvalidOperationException();
 
-            Dictionary.Add(subscriber.GetHashCode(), subscriber.GetEventSubscribers(level));
+            Dictionary.Add(subscriber, subscriber.GetEventSubscribers(level));
         }
 
         public void Remove<T>([NotNull] T subscriber) where T : class
         {
-            Remove(subscriber.GetHashCode());
+            Remove((object)subscriber);
         }
 
-        public void Remove(int hash)
+        public void Remove(object subscriber)
         {
             if (IsIterating)
                 throw new InvalidOperationException();
 
-            Dictionary.Remove(hash);
+            Dictionary.Remove(subscriber);
         }
 
         public bool Contains<T>([NotNull] T subscriber) where T : class
         {
-            return Contains(subscriber.GetHashCode());
+            return Contains((object)subscriber);
         }
 
-        public bool Contains(int hash)
+        public bool Contains(object subscriber)
         {
-            return Dictionary.ContainsKey(hash);
+            return Dictionary.ContainsKey(subscriber);
         }
 
         #endregion
