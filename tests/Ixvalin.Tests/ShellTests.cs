@@ -108,6 +108,30 @@ public class ShellTests
     }
 
     [Fact]
+    public void Slides_by_hand_one_before_the_last_has_ended_settle_each_image_and_put_the_advance_off_by_its_length()
+    {
+        Home();
+        // No control of the scene slides by hand: the slide show's own methods are called, as a button's would be.
+        var show = World.Find("Canvas/Root/SlideShow").GetComponent<Ixvalin.ComponentModel.View.SlideShow>();
+        Toggle[] dots = World.Find("Canvas/Root/SlideShow/Dots").GetComponentsInChildren<Toggle>();
+        float X(int i) => World.Find("Canvas/Root/SlideShow/Slide" + i).transform.localPosition.x;
+        show.SlideRight();
+        Player.Run(5);
+        show.SlideRight();
+        float slid = Time.time;
+        Player.Run(20);
+        int shown = Array.FindIndex(dots, t => t.isOn);
+        // The lit dot's image in view (the show is 1080 wide), the images side by side one width apart.
+        float[] xs = { X(0), X(1), X(2) };
+        Array.Sort(xs);
+        Assert.Equal(540f, X(shown), 2);
+        Assert.Equal(1080f, xs[1] - xs[0], 2);
+        Assert.Equal(1080f, xs[2] - xs[1], 2);
+        World.Until(() => !dots[shown].isOn, "the next advance", 10);
+        Assert.InRange(Time.time - slid, 4f, 4f + 2 * Player.FrameTime);
+    }
+
+    [Fact]
     public void A_ShowToast_command_or_an_error_shows_the_toast_until_its_length_has_passed()
     {
         Localizer language = Localizer.Default;

@@ -70,15 +70,20 @@ namespace Ixvalin.ComponentModel.View
         }
         public void SlideLeft()
         {
+            // What a move still in flight has left to go: the image showing ends it at half a width.
+            float rest = Rect.width * 0.5f - _images[_index].localPosition.x;
             _index++;
             // Wraps from the last image back to the first.
             if ( _index > _images.Length - 1 ) _index = 0;            
 
-            // Stopping any move still in flight keeps each shift starting from a settled position.
+            // Stopping any move still in flight and putting every image where it would have
+            // ended keeps each shift starting from a settled position.
             StopAllCoroutines();
 
             foreach ( RectTransform image in _images )
             {
+                image.localPosition += new Vector3( rest, 0, 0 );
+
                 // An image that has already left on the left is moved to 2.5 widths so that it
                 // comes in from the right; with a width of 100, an image at -50 jumps to 250 and
                 // then tweens to 150.
@@ -99,12 +104,14 @@ namespace Ixvalin.ComponentModel.View
             // Keeps the indicator toggle in step with the image now showing.
             _toggles[_index].isOn = true;
 
-            // Every slide schedules the next one, so the advance only stops when the view is
-            // hidden.
+            // Every slide schedules the next one in place of any still pending, so the advance
+            // only stops when the view is hidden.
+            CancelInvoke( "SlideLeft" );
             if ( _auto ) Invoke( "SlideLeft", _length );
         }
         public void SlideRight()
         {
+            float rest = Rect.width * 0.5f - _images[_index].localPosition.x;
             _index--;
             // Wraps from the first image to the last.
             if ( _index < 0 ) _index = _images.Length - 1;            
@@ -113,12 +120,14 @@ namespace Ixvalin.ComponentModel.View
 
             foreach ( RectTransform image in _images )
             {
-                // The mirror of SlideLeft: images right of the centre are moved to -1.5 widths so
-                // they enter from the left.
-                if ( image.localPosition.x > 0.5f * Rect.width )
+                image.localPosition += new Vector3( rest, 0, 0 );
+
+                // The mirror of SlideLeft: an image at 2.5 widths (as Start or a slide right
+                // leaves one) is moved to -0.5 widths so it enters from the left.
+                if ( image.localPosition.x > 2f * Rect.width )
                 {
                     Vector3 pos = image.localPosition;
-                    pos.x = -Rect.width * 1.5f;
+                    pos.x = -Rect.width * 0.5f;
                     image.localPosition = pos;
                 }
 
@@ -132,6 +141,7 @@ namespace Ixvalin.ComponentModel.View
             _toggles[_index].isOn = true;
 
             // Even after a slide to the right, the automatic timer goes on advancing leftward.
+            CancelInvoke( "SlideLeft" );
             if ( _auto ) Invoke( "SlideLeft", _length );
         }
 
