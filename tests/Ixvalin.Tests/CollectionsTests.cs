@@ -109,6 +109,18 @@ public class CollectionsTests
     }
 
     [Fact]
+    public void Content_closed_while_its_loading_indicator_is_still_coming_leaves_no_indicator()
+    {
+        Download();
+        Scan("cat");
+        TrackedViewModel tracked = World.Find("Canvas/Tracked").GetComponent<TrackedViewModel>();
+        World.Until(() => tracked.TargetState == TargetState.Loading, "the cat loading");
+        World.Do("click Canvas/Tracked/Header/Close");
+        Player.Run(30);
+        Assert.Null(GameObject.Find("ProgressPie(Clone)"));
+    }
+
+    [Fact]
     public void After_a_restart_a_first_Scan_recognises_a_downloaded_collection()
     {
         Download();

@@ -28,8 +28,14 @@ namespace Ixvalin.ComponentModel.View
             {
                 if (!_prefab)
                 {
+                    var items = Context.Items;
                     var request = Resources.LoadAsync<GameObject>("Views/RemoteAlbum");
                     yield return request;
+                    // A later change of the items adds the rows itself.
+                    if (items != Context.Items)
+                    {
+                        yield break;
+                    }
                     // If the asset is missing or is not a GameObject, _prefab stays null, no rows
                     // are added, and the load is retried on the next change.
                     _prefab = request.asset as GameObject;

@@ -33,6 +33,12 @@ namespace Ixvalin.ComponentModel.View
                     }
                     var request = Resources.LoadAsync<GameObject>("Views/" + _style);
                     yield return request;
+                    // The state may have moved on, or a later Loading made the indicator, while
+                    // the asset loaded.
+                    if (Context.TargetState != TargetState.Loading || _loading)
+                    {
+                        yield break;
+                    }
                     var template = request.asset as GameObject;
                     if (template)
                     {
@@ -51,6 +57,11 @@ namespace Ixvalin.ComponentModel.View
                             }
                             // Waits one frame after parenting, before calling Show.
                             yield return null;
+                            // Hidden meanwhile: HideInicator has already let it go.
+                            if (!_loading)
+                            {
+                                yield break;
+                            }
                             var uiview = _loading.GetComponent<UIView>();
                             if (uiview)
                             {
@@ -87,6 +98,8 @@ namespace Ixvalin.ComponentModel.View
                 {
                     Destroy(_loading);
                 }
+                // Forgotten at once, so a Loading within the 0.5 s makes a new indicator.
+                _loading = null;
             }
         }
     }

@@ -129,7 +129,8 @@ namespace Ixvalin.ComponentModel.View
             {
                 // Callbacks are attached only when a new web view is made, so they are never
                 // subscribed twice to the same instance.
-                _webView = GetComponent<UniWebView>() ?? gameObject.AddComponent<UniWebView>();
+                _webView = GetComponent<UniWebView>();
+                if (!_webView) _webView = gameObject.AddComponent<UniWebView>();
                 _webView.OnLoadBegin += OnLoadBegin;
                 _webView.OnLoadComplete += OnLoadComplete;
                 _webView.OnWebViewShouldClose += OnWebViewShouldClose;

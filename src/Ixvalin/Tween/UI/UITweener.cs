@@ -14,7 +14,7 @@ namespace Ixvalin.Tween.UI {
             return rectTransform.TweenPosition(
                 rectTransform.EdgeToPosition(dock, from, inset),
                 rectTransform.EdgeToPosition(dock, to, inset),
-                duration, easeType
+                duration, easeType, delay
                 );
         }
 
@@ -33,7 +33,7 @@ namespace Ixvalin.Tween.UI {
             return rectTransform.TweenPosition(
                 rectTransform.EdgeToPosition(from, inset),
                 rectTransform.EdgeToPosition(to, inset),
-                duration, easeType);
+                duration, easeType, delay);
         }
         /// <param name="from">World</param>
         /// <param name="to">World</param>
@@ -47,7 +47,7 @@ namespace Ixvalin.Tween.UI {
             return rectTransform.TweenPosition(
                 rectTransform.position,
                 rectTransform.EdgeToPosition(dock, to, inset),
-                duration, easeType
+                duration, easeType, delay
                 );
         }
 
@@ -61,7 +61,7 @@ namespace Ixvalin.Tween.UI {
             return rectTransform.TweenPosition(
                 rectTransform.position,
                 rectTransform.EdgeToPosition(to, inset),
-                duration, easeType);
+                duration, easeType, delay);
         }
 
         [Obsolete]
