@@ -236,7 +236,7 @@ public class CoreRulesTests
             waiter.StartCoroutine(waiter.Wait(popup.ShowAwait("Question " + round, new Popup.Option("OK"))));
             Player.Run(3);
             Assert.False(waiter.Done, "round " + round);
-            group.GetComponentsInChildren<Button>().Last().onClick.Invoke();
+            World.Do("click Group/Option(Clone)");
             Player.Run(3);
             Assert.True(waiter.Done, "round " + round);
             Assert.False(popup.gameObject.activeSelf);
