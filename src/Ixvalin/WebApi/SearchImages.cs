@@ -73,93 +73,93 @@ namespace Ixvalin.WebApi
 					{
 						var data = JToken.Parse(request.downloadHandler.text);
 						var datas = new List<ImageSearchData>();
-						foreach (var data_ in data)
+						foreach (var item in data)
 						{
-							var id = new ImageSearchData();
+							var search = new ImageSearchData();
 
-							if (data_["usage"] == null)
+							if (item["usage"] == null)
 							{
 								var image = new PublicImageData();
-								image.iuid = data_["iuid"].Value<int>();
-								image.name = data_["name"].Value<string>();
-								image.json = data_["json"].Value<string>();
-								image.src = data_["src"].Value<string>();
-								image.vuid = data_["vuid"].Value<string>();
-								id.image = image;
+								image.iuid = item["iuid"].Value<int>();
+								image.name = item["name"].Value<string>();
+								image.json = item["json"].Value<string>();
+								image.src = item["src"].Value<string>();
+								image.vuid = item["vuid"].Value<string>();
+								search.image = image;
 							}
 							else
 							{
 								var image = new PrivateImageData();
-								image.iuid = data_["iuid"].Value<int>();
-								image.name = data_["name"].Value<string>();
-								image.json = data_["json"].Value<string>();
-								image.src = data_["src"].Value<string>();
-								image.vuid = data_["vuid"].Value<string>();
-								image.usage = data_["usage"].Value<int>();
-								image.allowance = data_["allowance"].Value<int>();
-								image.marked = data_["marked"].Value<int>();
-								image.published = data_["published"].Value<bool>();
-								id.image = image;
+								image.iuid = item["iuid"].Value<int>();
+								image.name = item["name"].Value<string>();
+								image.json = item["json"].Value<string>();
+								image.src = item["src"].Value<string>();
+								image.vuid = item["vuid"].Value<string>();
+								image.usage = item["usage"].Value<int>();
+								image.allowance = item["allowance"].Value<int>();
+								image.marked = item["marked"].Value<int>();
+								image.published = item["published"].Value<bool>();
+								search.image = image;
 							}
 
-							if (data_["album"] == null)
+							if (item["album"] == null)
 							{
-								id.image.auid = data_["auid"].Value<int>();
+								search.image.auid = item["auid"].Value<int>();
 							}
 							else
 							{
-								var data__ = data_["album"];
+								var albumJson = item["album"];
 
-								if (data__["draft"] == null)
+								if (albumJson["draft"] == null)
 								{
 									var album = new PublicAlbumData();
-									album.auid = data__["auid"].Value<int>();
-									album.name = data__["name"].Value<string>();
-									album.created = DateTime.Parse(data__["created"].Value<string>());
-									album.thumb = data__["thumb"].Value<string>();
-									album.@public = data__["public"].Value<int>();
-									id.album = album;
+									album.auid = albumJson["auid"].Value<int>();
+									album.name = albumJson["name"].Value<string>();
+									album.created = DateTime.Parse(albumJson["created"].Value<string>());
+									album.thumb = albumJson["thumb"].Value<string>();
+									album.@public = albumJson["public"].Value<int>();
+									search.album = album;
 
-									if (data__["user"] == null)
+									if (albumJson["user"] == null)
 									{
-										album.uuid = data__["uuid"].Value<int>();
+										album.uuid = albumJson["uuid"].Value<int>();
 									}
 									else
 									{
-										var data___ = data__["user"];
-										id.user = new PublicUserData();
-										id.user.uuid = data___["uuid"].Value<int>();
-										id.user.name = data___["name"].Value<string>();
-										id.user.avatar = data___["avatar"].Value<string>();
+										var userJson = albumJson["user"];
+										search.user = new PublicUserData();
+										search.user.uuid = userJson["uuid"].Value<int>();
+										search.user.name = userJson["name"].Value<string>();
+										search.user.avatar = userJson["avatar"].Value<string>();
 									}
 								}
 								else
 								{
 									var album = new PrivateAlbumData();
-									album.auid = data__["auid"].Value<int>();
-									album.name = data__["name"].Value<string>();
-									album.created = DateTime.Parse(data__["created"].Value<string>());
-									album.thumb = data__["thumb"].Value<string>();
-									album.@public = data__["public"].Value<int>();
-									album.draft = data__["draft"].Value<int>();
-									id.album = album;
+									album.auid = albumJson["auid"].Value<int>();
+									album.name = albumJson["name"].Value<string>();
+									album.created = DateTime.Parse(albumJson["created"].Value<string>());
+									album.thumb = albumJson["thumb"].Value<string>();
+									album.@public = albumJson["public"].Value<int>();
+									album.draft = albumJson["draft"].Value<int>();
+									search.album = album;
 
-									if (data__["user"] == null)
+									if (albumJson["user"] == null)
 									{
-										album.uuid = data__["uuid"].Value<int>();
+										album.uuid = albumJson["uuid"].Value<int>();
 									}
 									else
 									{
-										var data___ = data__["user"];
-										id.user = new PublicUserData();
-										id.user.uuid = data___["uuid"].Value<int>();
-										id.user.name = data___["name"].Value<string>();
-										id.user.avatar = data___["avatar"].Value<string>();
+										var userJson = albumJson["user"];
+										search.user = new PublicUserData();
+										search.user.uuid = userJson["uuid"].Value<int>();
+										search.user.name = userJson["name"].Value<string>();
+										search.user.avatar = userJson["avatar"].Value<string>();
 									}
 								}
 							}
 
-							datas.Add(id);
+							datas.Add(search);
 						}
 						SearchDatas = datas.ToArray();
 						Complete = true;
