@@ -10,7 +10,7 @@ namespace Ixvalin.WebApi
     {
         public enum ErrorCode
         {
-            None = 000,
+            None = 0,
             NotFound = 230,
             Unknown = 231
         }
@@ -21,7 +21,7 @@ namespace Ixvalin.WebApi
         public GetAlbum(int auid, string token)
         : base(UnityWebRequest.Get("http://api.arplatform.example/artools/albums/" + auid), "token=" + token) { }
 
-        public GetAlbum.ErrorCode Error { get; private set; }
+        public ErrorCode Error { get; private set; }
         public PublicAlbumData AlbumData { get; private set; }
 
         protected override void OnComplete()
@@ -84,7 +84,7 @@ namespace Ixvalin.WebApi
                     {
                         var json = JToken.Parse(request.downloadHandler.text);
 
-                        Error = json["error"].ToObject<GetAlbum.ErrorCode>();
+                        Error = json["error"].ToObject<ErrorCode>();
                         ErrorString = json["info"].Value<string>();
 
                         Complete = true;

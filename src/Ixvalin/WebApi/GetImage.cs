@@ -9,7 +9,7 @@ namespace Ixvalin.WebApi
     {
         public enum ErrorCode
         {
-            None = 000,
+            None = 0,
             TokenExpired = 201,
             Unknown = 202
         }
@@ -20,7 +20,7 @@ namespace Ixvalin.WebApi
         public GetImage(int iuid, string token)
         : base(UnityWebRequest.Get("http://api.arplatform.example/artools/images/" + iuid), "token=" + token) { }
 
-        public GetImage.ErrorCode Error { get; private set; }
+        public ErrorCode Error { get; private set; }
         public PublicImageData ImageData { get; private set; }
 
         protected override void OnComplete()
@@ -82,7 +82,7 @@ namespace Ixvalin.WebApi
                     {
                         var json = JToken.Parse(request.downloadHandler.text);
 
-                        Error = json["error"].ToObject<GetImage.ErrorCode>();
+                        Error = json["error"].ToObject<ErrorCode>();
                         ErrorString = json["info"].Value<string>();
 
                         Complete = true;
