@@ -30,7 +30,7 @@ public class AppJobsTests
     /// <summary>Target 1's content is loaded: its manager is idle and holds the model under the content object the loader named for the image.</summary>
     private static bool ModelLoaded()
     {
-        ARObjectManager manager = Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == 1);
+        ARObjectManager manager = Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackableID == 1);
         return !manager.IsBusy && manager.transform.Find("1/Page1Model(Clone)") != null;
     }
 

@@ -25,7 +25,7 @@ public class ArContentTests
         test();
     }, beforeScene: beforeScene);
 
-    private static ARObjectManager Manager(int id) => Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == id);
+    private static ARObjectManager Manager(int id) => Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackableID == id);
 
     private static int Models(string name) => Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "(Clone)");
 

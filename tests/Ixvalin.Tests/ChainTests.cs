@@ -63,7 +63,7 @@ public class ChainTests
         World.Do("show 1");
         World.Until(() => Names.Contains("TargetTracker/Target Found"), "Target Found");
         Assert.Equal(1, events.First(e => e.Name == "TargetTracker/Target Found").GetData<int>());
-        ARObjectManager manager = Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == 1);
+        ARObjectManager manager = Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackableID == 1);
         World.Until(() => !manager.IsBusy && manager.transform.Find("1/Page1Model(Clone)") != null, "the target's model loaded");
         World.Do("hide 1");
         World.Until(() => Names.Contains("TargetTracker/Target Lost"), "Target Lost");

@@ -22,7 +22,7 @@ public class TouchTests
         World.Do("click Canvas/Root/Dock/Scan");
         World.Do("show 5");
         World.Until(() => Raised("TargetTracker/Target Found"), "Target Found");
-        ARObjectManager manager = Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackbaleID == 5);
+        ARObjectManager manager = Object.FindObjectsOfType<ARObjectManager>().First(m => m.TrackableID == 5);
         World.Until(() => !manager.IsBusy && manager.transform.Find("5/Page5Model(Clone)") != null, "page 5's model loaded");
         Transform model = manager.transform.Find("5/Page5Model(Clone)");
 

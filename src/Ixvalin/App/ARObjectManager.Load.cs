@@ -45,7 +45,7 @@ namespace IxvaLin.App
                     if (IsTracked)
                         foreach (ARObject arObject in content.GetComponentsInChildren<ARObject>())
                             foreach (AREventListener listener in arObject.arEventListeners)
-                                listener.Invoke(new Event<string>(this, "TargetTracker/Target Found", TrackbaleID));
+                                listener.Invoke(new Event<string>(this, "TargetTracker/Target Found", TrackableID));
                 }
                 else
                 {

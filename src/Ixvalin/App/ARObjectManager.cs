@@ -33,7 +33,7 @@ namespace IxvaLin.App
 
         #region Properties
 
-        public int TrackbaleID { get; set; }
+        public int TrackableID { get; set; }
         public DataSet Dataset { get; set; }
         public Image Image { get; set; }
 
@@ -99,7 +99,7 @@ namespace IxvaLin.App
                 case "TargetTracker/Target Found":
                     // The event carries the trackable ID; each manager reacts only to its own
                     // target.
-                    if (@event.GetData<int>() == TrackbaleID)
+                    if (@event.GetData<int>() == TrackableID)
                     {
 						LerpProgressCanvasToWorld();
 
@@ -133,7 +133,7 @@ namespace IxvaLin.App
                     // Only this manager's own target, as for "Target Found".
                     // With auto-dispose on and nothing running, content is destroyed after
                     // DisposeDelay rather than floated; otherwise it floats.
-                    if (@event.GetData<int>() != TrackbaleID)
+                    if (@event.GetData<int>() != TrackableID)
                         break;
                     if (coroutine == null && Preference.EnableAutoDispose)
                     {

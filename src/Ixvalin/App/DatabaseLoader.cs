@@ -117,7 +117,7 @@ namespace IxvaLin.App
                         var handler = behaviour.gameObject.AddComponent<TargetHandler>();
 
                         ARObjectManager targetObject = behaviour.gameObject.AddComponent<ARObjectManager>();
-                        targetObject.TrackbaleID = image.id;
+                        targetObject.TrackableID = image.id;
                         targetObject.Dataset = dataSet;
                         targetObject.Image = image;
 

@@ -39,7 +39,7 @@ namespace IxvaLin.App
 
             _found = found;
             ARObjectManager manager = GetComponent<ARObjectManager>();
-            int id = manager ? manager.TrackbaleID : 0;
+            int id = manager ? manager.TrackableID : 0;
             EventCenter.RaiseEvent(this, found ? "TargetTracker/Target Found" : "TargetTracker/Target Lost", id);
         }
     }
