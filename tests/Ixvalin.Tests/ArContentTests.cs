@@ -33,7 +33,7 @@ public class ArContentTests
     {
         World.Do("show " + id);
         // IsEmpty is true when content is held, despite its name.
-        World.Until(() => !Manager(id).IsBusy && Manager(id).IsEmpty && Manager(id).transform.Find(id + "/" + model + "(Clone)") != null, "content of target " + id);
+        World.Until(() => !Manager(id).IsBusy && Manager(id).HasContent && Manager(id).transform.Find(id + "/" + model + "(Clone)") != null, "content of target " + id);
     }
 
     [Fact]

@@ -43,9 +43,9 @@ namespace IxvaLin.App
             get { return GetComponent<TrackableBehaviour>().CurrentStatus.IsTargetFound(); }
         }
 
-        public bool IsEmpty
+        public bool HasContent
         {
-            // True when anything is loaded or loading, despite the name; IsEmptyOrBusy inherits
+            // True when anything is loaded or loading; HasContentOrBusy inherits
             // this.
             get { return gameObjects.Count > 0 || tmpObjects.Count > 0; }
         }
@@ -55,9 +55,9 @@ namespace IxvaLin.App
             get { return coroutine != null; }
         }
 
-        public bool IsEmptyOrBusy
+        public bool HasContentOrBusy
         {
-            get { return IsEmpty || IsBusy; }
+            get { return HasContent || IsBusy; }
         }
 
         public bool IsTrackedOrBusy
