@@ -17,7 +17,7 @@ namespace IxvaLin.App
         private const int TouchSense = 100;
 
         protected ARObject arObject;
-        protected Vector3 originalPositioin;
+        protected Vector3 originalPosition;
         protected Quaternion originalRotation;
         protected Vector3 originalScale;
 
@@ -135,7 +135,7 @@ namespace IxvaLin.App
             if (arObject.enableOverlay && !isOverlayed)
             {
                 if (overlayCoroutine != null) StopCoroutine(overlayCoroutine);
-                transform.position = originalPositioin;
+                transform.position = originalPosition;
                 transform.rotation = originalRotation;
                 transform.localScale = originalScale;
                 isOverlayed = false;
@@ -158,7 +158,7 @@ namespace IxvaLin.App
             // than the default overlay point.
             transform.position = isMoved ? Camera.main.ViewportToWorldPoint(_viewPortPosition) : Camera.main.transform.TransformPoint(arObject.overlayPosition);
 
-            yield return StartCoroutine(transform.LerpToTransform(originalPositioin, originalRotation, originalScale, duration));
+            yield return StartCoroutine(transform.LerpToTransform(originalPosition, originalRotation, originalScale, duration));
 
             // User rotation, zoom and move are cleared only after the lerp completes; a stopped
             // coroutine leaves them set.
@@ -172,9 +172,9 @@ namespace IxvaLin.App
         protected virtual System.Collections.IEnumerator ToOverlayCoroutine(float duration)
         {
             var position = Camera.main.transform.TransformPoint(arObject.overlayPosition);
-            var roation = Camera.main.transform.rotation * Quaternion.Euler(arObject.overlayRotation);
+            var rotation = Camera.main.transform.rotation * Quaternion.Euler(arObject.overlayRotation);
 
-            yield return StartCoroutine(transform.LerpToTransform(position, roation, originalScale, duration));
+            yield return StartCoroutine(transform.LerpToTransform(position, rotation, originalScale, duration));
 
             overlayCoroutine = null;
             isZoomed = false;
@@ -192,7 +192,7 @@ namespace IxvaLin.App
             }
             else
             {
-                yield return StartCoroutine(transform.LerpToTransform(originalPositioin, originalRotation, originalScale, arObject.bounceDuration));
+                yield return StartCoroutine(transform.LerpToTransform(originalPosition, originalRotation, originalScale, arObject.bounceDuration));
             }
             bounceCoroutine = null;
             isRotated = false;
@@ -219,7 +219,7 @@ namespace IxvaLin.App
 
             // The pose is captured after reparenting, so the original world pose reflects the
             // chosen parent.
-            originalPositioin = transform.position;
+            originalPosition = transform.position;
             originalRotation = transform.rotation;
             originalScale = transform.localScale;
 

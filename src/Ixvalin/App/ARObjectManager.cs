@@ -237,9 +237,9 @@ namespace IxvaLin.App
 		{
 			if (progressCanvasCoroutine != null) StopCoroutine(progressCanvasCoroutine);
 			var position = VuforiaBehaviour.Instance.transform.TransformPoint(new Vector3(0,0,400));
-			var roation = VuforiaBehaviour.Instance.transform.rotation * Quaternion.identity;
+			var rotation = VuforiaBehaviour.Instance.transform.rotation * Quaternion.identity;
 			progressCanvasCoroutine = StartCoroutine(progressCanvas.transform.LerpToTransform(
-				position, roation, duration)
+				position, rotation, duration)
 			);
 		}
 
