@@ -113,7 +113,7 @@ namespace IxvaLin.App
         /// <summary>
         /// The mesh of the model this object holds (set by DatabaseLoader).
         /// </summary>
-        internal Mesh meshFilter;
+        internal Mesh modelMesh;
 
         [SerializeField]
         internal UnityEngine.Events.UnityEvent onError;

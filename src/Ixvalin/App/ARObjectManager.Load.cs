@@ -33,7 +33,7 @@ namespace IxvaLin.App
                     tmpObjects.Add(content);
                     content.transform.SetParent(transform, false);
                     model.transform.SetParent(content.transform, false);
-                    content.AddComponent<ARObject>().meshFilter = model.GetMeshFilter().sharedMesh;
+                    content.AddComponent<ARObject>().modelMesh = model.GetMeshFilter().sharedMesh;
                     content.GetComponent<ARObjectController>().IsTracked = IsTracked;
 
                     // One frame for the content's Start.

@@ -97,7 +97,7 @@ namespace IxvaLin.App
                                 MeshFilter filters = model.GetMeshFilter();
 
                                 var targetContent = gameObject.AddComponent<ARObject>();
-                                targetContent.meshFilter = filters.sharedMesh; ;
+                                targetContent.modelMesh = filters.sharedMesh; ;
                             }
                             else
                             {
