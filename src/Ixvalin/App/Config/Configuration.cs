@@ -51,7 +51,7 @@ namespace IxvaLin.App.Config
         public Language DefaultLanguage { get { return defaultLanguage; } }
 
         private string dataFolder = ".data";
-        public string DataFolder { get { return CheckDirector(Path.GetFullPath(Path.Combine(Application.persistentDataPath, dataFolder))); } }
+        public string DataFolder { get { return CheckDirectory(Path.GetFullPath(Path.Combine(Application.persistentDataPath, dataFolder))); } }
 
         #endregion
 
@@ -96,7 +96,7 @@ namespace IxvaLin.App.Config
             return Path.GetFullPath(Path.Combine(DataFolder, relative));
         }
 
-        public string CheckDirector(string dir)
+        public string CheckDirectory(string dir)
         {
             if (!Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
