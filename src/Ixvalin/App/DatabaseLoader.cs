@@ -70,20 +70,20 @@ namespace IxvaLin.App
                         StringBuilder sb = new StringBuilder();
                         sb.AppendFormat("using {0} ", trackable.Name);
 
-                        GameObject gameObject = new GameObject(trackable.Name);
+                        GameObject content = new GameObject(trackable.Name);
 
                         // Unique data sets get only the default handler. Other data sets load a
                         // model from DownLoadDirectory/image.directory/image.path.
                         if (dataSet.unique)
                         {
                             sb.Append("uniquely ");
-                            var objectFactory = gameObject.AddComponent<DefaultTrackableEventHandler>();
+                            content.AddComponent<DefaultTrackableEventHandler>();
                         }
                         else
                         {
                             sb.Append("augmented with model ");
 
-                            gameObject.AddComponent<TurnOffBehaviour>();
+                            content.AddComponent<TurnOffBehaviour>();
 
                             string dir = Path.Combine(Configuration.Default.App.DownLoadDirectory, image.directory);
                             string path = Path.Combine(dir, image.path);
@@ -91,13 +91,13 @@ namespace IxvaLin.App
                             GameObject model = DownloadManager.Instance.LoadAssetFromFile<GameObject>(path);
                             if (model != null)
                             {
-                                model.transform.SetParent(gameObject.transform, false);
+                                model.transform.SetParent(content.transform, false);
                                 sb.Append(model.name);
 
-                                MeshFilter filters = model.GetMeshFilter();
+                                MeshFilter modelFilter = model.GetMeshFilter();
 
-                                var targetContent = gameObject.AddComponent<ARObject>();
-                                targetContent.modelMesh = filters.sharedMesh; ;
+                                var targetContent = content.AddComponent<ARObject>();
+                                targetContent.modelMesh = modelFilter.sharedMesh;
                             }
                             else
                             {
@@ -108,13 +108,13 @@ namespace IxvaLin.App
                             }
                         }
 
-                        var an = behaviour.gameObject.AddComponent<DefaultTrackableEventHandler>();
+                        var defaultHandler = behaviour.gameObject.AddComponent<DefaultTrackableEventHandler>();
                         // The default handler is attached but disabled.
-                        an.enabled = false;
+                        defaultHandler.enabled = false;
 
                         behaviour.gameObject.AddComponent<TurnOffBehaviour>();
 
-                        var handler = behaviour.gameObject.AddComponent<TargetHandler>();
+                        behaviour.gameObject.AddComponent<TargetHandler>();
 
                         ARObjectManager targetObject = behaviour.gameObject.AddComponent<ARObjectManager>();
                         targetObject.TrackableID = image.id;
@@ -127,14 +127,14 @@ namespace IxvaLin.App
 
                         // With worldPositionStays false, the local transform is kept, so the
                         // object sits at the target's origin.
-                        gameObject.transform.SetParent(behaviour.gameObject.transform, false);
+                        content.transform.SetParent(behaviour.gameObject.transform, false);
 
                         tracker.ActivateDataSet(currentDataset);
-                        ObjectTarget b = (ObjectTarget)trackable;
+                        ObjectTarget target = (ObjectTarget)trackable;
                         // Size is (width, height, depth) * scale. For example, (0.2, 0.1, 0.05) *
                         // 2 gives (0.4, 0.2, 0.1). On failure the renderer, the mesh and this
                         // behaviour's frame yield are skipped.
-                        if (!b.SetSize((new Vector3(image.width, image.height, image.depth) * image.scale)))
+                        if (!target.SetSize(new Vector3(image.width, image.height, image.depth) * image.scale))
                         {
                             Debug.LogError("size set failed");
                             continue;
@@ -145,12 +145,12 @@ namespace IxvaLin.App
                         // The cube mesh is attached with its renderer off, so it is never drawn.
                         mr.enabled = false;
 
-                        MeshFilter mfs = behaviour.gameObject.AddComponentIfMissing<MeshFilter>();
+                        MeshFilter meshFilter = behaviour.gameObject.AddComponentIfMissing<MeshFilter>();
                         // CreatePrimitive adds a cube GameObject to the scene on every call, so it
                         // is destroyed once its mesh is taken. Reading .mesh gives this filter its
                         // own copy of the mesh.
                         GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
-                        mfs.mesh = cube.GetComponent<MeshFilter>().mesh; ;
+                        meshFilter.mesh = cube.GetComponent<MeshFilter>().mesh;
                         Destroy(cube);
 
                         // Waits one frame per wired behaviour, which spreads the setup over
