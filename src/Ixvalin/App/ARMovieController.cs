@@ -224,10 +224,10 @@ namespace IxvaLin.App
 				fullscreenPlayer = canvas.GetComponent<FullScreenVideoPlayer>();
 
 				fullscreenPlayer.Image.uvRect = new Rect (0, 0, 1, 1);		// 材质纹理扰动
-				(fullscreenPlayer as FullScreenVideoPlayer).OnPauseHandler += OnPause;
-				(fullscreenPlayer as FullScreenVideoPlayer).OnPlayHandler += OnPlay;
-				(fullscreenPlayer as FullScreenVideoPlayer).OnTogglePlayHandler += OnTogglePlay;
-	 			(fullscreenPlayer as FullScreenVideoPlayer).OnCloseHandler += () => OnSetFullScreen (false);
+				fullscreenPlayer.OnPauseHandler += OnPause;
+				fullscreenPlayer.OnPlayHandler += OnPlay;
+				fullscreenPlayer.OnTogglePlayHandler += OnTogglePlay;
+	 			fullscreenPlayer.OnCloseHandler += () => OnSetFullScreen (false);
 				// The progress value is a fraction, e.g. seek 3000 of duration 12000 gives 0.25.
 				onProgressChanged = (seek) => fullscreenPlayer.Progress = (float)seek / player.GetDuration ();
 
