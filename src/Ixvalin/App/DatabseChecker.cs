@@ -29,8 +29,7 @@ namespace IxvaLin.App
                     yield return null;
                 }
 
-                string text = www.text;
-                StringReader stringReader = new StringReader(text);
+                StringReader stringReader = new StringReader(www.text);
 
                 // Starts from ResourceList.Instance, so when parsing fails the in-memory list is
                 // checked instead. Parse errors are logged, not rethrown.
