@@ -56,10 +56,10 @@ namespace IxvaLin.App
 		protected override void OnDuoTouchBegin (Vector3 touchA, Vector3 touchB)
 		{
 			RaycastHit hit;
-			bool pA = _collider.Raycast (InputController.Instance.ToRay (touchA), out hit, distance);
-			bool pB = _collider.Raycast (InputController.Instance.ToRay (touchB), out hit, distance);
+			bool hitA = _collider.Raycast (InputController.Instance.ToRay (touchA), out hit, distance);
+			bool hitB = _collider.Raycast (InputController.Instance.ToRay (touchB), out hit, distance);
 			// Focus is given if either finger's ray hits the collider within the detection depth.
-			if (pA || pB)
+			if (hitA || hitB)
 				_focused = true;
 		}
 
