@@ -66,17 +66,17 @@ namespace IxvaLin.App
         public void Open(string url)
         {
             // The parent of _top must be a RectTransform, or this cast throws.
-            RectTransform rt = (RectTransform)_top.parent;
+            RectTransform parent = (RectTransform)_top.parent;
             // Bar heights are taken as fractions of the parent's height and scaled to screen
             // pixels. For example, a 120-unit top bar in a 1920-unit parent on a 2560 px screen
             // gives 0.0625 * 2560 = 160 px. Flooring turns 160.5 into 160.
-            float t = _top.rect.height / rt.rect.height;
-            float b = _bottom.rect.height / rt.rect.height;
+            float top = _top.rect.height / parent.rect.height;
+            float bottom = _bottom.rect.height / parent.rect.height;
 
-            int s = Screen.height;
+            int screenHeight = Screen.height;
 
-            int paddingTop = Mathf.FloorToInt(t * s);
-            int paddingBottom = Mathf.FloorToInt(b * s);
+            int paddingTop = Mathf.FloorToInt(top * screenHeight);
+            int paddingBottom = Mathf.FloorToInt(bottom * screenHeight);
 
             // Paddings are set before Open, so the first page is laid out with the bars reserved.
             // The sides stay 0.
