@@ -33,7 +33,7 @@ namespace IxvaLin.App
                     tmpObjects.Add(content);
                     content.transform.SetParent(transform, false);
                     model.transform.SetParent(content.transform, false);
-                    content.AddComponent<ARObject>().meshFilter = model.GetMeshFilter().sharedMesh;
+                    content.AddComponent<ARObject>().modelMesh = model.GetMeshFilter().sharedMesh;
                     content.GetComponent<ARObjectController>().IsTracked = IsTracked;
 
                     // One frame for the content's Start.
@@ -45,7 +45,7 @@ namespace IxvaLin.App
                     if (IsTracked)
                         foreach (ARObject arObject in content.GetComponentsInChildren<ARObject>())
                             foreach (AREventListener listener in arObject.arEventListeners)
-                                listener.Invoke(new Event<string>(this, "TargetTracker/Target Found", TrackbaleID));
+                                listener.Invoke(new Event<string>(this, "TargetTracker/Target Found", TrackableID));
                 }
                 else
                 {

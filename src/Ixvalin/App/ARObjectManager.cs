@@ -33,7 +33,7 @@ namespace IxvaLin.App
 
         #region Properties
 
-        public int TrackbaleID { get; set; }
+        public int TrackableID { get; set; }
         public DataSet Dataset { get; set; }
         public Image Image { get; set; }
 
@@ -43,9 +43,9 @@ namespace IxvaLin.App
             get { return GetComponent<TrackableBehaviour>().CurrentStatus.IsTargetFound(); }
         }
 
-        public bool IsEmpty
+        public bool HasContent
         {
-            // True when anything is loaded or loading, despite the name; IsEmptyOrBusy inherits
+            // True when anything is loaded or loading; HasContentOrBusy inherits
             // this.
             get { return gameObjects.Count > 0 || tmpObjects.Count > 0; }
         }
@@ -55,9 +55,9 @@ namespace IxvaLin.App
             get { return coroutine != null; }
         }
 
-        public bool IsEmptyOrBusy
+        public bool HasContentOrBusy
         {
-            get { return IsEmpty || IsBusy; }
+            get { return HasContent || IsBusy; }
         }
 
         public bool IsTrackedOrBusy
@@ -99,7 +99,7 @@ namespace IxvaLin.App
                 case "TargetTracker/Target Found":
                     // The event carries the trackable ID; each manager reacts only to its own
                     // target.
-                    if (@event.GetData<int>() == TrackbaleID)
+                    if (@event.GetData<int>() == TrackableID)
                     {
 						LerpProgressCanvasToWorld();
 
@@ -133,7 +133,7 @@ namespace IxvaLin.App
                     // Only this manager's own target, as for "Target Found".
                     // With auto-dispose on and nothing running, content is destroyed after
                     // DisposeDelay rather than floated; otherwise it floats.
-                    if (@event.GetData<int>() != TrackbaleID)
+                    if (@event.GetData<int>() != TrackableID)
                         break;
                     if (coroutine == null && Preference.EnableAutoDispose)
                     {
@@ -237,9 +237,9 @@ namespace IxvaLin.App
 		{
 			if (progressCanvasCoroutine != null) StopCoroutine(progressCanvasCoroutine);
 			var position = VuforiaBehaviour.Instance.transform.TransformPoint(new Vector3(0,0,400));
-			var roation = VuforiaBehaviour.Instance.transform.rotation * Quaternion.identity;
+			var rotation = VuforiaBehaviour.Instance.transform.rotation * Quaternion.identity;
 			progressCanvasCoroutine = StartCoroutine(progressCanvas.transform.LerpToTransform(
-				position, roation, duration)
+				position, rotation, duration)
 			);
 		}
 
