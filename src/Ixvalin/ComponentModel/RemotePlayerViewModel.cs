@@ -160,15 +160,15 @@ namespace Ixvalin.ComponentModel
                 this.IsLoading = false;
             }
 
-            MediaPlayerCtrl comp = GetComponent<MediaPlayerCtrl>();
-            comp.m_strFileName = file;
-            comp.m_bAutoPlay = this._autoPlay;
-            comp.m_bLoop = this._loop;
+            MediaPlayerCtrl player = GetComponent<MediaPlayerCtrl>();
+            player.m_strFileName = file;
+            player.m_bAutoPlay = this._autoPlay;
+            player.m_bLoop = this._loop;
             // Always starts embedded; full screen is requested separately through the
             // PlayInFullScreen command.
-            comp.m_bFullScreen = false;
+            player.m_bFullScreen = false;
 
-            comp.Load(file);
+            player.Load(file);
 
             // The gesture is attached only after a successful load, so double taps cannot act on
             // an unloaded player.
@@ -241,10 +241,10 @@ namespace Ixvalin.ComponentModel
         {
             if (this.IsPlaying)
             {
-                MediaPlayerCtrl play = GetComponent<MediaPlayerCtrl>();
+                MediaPlayerCtrl player = GetComponent<MediaPlayerCtrl>();
                 // The 1f factor forces float division, e.g. position 3000 over duration 12000
                 // gives 0.25; a zero duration gives a non-finite value.
-                this.Progress = 1f * play.GetSeekPosition() / play.GetDuration();
+                this.Progress = 1f * player.GetSeekPosition() / player.GetDuration();
             }
         }
 

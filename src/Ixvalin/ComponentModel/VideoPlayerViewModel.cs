@@ -67,23 +67,23 @@ namespace Ixvalin.ComponentModel
 		private void Update()
 		{
 			if (IsPlaying) {
-				var p = GetComponent<MediaPlayerCtrl>();
+				var player = GetComponent<MediaPlayerCtrl>();
 				// Progress is seek position over duration; for example, 15000 of 60000 gives 0.25.
 				// The 1f makes the division floating point.
-				Progress = 1f * p.GetSeekPosition() / p.GetDuration();
+				Progress = 1f * player.GetSeekPosition() / player.GetDuration();
 			}
 		}
 
 		public void Load(string url, bool autoplay, bool loop)
 		{
-			var p = GetComponent<MediaPlayerCtrl>();
+			var player = GetComponent<MediaPlayerCtrl>();
 
-			p.m_strFileName = url;
-			p.m_bAutoPlay = autoplay;
-			p.m_bLoop = loop;
+			player.m_strFileName = url;
+			player.m_bAutoPlay = autoplay;
+			player.m_bLoop = loop;
 			// Always loads inline. Full screen goes through the PlayInFullScreen command instead.
-			p.m_bFullScreen = false;
-			p.Load(url);
+			player.m_bFullScreen = false;
+			player.Load(url);
 		}
 
 		[EventSystem.EventCallback(ApplicationCommand.PlayInFullScreen)]
