@@ -41,9 +41,9 @@ namespace Ixvalin.ComponentModel
                     if (this.IsPreview && ReferenceEquals(this.CurrentTrackable, this))
                     {
                         this.StopAllCoroutines();
-                        foreach (Transform du in this.transform)
+                        foreach (Transform child in this.transform)
                         {
-                            Destroy(du.gameObject);
+                            Destroy(child.gameObject);
                         }
                         if (this.sceneNames != null)
                         {
@@ -76,9 +76,9 @@ namespace Ixvalin.ComponentModel
                     if (ReferenceEquals(this.CurrentTrackable, this))
                     {
                         this.StopAllCoroutines();
-                        foreach (Transform du in this.transform)
+                        foreach (Transform child in this.transform)
                         {
-                            Destroy(du.gameObject);
+                            Destroy(child.gameObject);
                         }
                         if (this.sceneNames != null)
                         {
@@ -169,8 +169,7 @@ namespace Ixvalin.ComponentModel
                 this.sceneNames = assetbundle.GetAllScenePaths().Select(scene => Path.GetFileNameWithoutExtension(scene)).ToArray();
                 foreach (var sceneName in this.sceneNames)
                 {
-                    var load = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
-                    yield return load;
+                    yield return SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
 
                     var scene = SceneManager.GetSceneByName(sceneName);
                     foreach (var go in scene.GetRootGameObjects())
