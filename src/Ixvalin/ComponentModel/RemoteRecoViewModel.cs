@@ -186,23 +186,23 @@ namespace Ixvalin.ComponentModel
                 {
                     // First throws if a subfolder has no xml file, ending the coroutine before
                     // initialization completes.
-                    var dat = dir.GetFiles("*.xml").First();
+                    var xml = dir.GetFiles("*.xml").First();
                     var dataset = tracker.CreateDataSet();
-                    if (!dataset.Load(dat.FullName, VuforiaUnity.StorageType.STORAGE_ABSOLUTE))
+                    if (!dataset.Load(xml.FullName, VuforiaUnity.StorageType.STORAGE_ABSOLUTE))
                     {
-                        Debug.LogError("Failed to load dataset: " + dat.FullName);
+                        Debug.LogError("Failed to load dataset: " + xml.FullName);
                         tracker.DestroyDataSet(dataset, true);
                         continue;
                     }
 
                     if (!tracker.ActivateDataSet(dataset))
                     {
-                        Debug.LogError("Failed to active dataset: " + dat.FullName);
+                        Debug.LogError("Failed to active dataset: " + xml.FullName);
                         tracker.DestroyDataSet(dataset, true);
                         continue;
                     }
 
-                    var config = new FileInfo(Path.Combine(dat.DirectoryName, "config.info"));
+                    var config = new FileInfo(Path.Combine(xml.DirectoryName, "config.info"));
                     if (config.Exists)
                     {
                         var doc = new XmlDocument();
@@ -226,10 +226,10 @@ namespace Ixvalin.ComponentModel
                             idmap.Add(trackables[i].ID, target.Attributes["targetId"].Value);
                             // Prefers the scaled cover image and falls back to the plain one next
                             // to it, without checking that it exists.
-                            var cover = Path.Combine(dat.DirectoryName, trackables[i].Name + "_scaled.jpg");
+                            var cover = Path.Combine(xml.DirectoryName, trackables[i].Name + "_scaled.jpg");
                             if (!File.Exists(cover))
                             {
-                                cover = Path.Combine(dat.DirectoryName, trackables[i].Name + ".jpg");
+                                cover = Path.Combine(xml.DirectoryName, trackables[i].Name + ".jpg");
                             }
                             covermap.Add(trackables[i].ID, "file://" + cover);
                         }
