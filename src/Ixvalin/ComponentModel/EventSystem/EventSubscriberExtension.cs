@@ -78,19 +78,19 @@ namespace Ixvalin.ComponentModel.EventSystem
 
         private static Action<object> BuildLambda<T>(T target, MethodInfo method, Type parameterType) where T : class
         {
-            var x = Expression.Parameter(typeof (object), "target");
-            var y = Expression.Parameter(typeof (object), "value");
-            var methodExpression = Expression.Call(method.IsStatic ? null : Expression.Convert(x, method.DeclaringType), method, new Expression[] { Expression.Convert(y, parameterType) });
-            var action = Expression.Lambda<Action<object, object>>(methodExpression, x, y).Compile();
+            var targetParameter = Expression.Parameter(typeof (object), "target");
+            var valueParameter = Expression.Parameter(typeof (object), "value");
+            var methodExpression = Expression.Call(method.IsStatic ? null : Expression.Convert(targetParameter, method.DeclaringType), method, new Expression[] { Expression.Convert(valueParameter, parameterType) });
+            var action = Expression.Lambda<Action<object, object>>(methodExpression, targetParameter, valueParameter).Compile();
             return arg => action(target, arg);
         }
 
         private static Func<object, IEnumerator> BuildLambdaCoroutine<T>(T target, MethodInfo method, Type parameterType) where T : class
         {
-            var x = Expression.Parameter(typeof (object), "target");
-            var y = Expression.Parameter(typeof (object), "value");
-            var methodExpression = Expression.Call(method.IsStatic ? null : Expression.Convert(x, method.DeclaringType), method, new Expression[] { Expression.Convert(y, parameterType) });
-            var action = Expression.Lambda<Func<object, object, IEnumerator>>(methodExpression, x, y).Compile();
+            var targetParameter = Expression.Parameter(typeof (object), "target");
+            var valueParameter = Expression.Parameter(typeof (object), "value");
+            var methodExpression = Expression.Call(method.IsStatic ? null : Expression.Convert(targetParameter, method.DeclaringType), method, new Expression[] { Expression.Convert(valueParameter, parameterType) });
+            var action = Expression.Lambda<Func<object, object, IEnumerator>>(methodExpression, targetParameter, valueParameter).Compile();
             return arg => action(target, arg);
         }
 
