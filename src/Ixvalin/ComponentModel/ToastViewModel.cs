@@ -46,31 +46,31 @@ namespace Ixvalin.ComponentModel
 					switch (context.Error)
 					{
 						case ApplicationError.CloudRecoInitializeFailed:
-							switch ((Vuforia.TargetFinder.InitState)(int)context.Data)
+							switch ((Vuforia.TargetFinder.InitState)context.Data)
 							{
 								// The default, running and success states are only logged and
 								// leave the toast unchanged.
 								case Vuforia.TargetFinder.InitState.INIT_DEFAULT:
 								case Vuforia.TargetFinder.InitState.INIT_RUNNING:
 								case Vuforia.TargetFinder.InitState.INIT_SUCCESS:
-									Debug.Log((Vuforia.TargetFinder.InitState)(int)context.Data);
+									Debug.Log((Vuforia.TargetFinder.InitState)context.Data);
 									break;
 								case Vuforia.TargetFinder.InitState.INIT_ERROR_NO_NETWORK_CONNECTION:
 									Content = Localizer.Default["No network connection"];
-									Debug.LogError((Vuforia.TargetFinder.InitState)(int)context.Data);
+									Debug.LogError((Vuforia.TargetFinder.InitState)context.Data);
 									break;
 								case Vuforia.TargetFinder.InitState.INIT_ERROR_SERVICE_NOT_AVAILABLE:
 									Content = Localizer.Default["Service not available"];
-									Debug.LogError((Vuforia.TargetFinder.InitState)(int)context.Data);
+									Debug.LogError((Vuforia.TargetFinder.InitState)context.Data);
 									break;
 								// Init errors not listed above are logged but show no toast.
 								default:
-									Debug.LogError((Vuforia.TargetFinder.InitState)(int)context.Data);
+									Debug.LogError((Vuforia.TargetFinder.InitState)context.Data);
 									break;
 							}
 							break;
 						case ApplicationError.CloudRecoUpdateFailed:
-							switch ((Vuforia.TargetFinder.UpdateState)(int)context.Data)
+							switch ((Vuforia.TargetFinder.UpdateState)context.Data)
 							{
 								case Vuforia.TargetFinder.UpdateState.UPDATE_NO_MATCH:
 									Content = Localizer.Default["No match found"];
@@ -105,7 +105,7 @@ namespace Ixvalin.ComponentModel
 							}
 							// Every update state is logged as an error, but states not listed
 							// above keep the previous Content.
-							Debug.LogError((Vuforia.TargetFinder.UpdateState)(int)context.Data);
+							Debug.LogError((Vuforia.TargetFinder.UpdateState)context.Data);
 							break;
 						case ApplicationError.RequestMatchesFailed:
 						case ApplicationError.SignInFailed:
