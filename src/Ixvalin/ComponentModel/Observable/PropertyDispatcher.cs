@@ -13,7 +13,7 @@ namespace Ixvalin.ComponentModel.Observable
 
         public static void BindProperties<T>(this IContextProvider<T> provider, BindingLevel level)
             where T : INotifyPropertyChanged, INotifyPropertyChanging
-             => BindProperties(provider, (INotifyProperty)provider.Context, level);
+             => BindProperties(provider, provider.Context, level);
 
         public static void BindProperties<T>(T target, INotifyProperty source, BindingLevel level)
             where T : class
