@@ -145,7 +145,7 @@ namespace Ixvalin.ComponentModel
         }
 
         [EventCallback(ApplicationEvent.CurrentImageChanged)]
-        private void OnRequestImageComplete(PublicImageData image)
+        private void OnCurrentImageChanged(PublicImageData image)
         {
             // Null is sent when no list is loaded or no bookmark matches the image's iuid.
             EventDispatcher.QueueEvent(
