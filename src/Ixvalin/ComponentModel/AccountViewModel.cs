@@ -60,7 +60,7 @@ namespace Ixvalin.ComponentModel
                     Debug.LogError(request.ErrorString);
                     RaiseError(ApplicationError.SignInFailed, request.ErrorString);
                 }
-                else if (request.Error != 0)
+                else if (request.Error != SignIn.ErrorCode.None)
                 {
                     Debug.LogError(request.Error);
                     Debug.LogError(request.ErrorString);
@@ -95,7 +95,7 @@ namespace Ixvalin.ComponentModel
                     Debug.LogError(request.ErrorString);
                     RaiseError(ApplicationError.SignUpFailed, request.ErrorString);
                 }
-                else if (request.Error != 0)
+                else if (request.Error != SignUp.ErrorCode.None)
                 {
                     Debug.LogError(request.Error);
                     Debug.LogError(request.ErrorString);
@@ -123,7 +123,7 @@ namespace Ixvalin.ComponentModel
                     Debug.LogError(request.ErrorString);
                     RaiseError(ApplicationError.ResetPasswordFailed, request.ErrorString);
                 }
-                else if (request.Error != 0)
+                else if (request.Error != ResetPassword.ErrorCode.None)
                 {
                     Debug.LogError(request.Error);
                     Debug.LogError(request.ErrorString);

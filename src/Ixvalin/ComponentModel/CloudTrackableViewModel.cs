@@ -43,7 +43,7 @@ namespace Ixvalin.ComponentModel
 						RaiseError (ApplicationError.RequestMatchesFailed, request.ErrorString);
 						yield break;
 					}
-					if (request.Error != 0) {
+					if (request.Error != GetImage.ErrorCode.None) {
 						Debug.LogError (request.Error);
 						Debug.LogError (request.ErrorString);
 						RaiseError (ApplicationError.RequestMatchesFailed, request.ErrorString);
@@ -61,7 +61,7 @@ namespace Ixvalin.ComponentModel
 					RaiseError (ApplicationError.RequestMatchesFailed, request.ErrorString);
 					yield break;
 				}
-				if (request.Error != 0) {
+				if (request.Error != SearchImages.ErrorCode.None) {
 					Debug.LogError (request.Error);
 					Debug.LogError (request.ErrorString);
 					RaiseError (ApplicationError.RequestMatchesFailed, request.ErrorString);
@@ -117,7 +117,7 @@ namespace Ixvalin.ComponentModel
 					RaiseError (ApplicationError.AddBookmarkFailed, request.ErrorString);
 					yield break;
 				}
-				if (request.Error != 0) {
+				if (request.Error != AddBookmark.ErrorCode.None) {
 					Debug.LogError (request.Error);
 					Debug.LogError (request.ErrorString);
 					RaiseError (ApplicationError.AddBookmarkFailed, request.ErrorString);
@@ -146,7 +146,7 @@ namespace Ixvalin.ComponentModel
 					RaiseError (ApplicationError.RemoveBookmarkFailed, request.ErrorString);
 					yield break;
 				}
-				if (request.Error != 0) {
+				if (request.Error != DeleteBookmark.ErrorCode.None) {
 					Debug.LogError (request.Error);
 					Debug.LogError (request.ErrorString);
 					RaiseError (ApplicationError.RemoveBookmarkFailed, request.ErrorString);

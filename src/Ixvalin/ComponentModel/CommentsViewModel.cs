@@ -109,7 +109,7 @@ namespace Ixvalin.ComponentModel
                         RaiseError(ApplicationError.AddBookmarkFailed, request.ErrorString);
                         yield break;
                     }
-                    if (request.Error != 0)
+                    if (request.Error != PostComment.ErrorCode.None)
                     {
                         Debug.LogError(request.Error);
                         Debug.LogError(request.ErrorString);
@@ -154,7 +154,7 @@ namespace Ixvalin.ComponentModel
                     RaiseError(ApplicationError.AddBookmarkFailed, request.ErrorString);
                     yield break;
                 }
-                if (request.Error != 0)
+                if (request.Error != WebApi.GetComments.ErrorCode.None)
                 {
                     Debug.LogError(request.Error);
                     Debug.LogError(request.ErrorString);
