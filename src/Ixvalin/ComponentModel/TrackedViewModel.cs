@@ -195,8 +195,7 @@ namespace Ixvalin.ComponentModel
 
 			// The stop callback gives no path, so the newest .mp4 anywhere under the temporary
 			// cache is taken as the recording. If none exists, no RecordingComplete is sent.
-			var path = Application.temporaryCachePath;
-			var dir = new DirectoryInfo(path);
+			var dir = new DirectoryInfo(Application.temporaryCachePath);
 			var files = dir.GetFiles("*.mp4", SearchOption.AllDirectories);
 			var file = files.OrderByDescending(f => f.CreationTime).FirstOrDefault();
 
