@@ -57,7 +57,7 @@ namespace Ixvalin.ComponentModel.View
                             }
                             // Waits one frame after parenting, before calling Show.
                             yield return null;
-                            // Hidden meanwhile: HideInicator has already let it go.
+                            // Hidden meanwhile: HideIndicator has already let it go.
                             if (!_loading)
                             {
                                 yield break;
@@ -72,10 +72,10 @@ namespace Ixvalin.ComponentModel.View
                     break;
                 case TargetState.Loaded:
                 case TargetState.Destroyed:
-                    HideInicator();
+                    HideIndicator();
                     break;
                 case TargetState.Error:
-                    HideInicator();
+                    HideIndicator();
                     break;
             }
         }
@@ -84,7 +84,7 @@ namespace Ixvalin.ComponentModel.View
         /// With a UIView, the indicator is destroyed 0.5 s after Hide starts so the hide transition
         /// can play; otherwise it is destroyed at once.
         /// </summary>
-        private void HideInicator()
+        private void HideIndicator()
         {
             if (_loading)
             {
