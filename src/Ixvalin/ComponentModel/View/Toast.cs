@@ -92,7 +92,7 @@ namespace Ixvalin.ComponentModel.View
         /// Every change of content shows the toast again, even when it is already visible.
         /// </summary>
         [PropertyChangedCallback("Content")]
-        void OnContentChanging()
+        void OnContentChanged()
         {
 			_text.text = Context.Content;
             // Show() alone does nothing while visible; OnShow restarts the slide-in and the hide timer.

@@ -32,9 +32,9 @@ namespace Ixvalin.ComponentModel.View
         /// </summary>
         private UniWebViewEdgeInsets OnInsetsForScreenOreitation(UniWebView webView, UniWebViewOrientation orientation)
         {
-            var helper = UniWebViewHelper.screenHeight/((Component) Canvas).GetComponent<RectTransform>().rect.height;
-            var top = helper*_header.rect.height;
-            var bottom = helper*_footer.rect.height;
+            var scale = UniWebViewHelper.screenHeight/Canvas.GetComponent<RectTransform>().rect.height;
+            var top = scale*_header.rect.height;
+            var bottom = scale*_footer.rect.height;
             return new UniWebViewEdgeInsets((int) top, 0, (int) bottom, 0);
         }
 
@@ -117,7 +117,7 @@ namespace Ixvalin.ComponentModel.View
         }
 
         [PropertyChangedCallback("Url")]
-        private void OnUrlChanging()
+        private void OnUrlChanged()
         {
             // A null or empty Url closes the browser instead of loading anything.
             if (string.IsNullOrEmpty(Context.Url))
@@ -139,9 +139,9 @@ namespace Ixvalin.ComponentModel.View
                 _webView.SetShowSpinnerWhenLoading(true);
                 // Same pixel conversion as OnInsetsForScreenOreitation, applied once here because
                 // the orientation callback fires only when the orientation changes.
-                var helper = UniWebViewHelper.screenHeight / ((Component)Canvas).GetComponent<RectTransform>().rect.height;
-                var top = helper * _header.rect.height;
-                var bottom = helper * _footer.rect.height;
+                var scale = UniWebViewHelper.screenHeight / Canvas.GetComponent<RectTransform>().rect.height;
+                var top = scale * _header.rect.height;
+                var bottom = scale * _footer.rect.height;
                 _webView.insets = new UniWebViewEdgeInsets((int) top, 0, (int) bottom, 0);
             }
             _webView.Load(Context.Url);
