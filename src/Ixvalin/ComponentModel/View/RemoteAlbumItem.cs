@@ -72,10 +72,10 @@ namespace Ixvalin.ComponentModel.View
             var sources = targets.Where(item => Context.Item.Collection.ContainsKey(item.PieceId));
             foreach (var piece in sources)
             {
-                var indicator = Instantiate(_prefab);
-                indicator.transform.SetParent(_list.transform, false);
+                var row = Instantiate(_prefab);
+                row.transform.SetParent(_list.transform, false);
 
-                var viewmodel = indicator.GetComponent<RemoteImageVewModel>();
+                var viewmodel = row.GetComponent<RemoteImageVewModel>();
                 viewmodel.ID = piece.PieceId;
                 viewmodel.Name = Context.Item.Collection[piece.PieceId];
                 var image = Path.Combine(folder, piece.Name + "_scaled.png");

@@ -225,11 +225,11 @@ namespace Ixvalin.ComponentModel.View
 
                 if ( _prefab )
                 {
-                    foreach ( ImageSearchData bookmark in Context.Searches )
+                    foreach ( ImageSearchData search in Context.Searches )
                     {
-                        GameObject bookmarkObject = Instantiate( _prefab );
-                        bookmarkObject.transform.SetParent( _group.transform, false );
-                        bookmarkObject.GetComponent<AlbumViewModel>().Search = bookmark;
+                        GameObject albumObject = Instantiate( _prefab );
+                        albumObject.transform.SetParent( _group.transform, false );
+                        albumObject.GetComponent<AlbumViewModel>().Search = search;
                     }
                 }
 
