@@ -30,10 +30,9 @@ namespace Ixvalin.ComponentModel.View
             // Converts bytes to KB, and to MB from 1024 KB upward. With integer CacheSize the
             // divisions truncate, so 1,572,864 bytes shows "1.00 MB".
             var size = Context.CacheSize / 1024;
-            var text = size < 1024
+            _cacheText.text = size < 1024
                 ? string.Format("{0} KB", size.ToString("F"))
                 : string.Format("{0} MB", (size / 1024).ToString("F"));
-            _cacheText.text = text;
         }
 
         protected override void OnSwipe(bool inBoundary, bool right)
