@@ -20,7 +20,7 @@ namespace Ixvalin.External
             }
         }
 
-        protected override void OnEnater(GameObject gameObject)
+        protected override void OnEnter(GameObject gameObject)
         {
             if(_audioSource)
             {

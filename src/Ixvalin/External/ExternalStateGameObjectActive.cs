@@ -11,7 +11,7 @@ namespace Ixvalin.External
         public bool enter;
         public bool exit;
 
-        protected override void OnEnater(GameObject gameObject)
+        protected override void OnEnter(GameObject gameObject)
         {
             if (gameObject)
             {

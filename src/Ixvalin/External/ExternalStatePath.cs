@@ -12,14 +12,14 @@ namespace Ixvalin.External
         [SerializeField]
         private string _gameObjectPath;
 
-        private bool _initailized;
+        private bool _initialized;
         private GameObject _gameObject;
         
         protected virtual void Init(GameObject gameObject)
         {
         }
 
-        protected virtual void OnEnater(GameObject gameObject)
+        protected virtual void OnEnter(GameObject gameObject)
         {
         }
 
@@ -32,7 +32,7 @@ namespace Ixvalin.External
         {
             // The path is resolved only once, on the first state entry. A path that is not found
             // still marks the behaviour initialized, so it is never looked up again.
-            if(!_initailized)
+            if(!_initialized)
             {
                 // An empty path leaves it uninitialized, so the check repeats on every entry and
                 // nothing runs.
@@ -58,12 +58,12 @@ namespace Ixvalin.External
                 }
 
                 Init(_gameObject);
-                _initailized = true;
+                _initialized = true;
             }
 
             if(_gameObject)
             {
-                OnEnater(_gameObject);
+                OnEnter(_gameObject);
             }
         }
 
