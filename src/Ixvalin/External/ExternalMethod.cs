@@ -64,14 +64,14 @@ namespace Ixvalin.External
       UnityEngine.Object target = _component;
 
       var targetParameter = Expression.Parameter(typeof(object), "target");
-      var parameterparameter = Expression.Parameter(typeof(object[]), "parameters");
+      var parametersParameter = Expression.Parameter(typeof(object[]), "parameters");
 
       // Each stored value is cast to the matching parameter type, so the stored values must line
       // up with the parameters by position and type.
       var parameterExpressions =
         parameters.Select(
           (arg, index) =>
-            Expression.Convert(Expression.ArrayIndex(parameterparameter, Expression.Constant(index)), arg.ParameterType))
+            Expression.Convert(Expression.ArrayIndex(parametersParameter, Expression.Constant(index)), arg.ParameterType))
           .Cast<Expression>();
 
       // Static methods are called without a target; instance methods cast the target to the
@@ -80,7 +80,7 @@ namespace Ixvalin.External
         method, parameterExpressions);
 
       // Compiling the call once keeps each invocation free of reflection lookups.
-      var lambda = Expression.Lambda<Action<object, object[]>>(call, targetParameter, parameterparameter).Compile();
+      var lambda = Expression.Lambda<Action<object, object[]>>(call, targetParameter, parametersParameter).Compile();
 
       return () => { lambda(target, values); };
     }
