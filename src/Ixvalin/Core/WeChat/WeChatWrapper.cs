@@ -103,10 +103,10 @@ namespace IxvaLin.Core.WeChat
 								// The video object is built empty and its URL set as a field,
 								// unlike the other message kinds which take the value in the
 								// constructor.
-								var _url = new AndroidJavaObject ("com.tencent.mm.sdk.modelmsg.WXVideoObject");
-								_url.Set<string> ("videoUrl", url);
+								var _video = new AndroidJavaObject ("com.tencent.mm.sdk.modelmsg.WXVideoObject");
+								_video.Set<string> ("videoUrl", url);
 
-								var _msg = new AndroidJavaObject ("com.tencent.mm.sdk.modelmsg.WXMediaMessage", _url);
+								var _msg = new AndroidJavaObject ("com.tencent.mm.sdk.modelmsg.WXMediaMessage", _video);
 
 								_msg.Set<string> ("description", desc);
 								_msg.Set<string> ("title", title);
