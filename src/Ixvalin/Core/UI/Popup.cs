@@ -50,12 +50,11 @@ namespace IxvaLin.Core.UI
                 var go = Instantiate(_button);
                 go.transform.SetParent(_group, false);
 
-                var opt = option;
                 go.GetComponent<Button>().onClick.AddListener(() =>
                 {
                     // Any option button runs its callback, then hides the popup and ends a pending
                     // ShowAwait.
-                    if (opt.Callback != null)   opt.Callback();
+                    if (option.Callback != null)   option.Callback();
                     gameObject.SetActive(false);
                     _mask.SetActive(false);
                     _popup.SetActive(false);
