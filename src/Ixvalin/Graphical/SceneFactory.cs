@@ -196,7 +196,7 @@ namespace Ixvalin.Graphical
 		/// </summary>
 		private static GameObject Player(GameObject element, ElementType type)
 		{
-			var go = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Views/" + type + "Player"), element.transform.parent, false);
+			var go = Object.Instantiate(Resources.Load<GameObject>("Views/" + type + "Player"), element.transform.parent, false);
 			go.name = element.name;
 			Object.Destroy(element);
 			return go;
