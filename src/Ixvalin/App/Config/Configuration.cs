@@ -33,7 +33,7 @@ namespace IxvaLin.App.Config
         public string FileList { get { return Path.GetFullPath(Path.Combine(Application.persistentDataPath,fileList)); } }
 
         private string databseIndex = "database.xml";
-        public string DatabseIndex { get { return databseIndex; } }
+        public string DatabaseIndex { get { return databseIndex; } }
 
         private string assetExtension = ".arb";
         public string AssetExtension { get { return assetExtension; } }

@@ -51,7 +51,7 @@ namespace IxvaLin.Core.Config
             /// <summary>The folder downloaded resources are written to (see <see cref="PathSection.ToAbsolute"/>).</summary>
             public string DownLoadDirectory { get { return _source.ToAbsolute(string.Empty); } }
 
-            public string DatabaseIndex { get { return _source.DatabseIndex; } }
+            public string DatabaseIndex { get { return _source.DatabaseIndex; } }
 
             public string Collection { get { return _source.Collection; } }
 
